@@ -1,0 +1,10 @@
+using Models;
+
+namespace DAL.Interfaces
+{
+    public interface IApplicationPreferencesRepository
+    {
+        ApplicationPreferences GetApplicationPreferences();
+        bool SaveApplicationPreferences(ApplicationPreferences applicationPreferences);
+    }
+}

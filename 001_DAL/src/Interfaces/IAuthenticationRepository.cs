@@ -1,0 +1,10 @@
+using Models;
+
+namespace DAL.Interfaces
+{
+    public interface IAuthenticationRepository
+    {
+        AuthenticationInfo GetAuthenticationInfo();
+        bool SaveAuthenticationInfo(AuthenticationInfo info);
+    }
+}

@@ -1,0 +1,9 @@
+namespace DAL.Interfaces
+{
+    public interface IMIDIMapBankRepository
+    {
+        long[] GetMIDIBankMap();
+        long[] SaveMIDIBankMap(int midiValue, long bankID);
+        long[] DeleteMIDIBankMap(int midiValue);
+    }
+}

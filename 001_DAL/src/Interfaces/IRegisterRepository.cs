@@ -1,0 +1,10 @@
+using Models;
+
+namespace DAL.Interfaces
+{
+    public interface IRegisterRepository
+    {
+        Registration Register(string serialNumber, string registrationKey);
+        void Dispose();
+    }
+}

@@ -1,0 +1,10 @@
+using Models;
+
+namespace DAL.Interfaces
+{
+    public interface ISoundcardRepository
+    {
+        Soundcard GetSelectedSoundcard();
+        bool SaveSelectedSoundcard(Soundcard Soundcard);
+    }
+}

@@ -1,0 +1,79 @@
+using GalaSoft.MvvmLight;
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace Models
+{
+    public class SampleButtonCommandInfo : ObservableObject
+    {        
+        private long id  = DateTime.Now.Ticks;
+        private long sampleButtonID;
+        private long childSampleButtonID;
+        private int index;
+        private int command = 1;
+        private SampleButton sampleButton = new SampleButton(0);
+
+       
+        public SampleButtonCommandInfo()
+        {
+            command = 1;
+        }
+
+
+        [System.ComponentModel.DataAnnotations.Key]
+        public long ID
+        {
+            get { return id; }
+            set
+            {
+                id = value;
+                RaisePropertyChanged(() => ID);
+            }
+        }
+        public long SampleButtonID
+        {
+            get { return sampleButtonID; }
+            set
+            {
+                sampleButtonID = value;
+                RaisePropertyChanged(() => SampleButtonID);
+            }
+        }
+        public long ChildSampleButtonID
+        {
+            get { return childSampleButtonID; }
+            set
+            {
+                childSampleButtonID = value;
+                RaisePropertyChanged(() => ChildSampleButtonID);
+            }
+        }
+        public int Index
+        {
+            get { return index; }
+            set
+            {
+                index = value;
+                RaisePropertyChanged(() => Index);
+            }
+        }
+        public int Command
+        {
+            get { return command; }
+            set
+            {
+                command = value;
+                RaisePropertyChanged(() => Command);
+            }
+        }
+        public SampleButton SampleButton
+        {
+            get { return sampleButton; }
+            set
+            {
+                sampleButton = value;
+                RaisePropertyChanged(() => SampleButton);
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using GalaSoft.MvvmLight;
+
+namespace Models.ViewModel
+{
+    public class MainViewModel : ViewModelBase
+    {
+        public MainViewModel()
+        {
+            
+        }
+    }
+}
