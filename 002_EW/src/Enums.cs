@@ -150,7 +150,17 @@ namespace EW
             [Description("Mono (L Only)")]
             MONO_L_TO_STEREO,
             [Description("Mono (R Only)")]
-            MONO_R_TO_STEREO
+            MONO_R_TO_STEREO,
+            [Description("Stereo")]
+            MONO_OR_STEREO = STEREO,
+            [Description("Dual Mono")]
+            DUAL_MONO,
+            [Description("Mono (L + R)")]
+            MID = MONO_L_PLUS_R,
+            [Description("Mono (L Only)")]
+            LEFT = MONO_L_TO_STEREO,
+            [Description("Mono (R Only)")]
+            RIGHT = MONO_R_TO_STEREO
         };
 
         public enum CLIPBOARD_TYPE : int
@@ -164,7 +174,23 @@ namespace EW
             [Description("Row of Sample Buttons")]
             SAMPLE_BUTTON_ROW,
             [Description("All Sample Buttons in Preset")]
-            SAMPLE_BUTTON_ALL
+            SAMPLE_BUTTON_ALL,
+            [Description("Bank")]
+            BANK,
+            [Description("Sample Button")]
+            SAMPLE = SAMPLE_BUTTON_SINGLE,
+            [Description("Sample Button")]
+            SAMPLE_BUTTON = SAMPLE_BUTTON_SINGLE,
+            [Description("Sample Button")]
+            SAMPLEBUTTON = SAMPLE_BUTTON_SINGLE,
+            [Description("Row of Sample Buttons")]
+            GROUP = SAMPLE_BUTTON_ROW,
+            [Description("Row of Sample Buttons")]
+            ROW = SAMPLE_BUTTON_ROW,
+            [Description("All Sample Buttons in Preset")]
+            PAGE = SAMPLE_BUTTON_ALL,
+            [Description("All Sample Buttons in Preset")]
+            PRESET = SAMPLE_BUTTON_ALL
         }
 
         public enum DUAL_MONO_MODE : int
@@ -172,6 +198,11 @@ namespace EW
             DUAL_MONO_NONE,
             DUAL_MONO_LEFT,
             DUAL_MONO_RIGHT,
+            STEREO,
+            LEFT_RIGHT = DUAL_MONO_NONE,
+            COPY_L = DUAL_MONO_LEFT,
+            FL = DUAL_MONO_LEFT,
+            FR = DUAL_MONO_RIGHT
         }
 
         public enum FILE_SAVE_RESULT : int
@@ -185,7 +216,19 @@ namespace EW
             [Description("No")]
             USER_NO,
             [Description("Error")]
-            ERROR = 100
+            ERROR = 100,
+            [Description("Directory Not Found")]
+            DIRECTORY_NOT_EXIST,
+            [Description("Database Write Failed")]
+            DATABASE_WRITE_FAILED,
+            [Description("Success")]
+            OK = SUCCESS,
+            [Description("Success")]
+            SUCCEED = SUCCESS,
+            [Description("Cancel")]
+            CANCELED = USER_CANCEL,
+            [Description("Cancel")]
+            DUPLICATE_FILE = USER_CANCEL
         };
         public enum LOOP_MODE : int
         {
@@ -254,6 +297,10 @@ namespace EW
             New,
             [Description("Append Record")]
             Append,
+            [Description("Source")]
+            SOURCE,
+            [Description("Source")]
+            ALL_AUDIO = SOURCE
         }
 
         public enum SAMPLE_BUTTON_COMMAND : int
@@ -291,7 +338,9 @@ namespace EW
             [Description("Windows Wave")]
             WINDOWS_WAVE,
             [Description("ASIO")]
-            ASIO
+            ASIO,
+            [Description("Windows Wave")]
+            WASAPI = WINDOWS_WAVE
         };
     }
 }

@@ -4,7 +4,7 @@
  * properties are auto-properties, so despite the ObservableObject base, no PropertyChanged is
  * raised when they change.
  */
-using EW.Enums;
+using static EW.Enums;
 using GalaSoft.MvvmLight;
 using NAudio.CoreAudioApi;
 

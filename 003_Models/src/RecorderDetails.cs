@@ -3,7 +3,7 @@
  * 44100 Hz, which is 176,400 bytes per second of PCM, and an MPEG bit rate of 128000 bits per
  * second. Auto-properties raise no notifications despite the ViewModelBase base.
  */
-using EW.Enums;
+using static EW.Enums;
 using GalaSoft.MvvmLight;
 using System;
 

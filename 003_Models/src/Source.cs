@@ -1,4 +1,4 @@
-using EW.Enums;
+using static EW.Enums;
 using GalaSoft.MvvmLight;
 using System;
 

@@ -2,7 +2,6 @@ namespace DAL.Interfaces
 {
     public interface IMIDIMapPresetRepository
     {
-        long[] GetMIDIPresetMap(long BankID);
         long[] GetMIDIPresetMaps(long BankID);
         long[] SaveMIDIPresetMap(int MIDINumber, long PresetID, long BankID);
         bool SaveMIDIPresetMaps(long[] PresetIDs, long BankID);

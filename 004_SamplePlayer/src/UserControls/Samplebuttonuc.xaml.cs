@@ -7,7 +7,7 @@
  * takes another pad's data, saves the dragged button at this pad's row and column, moved or copied
  * with Ctrl, then asks the panel to refresh.
  */
-using EW.Enums;
+using static EW.Enums;
 using CommonServiceLocator;
 using SamplePlayer.Messages;
 using SamplePlayer.Messages.ButtonPanelMessages;

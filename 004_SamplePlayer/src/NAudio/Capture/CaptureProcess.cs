@@ -4,7 +4,7 @@
  * at once. Data writes each block to the process input, and Close flushes and closes that input to
  * mark end of input, then releases the Process object.
  */
-using EW.Enums;
+using static EW.Enums;
 using SamplePlayer.Services.IOServices;
 using System;
 using System.Diagnostics;

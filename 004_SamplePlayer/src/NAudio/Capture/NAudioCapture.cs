@@ -7,7 +7,7 @@
  * it holds more than bufferLength seconds. StopCapture or a device stop drains the queue and
  * closes the encoder input.
  */
-using EW.Enums;
+using static EW.Enums;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;
 using Models;

@@ -19,7 +19,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using Models;
-using EW.Enums;
+using static EW.Enums;
 
 using Varispeed;
 using Varispeed.SoundTouch;

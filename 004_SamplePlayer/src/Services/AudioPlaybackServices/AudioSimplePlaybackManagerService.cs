@@ -7,7 +7,7 @@
  * PlaybackStopped and starts a 100 ms position timer. When playback ends, OnPlaybackStopped
  * releases the reader and outputs and sends a zero elapsed time.
  */
-using EW.Enums;
+using static EW.Enums;
 using GalaSoft.MvvmLight.Messaging;
 using Models;
 using NAudio.CoreAudioApi;

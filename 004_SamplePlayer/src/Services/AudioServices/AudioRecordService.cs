@@ -15,7 +15,7 @@ using SamplePlayer.Services.SoundcardServices;
 
 using SamplePlayer.NAudio.Capture;
 using SamplePlayer.Timers;
-using EW.Enums;
+using static EW.Enums;
 
 namespace SamplePlayer.Services.AudioServices
 {

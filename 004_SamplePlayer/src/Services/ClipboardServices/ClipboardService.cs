@@ -5,7 +5,7 @@
  * type is no wider than the requested scope, in the order sample, group, page, bank. That order is
  * spelled out in the switch rather than taken from the enum values.
  */
-using EW.Enums;
+using static EW.Enums;
 using GalaSoft.MvvmLight.Ioc;
 using Models;
 using SamplePlayer.Services.SystemServices;

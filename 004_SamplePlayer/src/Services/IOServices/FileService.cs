@@ -9,7 +9,7 @@
  */
 using DAL;
 using DAL.Interfaces;
-using EW.Enums;
+using static EW.Enums;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;
 using Models;

@@ -20,7 +20,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media.Animation;
-using EW.Enums;
+using static EW.Enums;
 using SamplePlayer.Messages.AudioMessages;
 using SamplePlayer.Messages.ButtonPanelMessages;
 using SamplePlayer.Messages.ClipboardMessages;
