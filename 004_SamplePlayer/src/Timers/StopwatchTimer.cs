@@ -4,7 +4,7 @@
  * sends the running time while it counts. Stop and Reset each send one last value, so listeners
  * end on the frozen time or on zero.
  */
-using static SamplePlayer.Messages.AudioMessages;
+using SamplePlayer.Messages.AudioMessages;
 using System;
 using System.Diagnostics;
 using System.Windows.Threading;

@@ -3,7 +3,6 @@
  * name "BanksWindow".
  */
 using GalaSoft.MvvmLight.Messaging;
-using SamplePlayer.Globals;
 using SamplePlayer.Messages.SystemMessages;
 using System.Windows;
 using System.ComponentModel;

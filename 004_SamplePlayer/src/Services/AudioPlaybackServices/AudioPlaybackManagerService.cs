@@ -147,7 +147,7 @@ namespace SamplePlayer.Services.AudioPlaybackServices
             // inputs, they are removed from the mixer and the list, the status is reset on the UI
             // thread, and nothing new starts. If nothing is playing, it falls through and starts
             // playback.
-            if (midiNoteNumber == -100 && sampleButton.PlayMode == (int)PLAYMODE.TOGGLE)
+            if (midiNoteNumber == -100 && sampleButton.PlayMode == (int)PLAY_MODE.TOGGLE_PLAY_STOP)
             {
                 // Should stop the already playing sample. If any are playing
                 var mixerInputItems = mixerInputs.FindAll(x => x.SampleButtonID == sampleButton.ID);
@@ -162,7 +162,7 @@ namespace SamplePlayer.Services.AudioPlaybackServices
 
                     Application.Current.Dispatcher.Invoke(() =>
                     {
-                        sampleButton.Status = (int)SAMPLE_STATUS.NOT_PLAYING;
+                        sampleButton.Status = (int)SAMPLE_BUTTON_STATUS.COMPLETE;
                     });
 
                     return "";
@@ -170,7 +170,7 @@ namespace SamplePlayer.Services.AudioPlaybackServices
             }
 
             // if MonoPoly equals 1 dump the mixerInputs, the mixer input, and change sample status to not playing
-            if (_preset.Mode_MonoPoly == (int)POLY.MONO)
+            if (_preset.Mode_MonoPoly == (int)PRESET_MONO_POLY_MODE.MONO)
             {
                 // In mono mode every playing input of every button is cut before the new one
                 // starts; the status set here is replaced with PLAYING once the clips are added.
@@ -179,7 +179,7 @@ namespace SamplePlayer.Services.AudioPlaybackServices
 
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    sampleButton.Status = (int)SAMPLE_STATUS.NOT_PLAYING;
+                    sampleButton.Status = (int)SAMPLE_BUTTON_STATUS.COMPLETE;
                 });
             }
 
@@ -213,7 +213,7 @@ namespace SamplePlayer.Services.AudioPlaybackServices
 
                 // Go ahead and set the sample status here, because its single threaded here
                 if (sampleButton.AudioInfo.Length > 0)
-                    sampleButton.Status = (int)SAMPLE_STATUS.PLAYING;
+                    sampleButton.Status = (int)SAMPLE_BUTTON_STATUS.START_PLAYING;
             }
             catch (Exception exc)
             {
@@ -396,9 +396,9 @@ namespace SamplePlayer.Services.AudioPlaybackServices
                     // LOOP repeats without limit. LOOP_COUNT replays while PlayCount < LoopX − 1,
                     // so LoopX 3 gives passes 0, 1 and 2, three plays in all. Every clip of the
                     // button is re-added with the incremented count and the same note.
-                    if (sampleButton.Loop == (int)LOOP.LOOP_COUNT || sampleButton.Loop == (int)LOOP.LOOP)
+                    if (sampleButton.Loop == (int)LOOP_MODE.LOOP_COUNT || sampleButton.Loop == (int)LOOP_MODE.ON)
                     {
-                        if (mixerInput.PlayCount < (sampleButton.LoopX - 1) || sampleButton.Loop == (int)LOOP.LOOP)
+                        if (mixerInput.PlayCount < (sampleButton.LoopX - 1) || sampleButton.Loop == (int)LOOP_MODE.ON)
                         {
                             if (sampleButton.LoadInMemory == true)
                             {
@@ -436,7 +436,7 @@ namespace SamplePlayer.Services.AudioPlaybackServices
                     {
                         // Re-queued inputs share the button ID, so a looping button stays PLAYING;
                         // the status resets only when nothing of that button is left.
-                        sampleButton.Status = (int)SAMPLE_STATUS.NOT_PLAYING;
+                        sampleButton.Status = (int)SAMPLE_BUTTON_STATUS.COMPLETE;
                     }
                 }
 
@@ -460,7 +460,7 @@ namespace SamplePlayer.Services.AudioPlaybackServices
             if (sampleButton == null)
                 return "";
 
-            if (originator == "MIDI" && sampleButton.PlayMode_MIDI == (int)PLAYMODE.TOGGLE)
+            if (originator == "MIDI" && sampleButton.PlayMode_MIDI == (int)PLAY_MODE.TOGGLE_PLAY_STOP)
             {
                 // Should stop the already playing sample. If any are playing
                 var mixerInputItems = mixerInputs.FindAll(x => x.SampleButtonID == sampleButton.ID);
@@ -476,7 +476,7 @@ namespace SamplePlayer.Services.AudioPlaybackServices
 
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    sampleButton.Status = (int)SAMPLE_STATUS.NOT_PLAYING;
+                    sampleButton.Status = (int)SAMPLE_BUTTON_STATUS.COMPLETE;
                 });
             }
 
@@ -504,7 +504,7 @@ namespace SamplePlayer.Services.AudioPlaybackServices
                     foreach (var s_button in _sampleButtons)
                     {
                         if (s_button.ID == mixerInput.SampleButtonID)
-                            s_button.Status = (int)SAMPLE_STATUS.NOT_PLAYING;
+                            s_button.Status = (int)SAMPLE_BUTTON_STATUS.COMPLETE;
                     }
                 }
             }
@@ -523,7 +523,7 @@ namespace SamplePlayer.Services.AudioPlaybackServices
 
             foreach (SampleButton sampleButton in _sampleButtons)
             {
-                sampleButton.Status = (int)SAMPLE_STATUS.NOT_PLAYING;
+                sampleButton.Status = (int)SAMPLE_BUTTON_STATUS.COMPLETE;
             }
         }
         #endregion PLAY
@@ -577,7 +577,7 @@ namespace SamplePlayer.Services.AudioPlaybackServices
             // ASIO devices are opened by name and WASAPI devices by MMDevice ID. A failure is
             // shown in a message box and leaves that output unopened, and any other driver type
             // opens nothing.
-            if (soundcard.DriverType == (int)DRIVERTYPE.ASIO)
+            if (soundcard.DriverType == (int)SOUNDCARD_DRIVER_TYPE.ASIO)
             {
                 try
                 {
@@ -591,7 +591,7 @@ namespace SamplePlayer.Services.AudioPlaybackServices
                 }
             }
             // WaspiOut
-            else if (soundcard.DriverType == (int)DRIVERTYPE.WASAPI)
+            else if (soundcard.DriverType == (int)SOUNDCARD_DRIVER_TYPE.WINDOWS_WAVE)
             {
                 try
                 {

@@ -8,7 +8,7 @@ namespace SamplePlayer.Services.AudioServices
 {
     using System;
     using System.IO;
-    using NAudio.Wave;
+    using global::NAudio.Wave;
 
     public class AudioImportService
     {

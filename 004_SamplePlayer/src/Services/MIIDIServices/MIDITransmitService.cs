@@ -8,7 +8,7 @@
 using GalaSoft.MvvmLight.Messaging;
 using Models;
 using NAudio.Midi;
-using SamplePlayer.Helpers;
+using static EW.Enums;
 using SamplePlayer.Messages;
 using SamplePlayer.Messages.MIDIMessages;
 using System;
@@ -86,7 +86,7 @@ namespace SamplePlayer.Services.MIIDIServices
             // change reaches the device first; event types not matched below are skipped.
             foreach (var tEvent in midiTransmitPackage)
             {
-                if (tEvent.TransmitEventType == MIDITransmitEventType.NoteOn)
+                if (tEvent.TransmitEventType == (int)MIDI_TRANSMIT_TYPE.NOTE_ON)
                 {
                     // Absolute time and note length are both 0, since only the short message is
                     // built and sent immediately.
@@ -94,17 +94,17 @@ namespace SamplePlayer.Services.MIIDIServices
                     midiOut.Send(noteEvent.GetAsShortMessage());
                 }
 
-                else if (tEvent.TransmitEventType == MIDITransmitEventType.ProgramChange)
+                else if (tEvent.TransmitEventType == (int)MIDI_TRANSMIT_TYPE.PROGRAM_CHANGE)
                 {
                     var progChangeEvent = new PatchChangeEvent(0, _midiConfig_Out.Channel, tEvent.Number);
                     midiOut.Send(progChangeEvent.GetAsShortMessage());
                 }
-                else if (tEvent.TransmitEventType == MIDITransmitEventType.BankChangeMSB)
+                else if (tEvent.TransmitEventType == (int)MIDI_TRANSMIT_TYPE.CONTROL_CHANGE_BANK_SELECT_MSB)
                 {
                     var controlEvent = new ControlChangeEvent(0, _midiConfig_Out.Channel, MidiController.BankSelect, tEvent.Number);
                     midiOut.Send(controlEvent.GetAsShortMessage());
                 }
-                else if (tEvent.TransmitEventType == MIDITransmitEventType.BankChangeLSB)
+                else if (tEvent.TransmitEventType == (int)MIDI_TRANSMIT_TYPE.CONTROL_CHANGE_BANK_SELECT_LSB)
                 {
                     var controlEvent = new ControlChangeEvent(0, _midiConfig_Out.Channel, MidiController.BankSelectLsb, tEvent.Number);
                     midiOut.Send(controlEvent.GetAsShortMessage());

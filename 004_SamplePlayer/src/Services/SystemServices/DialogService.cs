@@ -14,11 +14,11 @@ using GalaSoft.MvvmLight.Messaging;
 using Models;
 using System;
 using System.Windows;
-using static SamplePlayer.Messages.AudioMessages;
-using static SamplePlayer.Messages.AudioMessages.AudioRecordWindowMessages;
-using static SamplePlayer.Messages.PresetMessages;
-using static SamplePlayer.Messages.SetupMessages;
-using static SamplePlayer.Messages.SystemMessages;
+using SamplePlayer.Messages.AudioMessages;
+using SamplePlayer.Messages.AudioMessages.AudioRecordWindowMessages;
+using SamplePlayer.Messages.PresetMessages;
+using SamplePlayer.Messages.SetupMessages;
+using SamplePlayer.Messages.SystemMessages;
 using static SamplePlayer.Windows.AboutWindow;
 
 

@@ -12,6 +12,7 @@ using SamplePlayer.Messages.SetupMessages;
 using SamplePlayer.Messages.SystemMessages;
 using SamplePlayer.Services.BankServices;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
@@ -183,31 +184,31 @@ namespace SamplePlayer.ViewModels.BankViewModels
             switch (obj.SortBy)
             {
                 case "CustomName":
-                    if (obj.Direction == SortBanksMessage.SortDirection.Asc)
+                    if (obj.Direction == ListSortDirection.Ascending)
                         Banks = new ObservableCollection<Bank>(Banks.OrderBy(x => x.CustomName).ToList());
                     else
                         Banks = new ObservableCollection<Bank>(Banks.OrderByDescending(x => x.CustomName).ToList());
                     break;
                 case "BankNumber":
-                    if (obj.Direction == SortBanksMessage.SortDirection.Asc)
+                    if (obj.Direction == ListSortDirection.Ascending)
                         Banks = new ObservableCollection<Bank>(Banks.OrderBy(x => x.BankNumber).ToList());
                     else
                         Banks = new ObservableCollection<Bank>(Banks.OrderByDescending(x => x.BankNumber).ToList());
                     break;
                 case "MIDIValue":
-                    if (obj.Direction == SortBanksMessage.SortDirection.Asc)
+                    if (obj.Direction == ListSortDirection.Ascending)
                         Banks = new ObservableCollection<Bank>(Banks.OrderBy(x => x.MIDIValue).ToList());
                     else
                         Banks = new ObservableCollection<Bank>(Banks.OrderByDescending(x => x.MIDIValue).ToList());
                     break;
                 case "BankNumber_LSB":
-                    if (obj.Direction == SortBanksMessage.SortDirection.Asc)
+                    if (obj.Direction == ListSortDirection.Ascending)
                         Banks = new ObservableCollection<Bank>(Banks.OrderBy(x => x.BankNumber_LSB).ToList());
                     else
                         Banks = new ObservableCollection<Bank>(Banks.OrderByDescending(x => x.BankNumber_LSB).ToList());
                     break;
                 case "BankNumber_MSB":
-                    if (obj.Direction == SortBanksMessage.SortDirection.Asc)
+                    if (obj.Direction == ListSortDirection.Ascending)
                         Banks = new ObservableCollection<Bank>(Banks.OrderBy(x => x.BankNumber_MSB).ToList());
                     else
                         Banks = new ObservableCollection<Bank>(Banks.OrderByDescending(x => x.BankNumber_MSB).ToList());

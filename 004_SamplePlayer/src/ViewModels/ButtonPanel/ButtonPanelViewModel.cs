@@ -22,6 +22,7 @@ using System.Windows;
 using System.Windows.Media.Animation;
 using static EW.Enums;
 using SamplePlayer.Messages.AudioMessages;
+using AudioRecordWindowMessages = SamplePlayer.Messages.AudioMessages.AudioRecordWindowMessages;
 using SamplePlayer.Messages.ButtonPanelMessages;
 using SamplePlayer.Messages.ClipboardMessages;
 using SamplePlayer.Messages.MIDIMessages;

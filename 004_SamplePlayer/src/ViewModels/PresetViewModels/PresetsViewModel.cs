@@ -20,6 +20,7 @@ using SamplePlayer.Services.MIIDIServices;
 using SamplePlayer.Services.PresetServices;
 using SamplePlayer.Services.SoundcardServices;
 using System;
+using System.ComponentModel;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
@@ -213,7 +214,7 @@ namespace SamplePlayer.ViewModels.PresetViewModels
         private void OnMessageReceived_Sort(SortPresetsMessage obj)
         {
             string prop = obj.SortBy;
-            SortDirection direction = obj.Direction;
+            ListSortDirection direction = obj.Direction;
 
             // Each case builds a new sorted collection instead of reordering in place, and the
             // Presets setter then raises change notification. An unknown SortBy leaves the order
@@ -222,7 +223,7 @@ namespace SamplePlayer.ViewModels.PresetViewModels
             switch (prop)
             {
                 case "Preset":
-                    if (direction == SortDirection.Ascending)
+                    if (direction == ListSortDirection.Ascending)
                     {
                         Presets = new ObservableCollection<Preset>(Presets.OrderBy(x => x.PresetNumber)
                             .ToList());
@@ -234,7 +235,7 @@ namespace SamplePlayer.ViewModels.PresetViewModels
                     }
                     break;
                 case "CustomName":
-                    if (direction == SortDirection.Ascending)
+                    if (direction == ListSortDirection.Ascending)
                     {
                         Presets = new ObservableCollection<Preset>(Presets.OrderBy(x => x.CustomName)
                             .ToList());
@@ -246,7 +247,7 @@ namespace SamplePlayer.ViewModels.PresetViewModels
                     }
                     break;
                 case "MIDI":
-                    if (direction == SortDirection.Ascending)
+                    if (direction == ListSortDirection.Ascending)
                     {
                         Presets = new ObservableCollection<Preset>(Presets.OrderBy(x => x.MIDIProgramNumber)
                             .ToList());

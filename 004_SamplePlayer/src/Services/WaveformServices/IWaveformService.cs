@@ -1,0 +1,7 @@
+namespace SamplePlayer.Services.WaveformServices
+{
+    public interface IWaveformService
+    {
+        void BuildWaveforms(string SampleLocation);
+    }
+}
