@@ -97,8 +97,7 @@ namespace DAL
             try
             {
 
-                // for some reason... if there are no lastusedfile names, then the database process gives an error :(
-                // set empty string
+                // the string columns are TEXT NOT NULL: a null location or capture device goes in as empty string
                 if (AppSettings.LastUsed_Audio_OpenLocation == null)
                 {
                     AppSettings.LastUsed_Audio_OpenLocation = "";
@@ -122,7 +121,7 @@ namespace DAL
 
                 cmd.Parameters.AddWithValue("@lastUsedSelectedBank", AppSettings.LastUsed_SelectedBank);
                 cmd.Parameters.AddWithValue("@lastUsedSelectedCaptureDeviceDriverType", AppSettings.LastUsed_SelectedCaptureDriverType);
-                cmd.Parameters.AddWithValue("@lastUsedSelectedCaptureDevice", AppSettings.LastUsed_SelectedCaptureDevice);
+                cmd.Parameters.AddWithValue("@lastUsedSelectedCaptureDevice", AppSettings.LastUsed_SelectedCaptureDevice ?? "");
                 cmd.Parameters.AddWithValue("@lastUsedSelectedPreset", AppSettings.LastUsed_SelectedPreset);
 
                 cmd.Parameters.AddWithValue("@lastUsedSortByNameBank", AppSettings.LastUsed_SortByName_Bank);

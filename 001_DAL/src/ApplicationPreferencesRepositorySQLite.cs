@@ -183,7 +183,7 @@ namespace DAL
                 cmd.Parameters.AddWithValue("@id", 1);
 
                 cmd.Parameters.AddWithValue("@bankInc", applicationPreferences.BankInc);
-                cmd.Parameters.AddWithValue("@bankdec", applicationPreferences.BankDec);
+                cmd.Parameters.AddWithValue("@bankDec", applicationPreferences.BankDec);
 
                 cmd.Parameters.AddWithValue("@presetInc", applicationPreferences.PresetInc);
                 cmd.Parameters.AddWithValue("@presetDec", applicationPreferences.PresetDec);
@@ -228,7 +228,7 @@ namespace DAL
                 cmd.CommandText = "UPDATE applicationPreferences SET bank_inc = @bankInc, bank_dec = @bankDec, preset_inc = @presetInc, preset_dec = @presetDec WHERE id = 1;";
 
                 cmd.Parameters.AddWithValue("@bankInc", applicationPreferences.BankInc);
-                cmd.Parameters.AddWithValue("@bankdec", applicationPreferences.BankDec);
+                cmd.Parameters.AddWithValue("@bankDec", applicationPreferences.BankDec);
 
                 cmd.Parameters.AddWithValue("@presetInc", applicationPreferences.PresetInc);
                 cmd.Parameters.AddWithValue("@presetDec", applicationPreferences.PresetDec);

@@ -231,7 +231,7 @@ namespace DAL
                 cmd.Parameters.AddWithValue("@markInRight", audioInfo.MarkIn_Right);
 
                 cmd.Parameters.AddWithValue("@markOutDurationLeft", audioInfo.MarkOut_Duration_Left);
-                cmd.Parameters.AddWithValue("@markOutDurationRight", audioInfo.MarkOut_Duration_Right);
+                cmd.Parameters.AddWithValue("@markOutDurationright", audioInfo.MarkOut_Duration_Right);
 
                 cmd.Parameters.AddWithValue("@markOutLeft", audioInfo.MarkOut_Left);
                 cmd.Parameters.AddWithValue("@markOutRight", audioInfo.MarkOut_Right);

@@ -86,12 +86,13 @@ namespace DAL
                 
                 while (rdr.Read())
                 {
-                    long key = (long)rdr["midi_value"];
+                    long key = System.Convert.ToInt64(rdr["midi_value"]);
 
                     mapCountInDatabase++;
 
                     break;
                 }
+                rdr.Close();
 
                 if (mapCountInDatabase > 0)
                 {
