@@ -15,6 +15,8 @@ using SamplePlayer.Messages.SetupMessages;
 using SamplePlayer.Messages.SystemMessages;
 using SamplePlayer;
 using SamplePlayer.ViewModels;
+using SamplePlayer.ViewModels.ButtonPanel;
+using SamplePlayer.Args;
 
 namespace SamplePlayer
 {
@@ -23,9 +25,23 @@ namespace SamplePlayer
     /// </summary>
     public partial class MainWindow : System.Windows.Window
     {
+        private readonly ButtonPanelViewModel buttonPanelViewModel;
+
         public MainWindow()
         {
             InitializeComponent();
+            // ButtonPanelViewModel creates the tables and registers the services the others
+            // resolve; MenuViewModel must listen before SelectorViewModel sends the start-up bank
+            // and preset.
+            buttonPanelViewModel = new ButtonPanelViewModel();
+            ButtonPanel.DataContext = buttonPanelViewModel;
+            MainMenu.DataContext = new MenuViewModel();
+            Selector.DataContext = new SelectorViewModel();
+        }
+
+        private void Fader_ValueChanged(object sender, FaderRoutedEventArgs e)
+        {
+            buttonPanelViewModel.Volume_Global = e.Value;
         }
 
 
@@ -59,6 +75,7 @@ namespace SamplePlayer
             // PreviewKeyDown tunnels from the window down, so keys reach this handler before any
             // focused child control can handle them.
             PreviewKeyDown += new KeyEventHandler(MainWindow_KeyDown);
+            Messenger.Default.Send(new ApplicationLoadedMessage(true));
         }
 
         private void MainWindow_KeyDown(object sender, KeyEventArgs e)
