@@ -1,7 +1,8 @@
 /*
- * Sample button setup window that passes two things through the default messenger. While closing,
+ * Sample button setup window that passes three things through the default messenger. While closing,
  * it sends a WindowClosingCleanupMessage. After loading, it turns every key pressed in the window
- * into a KeyPressedSetupMessage that carries a Win32 virtual-key code.
+ * into a KeyPressedSetupMessage that carries a Win32 virtual-key code; the hot key box sends a
+ * KeyPressedFocusedMessage as it gains and loses focus, so only keys pressed there set the hot key.
  */
 using System.Windows;
 using System.Windows.Input;
@@ -40,6 +41,16 @@ namespace SamplePlayer.Windows
             // KeyInterop.VirtualKeyFromKey turns the WPF Key enum into an integer Win32
             // virtual-key code.
             Messenger.Default.Send(new KeyPressedSetupMessage(KeyInterop.VirtualKeyFromKey(e.Key)));
+        }
+
+        private void KeyPressed_GotFocus(object sender, RoutedEventArgs e)
+        {
+            Messenger.Default.Send(new KeyPressedFocusedMessage(true));
+        }
+
+        private void KeyPressed_LostFocus(object sender, RoutedEventArgs e)
+        {
+            Messenger.Default.Send(new KeyPressedFocusedMessage(false));
         }
     }
 }
