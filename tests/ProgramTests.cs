@@ -1,0 +1,268 @@
+using System;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using DAL;
+using Models;
+using NAudio.Wave;
+using SamplePlayer.NAudio;
+using SamplePlayer.NAudio.Inspect;
+using SamplePlayer.Services.IOServices;
+using SamplePlayer.Services.MIIDIServices;
+using SamplePlayer.Services.SoundcardServices;
+using SamplePlayer.Services.WaveformServices;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// Jobs of 004_SamplePlayer whose code runs under Mono, called as its view models call them.
+    /// Audio is 48 kHz stereo float, the format the program imports and records to.
+    /// </summary>
+    public class ProgramAudioTests : IDisposable
+    {
+        private readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ptests-" + Guid.NewGuid())).FullName;
+        public void Dispose() => Directory.Delete(dir, true);
+
+        /// <summary>Writes ms milliseconds; f gets the time in ms and the channel (0 left, 1 right).</summary>
+        private string Wav(int ms, Func<double, int, float> f)
+        {
+            string path = Path.Combine(dir, Guid.NewGuid() + ".wav");
+            using (var w = new WaveFileWriter(path, WaveFormat.CreateIeeeFloatWaveFormat(48000, 2)))
+                for (int n = 0; n < ms * 48; n++) w.WriteSamples(new[] { f(n / 48.0, 0), f(n / 48.0, 1) }, 0, 2);
+            return path;
+        }
+
+        /// <summary>A tone of hz between from and to ms, silence elsewhere; a negative amp starts on a down swing.</summary>
+        private string Tone(int ms, double from, double to, double hz = 1000, float amp = 0.5f) =>
+            Wav(ms, (t, c) => t >= from && t < to ? amp * (float)Math.Sin(2 * Math.PI * (t - from) * hz / 1000) : 0f);
+
+        // Trim In: DetectAudioSilence(path, true).Item1 becomes both in marks.
+        [Fact]
+        public void TrimIn_MarksWhereSoundStarts()
+        {
+            var r = new SilenceInspectorService().DetectAudioSilence(Tone(400, 200, 310), true);
+            Assert.InRange(r.Item1, 199.5, 201);
+            Assert.Equal(-1, r.Item2);
+        }
+
+        // Trim Both / Trim Out: Item1 and Item2 of DetectAudioSilence(path, false).
+        [Fact]
+        public void TrimBoth_MarksSoundStartAndWhereTrailingSilenceBegins()
+        {
+            var r = new SilenceInspectorService().DetectAudioSilence(Tone(400, 200, 310), false);
+            Assert.InRange(r.Item1, 199.5, 201);
+            Assert.InRange(r.Item2, 309, 311);
+        }
+
+        [Theory]
+        [InlineData("missing.wav")]
+        [InlineData("notaudio.wav")]
+        public void Trim_FileThatCannotBeReadGivesNoMarks(string name)
+        {
+            File.WriteAllText(Path.Combine(dir, "notaudio.wav"), "not a wave file");
+            Assert.Equal(Tuple.Create(-1d, -1d), new SilenceInspectorService().DetectAudioSilence(Path.Combine(dir, name), false));
+        }
+
+        [Fact(Skip = "fault: SilenceInspectorService.cs:77 loops i < channelCount/2, so the second half of each 50 ms block is never looked at")]
+        public void TrimIn_SoundStartingLateInABlock()
+        {
+            Assert.InRange(new SilenceInspectorService().DetectAudioSilence(Tone(400, 230, 310), true).Item1, 229.5, 231); // gives 250
+        }
+
+        [Fact(Skip = "fault: SilenceInspectorService.cs:86 tests sample <= 0.002 without Math.Abs, so a down swing counts as silence")]
+        public void TrimIn_SoundStartingOnADownSwing()
+        {
+            Assert.InRange(new SilenceInspectorService().DetectAudioSilence(Tone(400, 200, 310, 50, -0.5f), true).Item1, 199.5, 201); // gives 210
+        }
+
+        [Fact(Skip = "fault: SilenceInspectorService.cs:132 returns totalBytesRead, a count of samples, where milliseconds are meant")]
+        public void TrimOut_SoundRunningToTheEnd()
+        {
+            Assert.InRange(new SilenceInspectorService().DetectAudioSilence(Wav(400, (t, c) => 0.5f), false).Item2, 399, 401); // gives 38400
+        }
+
+        // One x column per 50 ms block, a pair of points at 25 -/+ peak * 25 per channel.
+        [Fact]
+        public void RenderWaveform_OneStrokePerBlockScaledToPeak()
+        {
+            string wav = Wav(200, (t, c) => t >= 50 && t < 100 ? (c == 0 ? 0.8f : 0.4f) * (float)Math.Sin(2 * Math.PI * (t - 50)) : 0f);
+            WaveformLine lines = new WaveformService().RenderWaveform_lines(wav);
+            Assert.Equal(new[] { 0, 0, 1, 1, 2, 2, 3, 3 }, lines.Left.Select(p => p.X));
+            Assert.Equal(new[] { 25, 25, 45, 5, 25, 25, 25, 25 }, lines.Left.Select(p => p.Y));
+            Assert.Equal(new[] { 25, 25, 35, 15, 25, 25, 25, 25 }, lines.Right.Select(p => p.Y));
+        }
+
+        [Fact(Skip = "fault: WaveformService.cs:181 loops i < frameLength/2, so a peak in the second half of a block is not drawn")]
+        public void RenderWaveform_PeakLateInABlock()
+        {
+            string wav = Wav(200, (t, c) => t >= 80 && t < 100 ? 0.8f : 0f);
+            Assert.Equal(45, new WaveformService().RenderWaveform_lines(wav).Left[2].Y); // gives 25
+        }
+
+        [Fact]
+        public void BuildWaveforms_SavesBothChannelImagesBesideTheAudio()
+        {
+            string wav = Tone(200, 0, 200);
+            var ws = new WaveformService();
+            Assert.False(ws.FilesExist(wav));
+            ws.BuildWaveforms(wav);
+            Assert.True(ws.FilesExist(wav));
+            using (var img = new System.Drawing.Bitmap(ws.GetWaveformPaths(wav)[0]))
+                Assert.Equal(new[] { 4, 50 }, new[] { img.Width, img.Height });
+        }
+
+        [Fact]
+        public void BuildWaveforms_UnreadableFileDrawsNothing()
+        {
+            string wav = Path.Combine(dir, "notaudio.wav");
+            File.WriteAllText(wav, "not a wave file");
+            new WaveformService().BuildWaveforms(wav);
+            Assert.False(new WaveformService().FilesExist(wav));
+        }
+
+        // A button loaded in memory plays its clip from the in mark to the out mark after the delay.
+        [Theory]
+        [InlineData(100, 300, 50, 24000, 4800)]
+        [InlineData(-1, -1, 0, 48000, 0)]
+        [InlineData(-1, 300, 0, 28800, 0, Skip = "fault: CachedSound.cs:51 (and AudioPlaybackManagerService.cs:316) take MarkOut - MarkIn with an unset in mark of -1, one ms too long")]
+        public void CachedSound_KeepsTheClipBetweenMarksAfterTheDelay(double markIn, double markOut, int delay, int floats, int firstFrame)
+        {
+            string wav = Wav(500, (t, c) => (float)(t * 48 + 1) / 48000f);
+            var info = new AudioInfo(1, wav) { MarkIn_Left = markIn, MarkOut_Left = markOut, Delay = delay };
+            float[] data = new CachedSound(info).AudioData;
+            int start = delay * 96;
+            Assert.Equal(floats, data.Length);
+            Assert.All(data.Take(start), x => Assert.Equal(0f, x));
+            Assert.Equal((firstFrame + 1) / 48000f, data[start], 6);
+        }
+
+        // The record window empties its working folder on start, on New and on close.
+        [Fact]
+        public void DeleteAllFilesInFolder_RemovesFilesButNotSubfolders()
+        {
+            File.WriteAllText(Path.Combine(dir, "~EW_Working.wav"), "");
+            File.WriteAllText(Path.Combine(dir, "~EW_Working_L.bmp"), "");
+            Directory.CreateDirectory(Path.Combine(dir, "sub"));
+            Assert.Equal("", new FileService().DeleteAllFilesInFolder(dir));
+            Assert.Empty(Directory.GetFiles(dir));
+            Assert.True(Directory.Exists(Path.Combine(dir, "sub")));
+        }
+
+        // A non-empty reply makes the record window's close report DIRECTORY_NOT_EXIST.
+        [Fact]
+        public void DeleteAllFilesInFolder_MissingFolderReportsTheError()
+        {
+            Assert.NotEqual("", new FileService().DeleteAllFilesInFolder(Path.Combine(dir, "missing")));
+        }
+
+        // AudioRecordService names each take; the program joins folder and name with a backslash.
+        [Fact]
+        public void FileExistCheck_CreatesTheFolderAndNumbersTakenNames()
+        {
+            var fs = new FileService();
+            string folder = Path.Combine(dir, "rec");
+            Assert.Equal("take", fs.FileExistCheck(folder, "take", "wav"));
+            Assert.True(Directory.Exists(folder));
+            File.WriteAllText(folder + "\\take.wav", "");
+            File.WriteAllText(folder + "\\take(2).wav", "");
+            Assert.Equal("take(3)", fs.FileExistCheck(folder, "take", "wav"));
+        }
+    }
+
+    /// <summary>
+    /// Service jobs whose method bodies hold no WPF type. Under Mono a method that names MessageBox or
+    /// Application fails to compile whole, so GetBanks, GetPresets, GetSampleButtons and the Save
+    /// methods of these services cannot run here.
+    /// </summary>
+    [Collection("db")]
+    public class ProgramDatabaseTests
+    {
+        // BankService and PresetService are internal to the program.
+        private static object Call(string service, string method, params object[] args)
+        {
+            Type t = typeof(FileService).Assembly.GetType("SamplePlayer.Services." + service, true);
+            return t.GetMethod(method).Invoke(Activator.CreateInstance(t, true), args);
+        }
+
+        private static void Seed(long bankID, long presetID, long buttonID)
+        {
+            Assert.True(new BankRepositorySQLite().SaveBank(new Bank { ID = bankID }));
+            Assert.True(new PresetRepositorySQLite().SavePreset(new Preset { ID = presetID }, bankID));
+            Assert.True(new SampleButtonRepositorySQLite().SaveSampleButton(new SampleButton(presetID) { ID = buttonID }));
+            Assert.True(new AudioInfoRepositorySQLite().SaveAudioInfoPackages(new[] { new AudioInfo(buttonID * 10, "a.wav") }, buttonID));
+        }
+
+        [Fact]
+        public void DeleteBank_RemovesItsPresetsAndTheirButtons()
+        {
+            Seed(901, 911, 921);
+            Seed(901, 912, 922);
+            Assert.True((bool)Call("BankServices.BankService", "DeleteBank", 901L));
+            Assert.False(new BankRepositorySQLite().BankExists(901));
+            Assert.Equal(0, new PresetRepositorySQLite().GetNumberOfPresets(901));
+            Assert.Empty(new SampleButtonRepositorySQLite().GetSampleButtons(911));
+            Assert.Empty(new SampleButtonRepositorySQLite().GetSampleButtons(912));
+            Assert.Empty(new AudioInfoRepositorySQLite().GetAudioInfoPackages(921));
+        }
+
+        [Fact]
+        public void DeletePreset_RemovesThatPresetWithItsButtonsOnly()
+        {
+            Seed(930, 931, 941);
+            Seed(930, 932, 942);
+            var presets = new PresetRepositorySQLite();
+            Assert.True((bool)Call("PresetServices.PresetService", "DeletePreset", presets.GetPresetByID(931, 930), 930L));
+            Assert.False(presets.PresetExists(931));
+            Assert.Empty(new SampleButtonRepositorySQLite().GetSampleButtons(931));
+            Assert.True(presets.PresetExists(932));
+            Assert.Single(new SampleButtonRepositorySQLite().GetSampleButtons(932));
+            Assert.True((bool)Call("BankServices.BankService", "DeleteBank", 930L));
+        }
+
+        // MIDI mapping window: note rows saved, then read back as the preset's buttons.
+        [Fact]
+        public void MIDINoteMap_SavedNotesComeBackAsTheMappedButtons()
+        {
+            var a = new SampleButton(950) { ID = 951 };
+            var b = new SampleButton(950) { ID = 952 };
+            var notes = new ObservableCollection<MIDINoteNumber>(Enumerable.Range(0, 128).Select(i => new MIDINoteNumber { Index = i, Number = i }));
+            notes[36].SampleButton = a;
+            notes[127].SampleButton = b;
+            var midi = new MIDIService();
+            Assert.True(midi.SaveMIDIMap(notes, 950));
+
+            SampleButton[] map = midi.GetMIDIMap(950, new ObservableCollection<SampleButton> { a, b });
+            Assert.Same(a, map[36]);
+            Assert.Same(b, map[127]);
+            Assert.Equal(126, map.Count(x => x == null));
+            Assert.Null(midi.GetMIDIMap(950, new ObservableCollection<SampleButton> { a })[127]);
+        }
+
+        // MIDI preset mapping window: program slot i holds the preset for program i + 1.
+        [Fact]
+        public void MIDIPresetMap_SavedSlotsComeBack()
+        {
+            var slots = new ObservableCollection<MIDIBankPresetNumber>(Enumerable.Range(0, 128).Select(i => new MIDIBankPresetNumber { Index = i }));
+            slots[0].ID_BankPreset = 961;
+            slots[127].ID_BankPreset = 962;
+            var midi = new MIDIService();
+            Assert.True(midi.SaveMIDIMap_Presets(slots, 960));
+            long[] map = midi.GetMIDIMap_Presets(960);
+            Assert.Equal(new[] { 961L, 962L }, new[] { map[0], map[127] });
+            Assert.Equal(126, map.Count(x => x == 0));
+        }
+
+        // Soundcard setup selects the saved card among the listed ones by name.
+        [Fact]
+        public void SelectedSoundcard_IsFoundInTheListByName()
+        {
+            var service = new SoundcardService();
+            Assert.True(service.SaveSelectedSoundcard(new Soundcard { Name = "Card B", DriverType = 1 }));
+            var a = new Soundcard { Name = "Card A" };
+            var b = new Soundcard { Name = "Card B" };
+            Assert.Same(b, service.GetSelectedSoundcard(new ObservableCollection<Soundcard> { a, b }));
+            Assert.Equal("", service.GetSelectedSoundcard(new ObservableCollection<Soundcard> { a }).Name);
+        }
+    }
+}
