@@ -69,7 +69,7 @@ namespace Models
             if (createNew)
             {
                 ID = DateTime.Now.Ticks;
-                long increment = sampleButton.ID;
+                long increment = ID;
 
                 foreach(AudioInfo audioInfo in sampleButton.AudioInfo)
                 {

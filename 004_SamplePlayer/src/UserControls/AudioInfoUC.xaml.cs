@@ -117,7 +117,11 @@ namespace SamplePlayer.UserControls
             // applies it.
             if (obj.AudioInfo.ID == AudioInfo.ID)
             {
+                // Name and directory follow the location, as Browse sets them, because the setup
+                // rebuilds the location from them on save.
                 AudioInfo.SampleFileLocation = obj.AudioInfo.SampleFileLocation;
+                AudioInfo.SampleFileName = Path.GetFileNameWithoutExtension(obj.AudioInfo.SampleFileLocation);
+                AudioInfo.SampleFileDirectory = Path.GetDirectoryName(obj.AudioInfo.SampleFileLocation);
                 AudioInfo.MarkIn_Duration_Left = obj.AudioInfo.MarkIn_Duration_Left;
                 AudioInfo.MarkIn_Duration_Right = obj.AudioInfo.MarkIn_Duration_Right;
                 AudioInfo.MarkIn_Left = obj.AudioInfo.MarkIn_Left;

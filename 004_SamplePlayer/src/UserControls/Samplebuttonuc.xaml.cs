@@ -271,10 +271,10 @@ namespace SamplePlayer.UserControls
                     SampleButton draggedItem = (SampleButton)e.Data.GetData("object");
 
                     // A pad dropped on its own row and column is not moved; instead the setup
-                    // window opens, passing SB.ID rather than the button.
+                    // window opens with the button, as the Edit menu opens it.
                     if (draggedItem.PanelColumn == SB.PanelColumn && draggedItem.PanelRow == SB.PanelRow)
                     {
-                        OpenWindowDialogMessage ow = new OpenWindowDialogMessage("SampleButtonSetupWindow", this.SB.ID, this.Preset_ID);
+                        OpenWindowDialogMessage ow = new OpenWindowDialogMessage("SampleButtonSetupWindow", this.SB, this.Preset_ID);
                         Messenger.Default.Send(ow);
                         return;
                     }
@@ -294,10 +294,10 @@ namespace SamplePlayer.UserControls
                         {
                             e.Effects = DragDropEffects.Copy;
 
-                            // The copy gets a new ID from the current tick count and the target's
-                            // position with Offset 0, while the dragged button itself is left
-                            // unchanged.
-                            SampleButton newSB = new SampleButton(draggedItem, false)
+                            // The copy gets a new ID from the current tick count, children with new
+                            // IDs, and the target's position with Offset 0, so the dragged button
+                            // keeps its own audio infos, commands and transmit packages.
+                            SampleButton newSB = new SampleButton(draggedItem, true)
                             {
                                 ID = DateTime.Now.Ticks,
                                 PanelRow = oldRow,

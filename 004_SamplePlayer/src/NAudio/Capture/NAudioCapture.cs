@@ -196,15 +196,16 @@ namespace SamplePlayer.NAudio.Capture
 
                     String bitdepth = "";
 
-                    // Example: BitsPerSample 16 gives "-sample_fmt s16". Zero leaves the option
-                    // out, so ffmpeg chooses the format.
+                    // Example: BitsPerSample 16 gives "-sample_fmt s16", and 32 gives ffmpeg's name
+                    // for 32-bit float, "-sample_fmt flt". Zero leaves the option out, so ffmpeg
+                    // chooses the format.
                     if (BitsPerSample > 0)
                     {
                         bitdepth = "-sample_fmt s" + BitsPerSample;
                     }
                     if (BitsPerSample == 32)
                     {
-                        bitdepth = "-sample_fmt f32" + BitsPerSample;
+                        bitdepth = "-sample_fmt flt";
                     }
                     // Example: a 32-bit float, 48000 Hz stereo device gives "-f f32le -ar 48000
                     // -ac 2 -i -", where "-i -" makes ffmpeg read from standard input.

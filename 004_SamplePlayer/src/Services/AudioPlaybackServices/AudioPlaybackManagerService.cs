@@ -35,6 +35,7 @@ namespace SamplePlayer.Services.AudioPlaybackServices
         private VolumeSampleProvider volumeSampleProviderMaster;
         private VolumeSampleProvider volumeProvider;
         private PanningSampleProvider panningSampleProvider;
+        private ISampleProvider stereoSampleProvider;
         private VarispeedSampleProvider varispeedSampleProvider;
 
         /// <summary>
@@ -266,8 +267,9 @@ namespace SamplePlayer.Services.AudioPlaybackServices
                 var volumeProvider = new VolumeSampleProvider(varispeedSampleProvider) { Volume = audioInfo.Volume };
 
                 // Mono clips are folded to one channel, taking half of each side, then panned back
-                // to two channels to match the mixer. The panning provider is what both the mixer
-                // and the MixerInput hold.
+                // to two channels to match the mixer. Other clips are made two-channel (a stereo
+                // file passes through as it is). That provider is what both the mixer and the
+                // MixerInput hold.
                 if (audioInfo.IsMono)
                 {
                     panningSampleProvider = new PanningSampleProvider(volumeProvider.ToMono(0.5f, 0.5f)) { Pan = audioInfo.Pan };
@@ -275,8 +277,8 @@ namespace SamplePlayer.Services.AudioPlaybackServices
                 }
                 else
                 {
-                    volumeProvider.ToStereo(1, 1);
-                    mixer.AddMixerInput(volumeProvider);
+                    stereoSampleProvider = volumeProvider.ToStereo(1, 1);
+                    mixer.AddMixerInput(stereoSampleProvider);
                 }
 
                 // The provider stored here is the same object passed to the mixer, which is how
@@ -293,7 +295,7 @@ namespace SamplePlayer.Services.AudioPlaybackServices
                     mixerInput.SampleProvider = panningSampleProvider;
                 
                 else
-                    mixerInput.SampleProvider = volumeProvider;
+                    mixerInput.SampleProvider = stereoSampleProvider;
 
                 mixerInputs.Add(mixerInput);
             }
@@ -347,9 +349,9 @@ namespace SamplePlayer.Services.AudioPlaybackServices
             }
             else
             {
-                volumeProvider.ToStereo(1, 1);
+                stereoSampleProvider = volumeProvider.ToStereo(1, 1);
                 // Add the _mixer sampler FINALLY
-                mixer.AddMixerInput(volumeProvider);
+                mixer.AddMixerInput(stereoSampleProvider);
             }
 
             var mixerInput = new MixerInput
@@ -364,7 +366,7 @@ namespace SamplePlayer.Services.AudioPlaybackServices
                 mixerInput.SampleProvider = panningSampleProvider;
 
             else
-                mixerInput.SampleProvider = volumeProvider;
+                mixerInput.SampleProvider = stereoSampleProvider;
 
             mixerInputs.Add(mixerInput);
         }

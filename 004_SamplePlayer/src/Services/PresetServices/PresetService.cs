@@ -48,9 +48,9 @@ namespace SamplePlayer.Services.PresetServices
                         Messenger.Default.Send(msg);
                     }
                     ObservableCollection<Preset> limitedPresets = new();
-                    for (int i = 0; i < 1; i++)
+                    for (int i = 0; i < 3; i++)
                     {
-                        limitedPresets.Add(presets[0]);
+                        limitedPresets.Add(presets[i]);
                     }
                     presets = limitedPresets;
                 }

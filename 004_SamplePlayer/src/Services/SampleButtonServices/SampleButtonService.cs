@@ -100,10 +100,9 @@ namespace SamplePlayer.Services.SampleButtonServices
                         Messenger.Default.Send(msg);
                     }
                     ObservableCollection<SampleButton> limitedSamples = new();
-                    for (int i = 0; i < 2; i++)
+                    for (int i = 0; i < 4; i++)
                     {
-                        limitedSamples.Add(sampleButtons[0]);
-                        limitedSamples.Add(sampleButtons[1]);
+                        limitedSamples.Add(sampleButtons[i]);
                     }
                     sampleButtons = limitedSamples;
                 }
@@ -232,7 +231,9 @@ namespace SamplePlayer.Services.SampleButtonServices
             ObservableCollection<SampleButton> sampleButtons = GetSampleButtons(presetID_Source, true, false);
 
             // New IDs are the current tick count plus a running index, so t = 1000 with three real
-            // buttons gives 1000, 1001 and 1002; the loaded objects are changed in place.
+            // buttons gives 1000, 1001 and 1002. Each copy belongs to the target preset, and the
+            // copy constructor gives its audio infos, commands and transmit packages new IDs, so
+            // the source buttons keep theirs.
             long t = DateTime.Now.Ticks;
             int i = 0;
 
@@ -240,11 +241,11 @@ namespace SamplePlayer.Services.SampleButtonServices
             {
                 if (!sampleButton.IsPlaceholder)
                 {
-                    sampleButton.ID = t + i;
+                    SampleButton copy = new(sampleButton, true) { ID = t + i, PresetID = presetID_Target };
                     i++;
                     // A failed save marks the copy as failed, but the loop goes on with the
                     // remaining buttons.
-                    if (!SaveSampleButton(sampleButton, presetID_Target)) success = false;
+                    if (!SaveSampleButton(copy, presetID_Target)) success = false;
                 }
             }
 

@@ -1203,16 +1203,16 @@ namespace SamplePlayer.ViewModels.Audio
 
             BitmapEncoder encoderL = new BmpBitmapEncoder();
             encoderL.Frames.Add(BitmapFrame.Create(waveformsImageL));
-            // Path.ChangeExtension replaces ".wav" on the working path to name the left image; the
-            // right image is named the same way.
-            using (FileStream fileStream = File.OpenWrite(Path.ChangeExtension(workingSampleLocation, "_L" + ".bmp")))
+            // The working path loses its ".wav" and takes "_L.bmp", ~EW_Working_L.bmp, the name
+            // FileService and WaveformService look for; the right image is named the same way.
+            using (FileStream fileStream = File.OpenWrite(Path.ChangeExtension(workingSampleLocation, null) + "_L" + ".bmp"))
             {
                 encoderL.Save(fileStream);
             }
 
             BitmapEncoder encoderR = new BmpBitmapEncoder();
             encoderR.Frames.Add(BitmapFrame.Create(waveformsImageR));
-            using (FileStream fileStream = File.OpenWrite(Path.ChangeExtension(workingSampleLocation, "_R" + ".bmp")))
+            using (FileStream fileStream = File.OpenWrite(Path.ChangeExtension(workingSampleLocation, null) + "_R" + ".bmp"))
             {
                 encoderR.Save(fileStream);
             }

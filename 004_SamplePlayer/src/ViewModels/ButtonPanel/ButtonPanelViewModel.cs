@@ -832,7 +832,7 @@ namespace SamplePlayer.ViewModels.ButtonPanel
                 }
 
                 // open up the Sample Button Setup window
-                OpenWindowDialogMessage msg = new OpenWindowDialogMessage("SampleButtonSetupWindow", obj.SampleButton.ID, PresetID);
+                OpenWindowDialogMessage msg = new OpenWindowDialogMessage("SampleButtonSetupWindow", obj.SampleButton, PresetID);
                 Messenger.Default.Send(msg);
             }
         }

@@ -10,6 +10,7 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using Models;
+using SamplePlayer.Messages.AudioMessages.AudioRecordWindowMessages;
 using SamplePlayer.Messages.ButtonPanelMessages;
 using SamplePlayer.Messages.SystemMessages;
 
@@ -279,10 +280,10 @@ namespace SamplePlayer.ViewModels.ButtonPanel
         #region Command Received
 
         /// <summary>
-        /// Creation and edit views, plus MIDI setup, are requested with MenuSelectMessage. Record,
-        /// import, monitor, register, about, soundcard setup and application setup use
+        /// Creation and edit views, plus MIDI setup, are requested with MenuSelectMessage. Import,
+        /// monitor, register, about, soundcard setup and application setup use
         /// OpenWindowDialogMessage. In both cases the target window is identified only by the
-        /// string passed in.
+        /// string passed in. Record sends OpenAudioRecordWindowMessage, as the panel's Record does.
         /// </summary>
         private void OnCommandReceived_NewBank()
         {
@@ -308,8 +309,8 @@ namespace SamplePlayer.ViewModels.ButtonPanel
         private void OnCommandReceived_AudioRecord()
         {
             //opens the audio record window
-            var msg = new OpenWindowDialogMessage("AudioRecordWindow", -1, -1);
-            // The same -1, -1 arguments are passed to every OpenWindowDialogMessage in this class.
+            // The menu holds no preset, so the short form hides the create sample button.
+            var msg = new OpenAudioRecordWindowMessage("Record New Mode", new AudioInfo { SampleFileLocation = "New Sample.wav" });
             Messenger.Default.Send(msg);
         }
 

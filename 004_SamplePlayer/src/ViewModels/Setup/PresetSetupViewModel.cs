@@ -267,8 +267,9 @@ namespace SamplePlayer.ViewModels.Setup {
             SelectedMode_MonoPoly = Enums.GetEnumDescription((Enums.PRESET_MONO_POLY_MODE)preset.Mode_MonoPoly);
 
             // Stored numbers are zero based and shown one based: stored 4 is shown as 5, and
-            // saving subtracts one again.
+            // saving subtracts one again. The MIDI receive channel is kept the same way.
             SelectedPresetNumber = preset.PresetNumber + 1;
+            MIDIReceiveChannel = preset.MIDIChannel + 1;
 
             Services.SampleButtonServices.SampleButtonService service = new Services.SampleButtonServices.SampleButtonService();
 
@@ -352,6 +353,7 @@ namespace SamplePlayer.ViewModels.Setup {
             presetClone.CustomName = CustomName;
             presetClone.Mode_MonoPoly = (int)Enums.GetValueFromDescription<Enums.PRESET_MONO_POLY_MODE>(SelectedMode_MonoPoly);
             presetClone.PresetNumber = SelectedPresetNumber - 1;
+            presetClone.MIDIChannel = MIDIReceiveChannel - 1;
 
             // Save
             presetService.SavePreset(presetClone, BankID);

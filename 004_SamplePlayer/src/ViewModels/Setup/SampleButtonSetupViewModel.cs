@@ -455,7 +455,7 @@ namespace SamplePlayer.ViewModels.Setup
 
             CmdEditMIDITransmitPackage = new RelayCommand(() =>
             {
-                OnCommandReceived_EditMIDITransmitPackage();
+                OpenMIDITransmitInfoWindow();
             });
 
             CmdMap = new RelayCommand(() =>
