@@ -47,8 +47,8 @@ namespace SamplePlayer.NAudio.Inspect
                     int channelCount = reader.WaveFormat.SampleRate * reader.WaveFormat.Channels/20;
                     var buffer = new float[channelCount];
 
-                    float[] channelLeft = new float[channelCount/2];
-                    float[] channelRight = new float[channelCount/2];
+                    float[] channelLeft = new float[channelCount];
+                    float[] channelRight = new float[channelCount];
 
                     int bytesRead = 0;
 
@@ -74,7 +74,7 @@ namespace SamplePlayer.NAudio.Inspect
                         {
                             // Stepping by 2 takes one left/right pair per iteration from the
                             // interleaved buffer.
-                            for (int i = 0; i < (int)channelCount/2; i+=2)
+                            for (int i = 0; i < channelCount; i+=2)
                             {
                                 channelLeft[i] = buffer[i];
                                 channelRight[i] = buffer[i + 1];

@@ -149,8 +149,8 @@ namespace SamplePlayer.Services.WaveformServices
 
 
                     float[] frameContainer = new float[frameLength];
-                    float[] frameContainerLeft = new float[frameLength / 2];
-                    float[] frameContainerRight = new float[frameLength / 2];
+                    float[] frameContainerLeft = new float[frameLength];
+                    float[] frameContainerRight = new float[frameLength];
 
                     int temp = 0;
 
@@ -178,7 +178,7 @@ namespace SamplePlayer.Services.WaveformServices
                         if (temp > 0)
                         {
 
-                            for (int i = 0; i < frameLength / 2; i += 2)
+                            for (int i = 0; i < frameLength; i += 2)
                             {
 
                                 frameContainerLeft[i] = frameContainer[i];
