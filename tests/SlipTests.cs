@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using DAL;
 using GalaSoft.MvvmLight.Messaging;
 using Models;
@@ -17,6 +18,18 @@ namespace Tests
     /// </summary>
     public class SlipTests
     {
+        /// <summary>
+        /// A messenger made under xunit's synchronization context posts its clean-up to another
+        /// thread, where it races the next Send; one made without a context cleans up in place.
+        /// </summary>
+        public SlipTests()
+        {
+            SynchronizationContext context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
+            Messenger.OverrideDefault(new Messenger());
+            SynchronizationContext.SetSynchronizationContext(context);
+        }
+
         [Fact]
         public void SampleButtonSetup_EditTransmitPackages_AsksForTheTransmitInfoWindow()
         {
