@@ -12,7 +12,6 @@ using SamplePlayer.Messages.ButtonPanelMessages;
 using SamplePlayer.Messages.BankMessages;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Media;
 using System.Windows.Forms;
 using DialogResult = System.Windows.Forms.DialogResult;
 
@@ -61,14 +60,7 @@ namespace SamplePlayer.Windows
         {
             // Only a double click on a row counts, not one on a header or the empty area; the
             // first click of it has already selected the row.
-            DependencyObject source = e.OriginalSource as DependencyObject;
-            while (source != null && !(source is System.Windows.Controls.ListViewItem))
-            {
-                source = source is Visual
-                    ? VisualTreeHelper.GetParent(source)
-                    : LogicalTreeHelper.GetParent(source);
-            }
-            if (source == null)
+            if (!(ItemsControl.ContainerFromElement((ItemsControl)sender, (DependencyObject)e.OriginalSource) is System.Windows.Controls.ListViewItem))
                 return;
 
             Messenger.Default.Send(new BankItemDoubleClickMessage());

@@ -8,7 +8,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Media;
 using SamplePlayer.Messages.PresetMessages;
 
 namespace SamplePlayer.Windows
@@ -51,14 +50,7 @@ namespace SamplePlayer.Windows
         {
             // Only a double click on a row counts, not one on a header or the empty area; the
             // first click of it has already selected the row.
-            DependencyObject source = e.OriginalSource as DependencyObject;
-            while (source != null && !(source is ListViewItem))
-            {
-                source = source is Visual
-                    ? VisualTreeHelper.GetParent(source)
-                    : LogicalTreeHelper.GetParent(source);
-            }
-            if (source == null)
+            if (!(ItemsControl.ContainerFromElement((ItemsControl)sender, (DependencyObject)e.OriginalSource) is ListViewItem))
                 return;
 
             GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new PresetItemDoubleClickMessage());
