@@ -106,9 +106,7 @@ namespace Tests
 
         private static void FreshDatabase()
         {
-            string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
-                "CalneVel", "SamplePlayer", "Data", "TorriVik.db");
-            if (File.Exists(path)) File.Delete(path);
+            if (File.Exists(DbFixture.DbPath)) File.Delete(DbFixture.DbPath);
             Assert.True(new SQLiteDBCreateService().CreateTables());
         }
     }
