@@ -76,7 +76,7 @@ namespace Tests
         public void Dispose() { FreshDatabase(); }
 
         [Fact]
-        public void StoringTwoCopiesOfOnePad_TheSecondLeavesTheFirstCopysChildren()
+        public void StoringTwoCopiesOfOnePad_KeepsTheLoopCount_AndTheSecondLeavesTheFirstCopysChildren()
         {
             // Paste (ButtonPanelViewModel) and Save as new (SampleButtonService.CopySampleButtons)
             // build each copy with SampleButton(pad, createNew: true) and store it through these
@@ -84,6 +84,7 @@ namespace Tests
             var pad = new SampleButton(70)
             {
                 ID = 700,
+                LoopX = 4,
                 MIDITransmitPackage = new[] { new MIDITransmitPackage { ID = 7001 } },
                 SampleButtonCommandInfo = new[] { new SampleButtonCommandInfo { ID = 7002 } }
             };
@@ -91,6 +92,7 @@ namespace Tests
             SampleButton first = Store(new SampleButton(pad, true) { PresetID = 71 });
             Store(new SampleButton(pad, true) { PresetID = 71, PanelColumn = 1 });
 
+            Assert.Equal(4, new SampleButtonRepositorySQLite().GetSampleButtonByID(first.ID, 71).LoopX);
             Assert.Single(new MIDITransmitInfoRepositorySQLite().GetMIDITransmitInfoPackages(first.ID));
             Assert.Single(new SampleButtonCommandInfoRepositorySQLite().GetSampleButtonCommandInfoPackages(first.ID));
         }

@@ -99,6 +99,7 @@ namespace Models
             PlayMode = sampleButton.PlayMode;
             PlayMode_MIDI = sampleButton.PlayMode_MIDI;
             Loop = sampleButton.Loop;
+            LoopX = sampleButton.LoopX;
             Volume = sampleButton.Volume;
             IsMono = sampleButton.IsMono;
             Channel = sampleButton.Channel;

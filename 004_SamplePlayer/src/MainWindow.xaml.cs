@@ -82,7 +82,8 @@ namespace SamplePlayer
         {
             int keyPressed;
             // Converts the WPF Key to its Win32 virtual-key code, for example Key.A becomes 65.
-            keyPressed = KeyInterop.VirtualKeyFromKey(e.Key);
+            // Alt and F10 arrive as Key.System, with the real key in SystemKey.
+            keyPressed = KeyInterop.VirtualKeyFromKey(e.Key == Key.System ? e.SystemKey : e.Key);
             System.Console.WriteLine("Key Down " + e.Key.ToString() + " " + keyPressed.ToString());
             KeyPressedMessage thisMessage = new KeyPressedMessage(keyPressed);
             Messenger.Default.Send<KeyPressedMessage>(thisMessage);

@@ -180,7 +180,10 @@ namespace SamplePlayer.Services.AudioPlaybackServices
 
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    sampleButton.Status = (int)SAMPLE_BUTTON_STATUS.COMPLETE;
+                    foreach (SampleButton cutButton in _sampleButtons)
+                    {
+                        cutButton.Status = (int)SAMPLE_BUTTON_STATUS.COMPLETE;
+                    }
                 });
             }
 

@@ -594,8 +594,8 @@ namespace SamplePlayer.Services.SystemServices
         }
 
         /// <summary>
-        /// Keeps the flag in step with whoever reports the monitor's state; false closes and clears
-        /// the stored window, while true only sets the flag.
+        /// Keeps the flag in step with whoever reports the monitor's state; false, sent only by the
+        /// closing window, clears the stored window, while true only sets the flag.
         /// </summary>
         private void OnMessageReceived_MIDIMonitorWindowStatusChanged(MIDIMonitorWindowStatusChangedMessage obj)
         {
@@ -603,7 +603,6 @@ namespace SamplePlayer.Services.SystemServices
 
             if (MIDIMonitorWindowIsShowing == false && MIDIMonitorWindow != null)
             {
-                MIDIMonitorWindow.Close();
                 MIDIMonitorWindow = null;
             }
         }

@@ -215,9 +215,12 @@ namespace SamplePlayer.ViewModels.ButtonPanel
             // Resolved from the container that LoadServices filled, so this must run after
             // LoadServices.
             var appSettingsService = SimpleIoc.Default.GetInstance<IAppSettingsService>();
-            var appSettings = appSettingsService.ReadAppSettings();
-            // Reads the stored settings and hands the same object back to the service to apply.
-            appSettingsService.SetAppSettings(appSettings);
+            // Reads the stored settings only while the service holds none, so the last-used bank,
+            // preset and sort choices written in memory by SelectorViewModel are kept.
+            if (appSettingsService.GetAppSettings() == null)
+            {
+                appSettingsService.SetAppSettings(appSettingsService.ReadAppSettings());
+            }
 
             AuthenticationService authenticationService = new AuthenticationService();
             // IsRegistered is set before the message below goes out, so
@@ -326,6 +329,8 @@ namespace SamplePlayer.ViewModels.ButtonPanel
                 }
 
             }
+            RaisePropertyChanged(nameof(ColumnMinWidth));
+            RaisePropertyChanged(nameof(RowMinHeight));
 
             // load Audio Files
             // LoadSampleData MUST BE THE LAST THING DONE HERE

@@ -525,6 +525,7 @@ namespace SamplePlayer.ViewModels.ButtonPanel
 			{
 				this.Presets = new ObservableCollection<Preset>(this.Presets.OrderBy(x => x.PresetNumber).ToList());
 			}
+			this.presetsQueue = new ObservableCollection<Preset>(this.Presets.OrderBy(x => x.PresetNumber).ToList());
 			// Keeps the property in step with the saved setting after the list has been re-sorted.
 			this.SortByName_Presets = currentSettings.LastUsed_SortByName_Preset;
 			if (this.Presets != null && Placeholder_Preset != null)
@@ -559,10 +560,12 @@ namespace SamplePlayer.ViewModels.ButtonPanel
 			if (this.SelectedBank != null)
 			{
 				this.Presets = this.presetService.GetPresets(this.SelectedBank.ID,false);
+				this.presetMap = midiService.GetMIDIMap_Presets(this.SelectedBank.ID);
 			}
 			else
 			{
 				this.Presets = new ObservableCollection<Preset>();
+				this.presetMap = midiService.GetMIDIMap_Presets(0);
 			}
 			if (this.Presets != null)
 			{
@@ -1128,12 +1131,16 @@ namespace SamplePlayer.ViewModels.ButtonPanel
 
 		#region cleanup
 		/// <summary>
-		/// Acts only when the main window closes: it runs the base Cleanup, drops the services and
-		/// removes every registration made in LoadServices, so no further messages reach this
-		/// instance.
+		/// When the application setup window closes, the hot keys are read again. When the main
+		/// window closes, it runs the base Cleanup, drops the services and removes every
+		/// registration made in LoadServices, so no further messages reach this instance.
 		/// </summary>
 		private void OnMessageReceived_Cleanup(WindowClosingCleanupMessage obj)
 		{
+			if (obj.WindowName == "ApplicationSetupWindow")
+			{
+				applicationPreferences = new ApplicationPreferencesService().GetApplicationPreferences();
+			}
 			if (obj.WindowName == "MainWindow")
 			{
 				this.Cleanup();

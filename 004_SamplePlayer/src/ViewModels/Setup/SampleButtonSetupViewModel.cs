@@ -645,6 +645,11 @@ namespace SamplePlayer.ViewModels.Setup
                 // The payload is cast with as, so a payload that is not a SampleButton reaches the
                 // constructor as null.
                 _sampleButton = new SampleButton(obj.Payload as SampleButton, false);
+                // An empty cell's placeholder carries ID -1; its copy is saved as a new button.
+                if (_sampleButton.ID == -1)
+                {
+                    _sampleButton.ID = DateTime.Now.Ticks;
+                }
             }
             else
             {
