@@ -53,6 +53,10 @@ namespace Tests
             var r = new SilenceInspectorService().DetectAudioSilence(Tone(400, 200, 310), false);
             Assert.InRange(r.Item1, 199.5, 201);
             Assert.InRange(r.Item2, 309, 311);
+            // A take that ends in sound is marked out at its end, in milliseconds.
+            Assert.InRange(new SilenceInspectorService().DetectAudioSilence(Wav(300, (t, c) => t >= 100 ? 0.5f : 0f), false).Item2, 299, 301);
+            // 320 ms ends in a 20 ms block; the rest of the buffer from the block before is not read again.
+            Assert.InRange(new SilenceInspectorService().DetectAudioSilence(Wav(320, (t, c) => t >= 100 && t < 310 ? 0.5f : 0f), false).Item2, 309, 311);
         }
 
         [Theory]

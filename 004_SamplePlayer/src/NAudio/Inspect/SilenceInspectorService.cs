@@ -73,8 +73,8 @@ namespace SamplePlayer.NAudio.Inspect
                         if (bytesRead > 0)
                         {
                             // Stepping by 2 takes one left/right pair per iteration from the
-                            // interleaved buffer.
-                            for (int i = 0; i < channelCount; i+=2)
+                            // interleaved buffer, up to the samples this Read returned.
+                            for (int i = 0; i < bytesRead; i+=2)
                             {
                                 channelLeft[i] = buffer[i];
                                 channelRight[i] = buffer[i + 1];
@@ -122,14 +122,14 @@ namespace SamplePlayer.NAudio.Inspect
                     } while (bytesRead > 0 && !IsCancelled);
                 }
                 // If the file ends in a quiet run, the second value is where that run began.
-                // Otherwise it is the total count of samples read.
+                // Otherwise it is the end of the file, in milliseconds.
                 if (silenceFlag)
                 {
                     return Tuple.Create(start, end);
                 }
                 else
                 {
-                    return Tuple.Create(start, totalBytesRead);
+                    return Tuple.Create(start, totalBytesRead / 96d);
                 }
             }
             catch (Exception)

@@ -114,6 +114,7 @@ namespace SamplePlayer.ViewModels.Audio
             {
                 sourceFileLocation = value;
                 RaisePropertyChanged(() => SourceFileLocation);
+                CmdImport.RaiseCanExecuteChanged();
             }
         }
 
@@ -240,7 +241,7 @@ namespace SamplePlayer.ViewModels.Audio
         {
             IsLoading = true;
             var audioImportService = new AudioImportService();
-            await Task.Run(() =>
+            bool imported = await Task.Run(() =>
             {
                 // The lambda reads the three properties when the task starts running on its
                 // thread.
@@ -248,6 +249,13 @@ namespace SamplePlayer.ViewModels.Audio
                SaveAsFileName, TargetLocation);
             });
             IsLoading = false;
+
+            if (!imported)
+            {
+                MessageBox.Show("The file was not imported.", "Sample-R", MessageBoxButton.OK,
+                    MessageBoxImage.Error);
+                return;
+            }
 
             MessageBox.Show("Import complete.","Sample-R",MessageBoxButton.OK,
                 MessageBoxImage.Information);

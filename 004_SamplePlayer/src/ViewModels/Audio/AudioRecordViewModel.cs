@@ -863,8 +863,13 @@ namespace SamplePlayer.ViewModels.Audio
         #endregion
         #region Edit Commands
         /// <summary>
-        /// Releases the playback service first, then looks for leading silence in the working file
-        /// and moves both in marks there.
+        /// The file the trim commands inspect: the working take while it is unsaved, as Play does,
+        /// otherwise the saved file.
+        /// </summary>
+        private string TrimSampleLocation => isDirty_Audio ? workingSampleLocation : AudioInfo.SampleFileLocation;
+        /// <summary>
+        /// Releases the playback service first, then looks for leading silence in the take and
+        /// moves both in marks there.
         /// </summary>
         private void OnCommandReceived_TrimIn()
         {
@@ -872,8 +877,8 @@ namespace SamplePlayer.ViewModels.Audio
             SilenceInspectorService silenceInspector = new SilenceInspectorService();
             // Item1 is the detected start in milliseconds, truncated to an integer; the same
             // result is written to the right channel and copied into AudioInfo.
-            MarkIn_Left = (int)silenceInspector.DetectAudioSilence(workingSampleLocation, true).Item1;
-            MarkIn_Right = (int)silenceInspector.DetectAudioSilence(workingSampleLocation, true).Item1;
+            MarkIn_Left = (int)silenceInspector.DetectAudioSilence(TrimSampleLocation, true).Item1;
+            MarkIn_Right = (int)silenceInspector.DetectAudioSilence(TrimSampleLocation, true).Item1;
 
             AudioInfo.MarkIn_Left = MarkIn_Left;
             AudioInfo.MarkIn_Right = MarkIn_Right;
@@ -886,8 +891,8 @@ namespace SamplePlayer.ViewModels.Audio
         {
             audioSimplePlaybackManagerService.CallDispose();
             SilenceInspectorService silenceInspector = new SilenceInspectorService();
-            MarkOut_Left = (int)silenceInspector.DetectAudioSilence(workingSampleLocation, false).Item2;
-            MarkOut_Right = (int)silenceInspector.DetectAudioSilence(workingSampleLocation, false).Item2;
+            MarkOut_Left = (int)silenceInspector.DetectAudioSilence(TrimSampleLocation, false).Item2;
+            MarkOut_Right = (int)silenceInspector.DetectAudioSilence(TrimSampleLocation, false).Item2;
 
             AudioInfo.MarkOut_Left = MarkOut_Left;
             AudioInfo.MarkOut_Right = MarkOut_Right;
@@ -900,10 +905,10 @@ namespace SamplePlayer.ViewModels.Audio
         {
             audioSimplePlaybackManagerService.CallDispose();
             SilenceInspectorService silenceInspector = new SilenceInspectorService();
-            MarkIn_Left = (int)silenceInspector.DetectAudioSilence(workingSampleLocation, false).Item1;
-            MarkIn_Right = (int)silenceInspector.DetectAudioSilence(workingSampleLocation, false).Item1;
-            MarkOut_Left = (int)silenceInspector.DetectAudioSilence(workingSampleLocation, false).Item2;
-            MarkOut_Right = (int)silenceInspector.DetectAudioSilence(workingSampleLocation, false).Item2;
+            MarkIn_Left = (int)silenceInspector.DetectAudioSilence(TrimSampleLocation, false).Item1;
+            MarkIn_Right = (int)silenceInspector.DetectAudioSilence(TrimSampleLocation, false).Item1;
+            MarkOut_Left = (int)silenceInspector.DetectAudioSilence(TrimSampleLocation, false).Item2;
+            MarkOut_Right = (int)silenceInspector.DetectAudioSilence(TrimSampleLocation, false).Item2;
 
             AudioInfo.MarkIn_Left = MarkIn_Left;
             AudioInfo.MarkIn_Right = MarkIn_Right;
@@ -1303,9 +1308,9 @@ namespace SamplePlayer.ViewModels.Audio
             // ended up in newLocation.
             var saveFileResult = fileService.CopyAudioRecordFiles(Path.GetDirectoryName(workingSampleLocation), AudioInfo, out string newLocation);
 
-            // A canceled copy is silent; a missing directory shows a warning. Both leave IsDirty
-            // and the location unchanged.
-            if (saveFileResult == SAVE_RESULT.DIRECTORY_NOT_EXIST || saveFileResult == SAVE_RESULT.CANCELED)
+            // A canceled copy is silent; a missing directory or an error shows a warning. All
+            // leave IsDirty and the location unchanged.
+            if (saveFileResult == SAVE_RESULT.DIRECTORY_NOT_EXIST || saveFileResult == SAVE_RESULT.CANCELED || saveFileResult == SAVE_RESULT.ERROR)
             {
                 if (saveFileResult == SAVE_RESULT.CANCELED)
                 {

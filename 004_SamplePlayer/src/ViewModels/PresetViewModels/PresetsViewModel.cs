@@ -79,12 +79,12 @@ namespace SamplePlayer.ViewModels.PresetViewModels
             { 
                 selectedBank = value; 
                 RaisePropertyChanged(() => SelectedBank);
-                // Only the preset list is loaded here. MIDI program numbers are filled by
-                // UpdatePresetsMIDINumbers, which this setter does not call.
+                // The preset list is loaded with the new bank's MIDI program numbers.
                 if (SelectedBank != null)
                 {
                     Presets = presetService.GetPresets(
                     SelectedBank.ID, false);
+                    UpdatePresetsMIDINumbers();
                 }
             }
         }

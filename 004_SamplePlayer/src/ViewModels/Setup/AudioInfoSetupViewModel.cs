@@ -18,6 +18,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -117,9 +118,9 @@ namespace SamplePlayer.ViewModels.Setup
         private void OnCommandReceived_AddAudioInfo()
         {
             var info = new AudioInfo();
-            // Index is set to the current count, so with entries 0, 1 and 2 the new one gets 3;
+            // Index is one above the largest in use, so with entries 0 and 2 the new one gets 3;
             // delete finds entries by this number.
-            info.Index = audioInfos.Count;
+            info.Index = audioInfos.Count == 0 ? 0 : audioInfos.Max(x => x.Index) + 1;
             AudioInfos.Add(info);
         }
 

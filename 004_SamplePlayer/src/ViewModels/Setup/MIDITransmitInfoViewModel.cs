@@ -12,6 +12,7 @@ using Models;
 using SamplePlayer.Messages.SetupMessages;
 using SamplePlayer.Messages.SystemMessages;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows;
 
 
@@ -134,9 +135,9 @@ namespace SamplePlayer.ViewModels.Setup
 		private void OnCommandReceived_AddMIDITransmitInfo()
 		{
 			MIDITransmitPackage mi = new MIDITransmitPackage();
-			// The new entry's Index is the current count, so on a list indexed 0, 1, 2 it gets 3.
-			// Deleting does not renumber the rest.
-			mi.Index = MIDITransmitInfos.Count;
+			// The new entry's Index is one above the largest in use, so on a list indexed 0, 2 it
+			// gets 3. Deleting does not renumber the rest.
+			mi.Index = MIDITransmitInfos.Count == 0 ? 0 : MIDITransmitInfos.Max(x => x.Index) + 1;
 
 			MIDITransmitInfos.Add(mi);
 		}
