@@ -19,8 +19,14 @@ namespace Tests
 
         public DbFixture()
         {
+            Created = FreshDatabase();
+        }
+
+        /// <summary>Deletes the database file and lets the program create its tables again.</summary>
+        public static bool FreshDatabase()
+        {
             if (File.Exists(DbPath)) File.Delete(DbPath);
-            Created = new SQLiteDBCreateService().CreateTables();
+            return new SQLiteDBCreateService().CreateTables();
         }
 
         /// <summary>Runs one scalar query on a connection of its own, closed straight after.</summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Threading;
 using DAL;
 using GalaSoft.MvvmLight.Messaging;
@@ -71,9 +70,9 @@ namespace Tests
     [Collection("db")]
     public class SlipDatabaseTests : IDisposable
     {
-        public SlipDatabaseTests() { FreshDatabase(); }
+        public SlipDatabaseTests() { Assert.True(DbFixture.FreshDatabase()); }
 
-        public void Dispose() { FreshDatabase(); }
+        public void Dispose() { Assert.True(DbFixture.FreshDatabase()); }
 
         [Fact]
         public void StoringTwoCopiesOfOnePad_KeepsTheLoopCount_AndTheSecondLeavesTheFirstCopysChildren()
@@ -104,12 +103,6 @@ namespace Tests
             Assert.True(new MIDITransmitInfoRepositorySQLite().SaveMIDITransmitInfoPackages(pad.MIDITransmitPackage, pad.ID));
             Assert.True(new SampleButtonCommandInfoRepositorySQLite().SaveSampleButtonCommandInfoPackages(pad.SampleButtonCommandInfo, pad.ID));
             return pad;
-        }
-
-        private static void FreshDatabase()
-        {
-            if (File.Exists(DbFixture.DbPath)) File.Delete(DbFixture.DbPath);
-            Assert.True(new SQLiteDBCreateService().CreateTables());
         }
     }
 }
