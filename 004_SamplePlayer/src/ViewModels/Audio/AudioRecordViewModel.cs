@@ -1345,9 +1345,9 @@ namespace SamplePlayer.ViewModels.Audio
             {
                 AudioInfo.SampleFileLocation = saveFile.FileName;
 
-                // Settings are read fresh and updated in memory through SetAppSettings.
+                // The settings held in memory are updated and handed back through SetAppSettings.
                 var appSettingsService = SimpleIoc.Default.GetInstance<IAppSettingsService>();
-                var appSettings = appSettingsService.ReadAppSettings();
+                var appSettings = appSettingsService.GetAppSettings();
                 appSettings.LastUsed_Audio_OpenLocation = AudioInfo.SampleFileLocation;
                 appSettingsService.SetAppSettings(appSettings);
             }

@@ -375,9 +375,9 @@ namespace SamplePlayer.ViewModels.Setup
 
 			IAppSettingsService appSettingsService = SimpleIoc.Default.GetInstance<IAppSettingsService>();
 
-			// Reads the current settings and changes only IgnoreMIDIBankChange, so the other
-			// fields are passed back as read.
-			AppSettings appSettings = appSettingsService.ReadAppSettings();
+			// Takes the settings held in memory and changes only IgnoreMIDIBankChange, so the other
+			// fields are passed back as they are.
+			AppSettings appSettings = appSettingsService.GetAppSettings();
 			appSettings.IgnoreMIDIBankChange = IgnoreMIDIBankChange;
 
 			appSettingsService.SetAppSettings(appSettings);
