@@ -84,6 +84,7 @@ namespace Tests
             {
                 ID = 700,
                 LoopX = 4,
+                AudioInfo = new[] { new AudioInfo(7003, "kick.wav") { SampleButtonID = 700, IsMono = true, PlayDuration = 2.5 } },
                 MIDITransmitPackage = new[] { new MIDITransmitPackage { ID = 7001 } },
                 SampleButtonCommandInfo = new[] { new SampleButtonCommandInfo { ID = 7002 } }
             };
@@ -94,12 +95,18 @@ namespace Tests
             Assert.Equal(4, new SampleButtonRepositorySQLite().GetSampleButtonByID(first.ID, 71).LoopX);
             Assert.Single(new MIDITransmitInfoRepositorySQLite().GetMIDITransmitInfoPackages(first.ID));
             Assert.Single(new SampleButtonCommandInfoRepositorySQLite().GetSampleButtonCommandInfoPackages(first.ID));
+            // The copy plays as the source did, and the source keeps its own children.
+            AudioInfo clip = Assert.Single(new AudioInfoRepositorySQLite().GetAudioInfoPackages(first.ID));
+            Assert.True(clip.IsMono);
+            Assert.Equal(2.5, clip.PlayDuration);
+            Assert.Equal(new long[] { 7003, 700, 7001, 7002 }, new[] { pad.AudioInfo[0].ID, pad.AudioInfo[0].SampleButtonID, pad.MIDITransmitPackage[0].ID, pad.SampleButtonCommandInfo[0].ID });
         }
 
         /// <summary>Stores a pad and its packages as SampleButtonService.SaveSampleButton does.</summary>
         private static SampleButton Store(SampleButton pad)
         {
             Assert.True(new SampleButtonRepositorySQLite().SaveSampleButton(pad));
+            Assert.True(new AudioInfoRepositorySQLite().SaveAudioInfoPackages(pad.AudioInfo, pad.ID));
             Assert.True(new MIDITransmitInfoRepositorySQLite().SaveMIDITransmitInfoPackages(pad.MIDITransmitPackage, pad.ID));
             Assert.True(new SampleButtonCommandInfoRepositorySQLite().SaveSampleButtonCommandInfoPackages(pad.SampleButtonCommandInfo, pad.ID));
             return pad;

@@ -45,7 +45,7 @@ namespace Models
         private int index;
         private bool isMono;
         /// <summary>
-        /// No constructor sets playDuration, so it stays 0 until PlayDuration is assigned.
+        /// Only the copy constructor sets playDuration, so it stays 0 until PlayDuration is assigned.
         /// </summary>
         private double playDuration;
 
@@ -123,8 +123,9 @@ namespace Models
         }
 
         /// <summary>
-        /// Copies ID, button link, file location, all eight mark values, delay, volume, pan, pitch
-        /// and index from the source, so the copy shares the source's ID. Fields are written
+        /// Copies ID, button link, file location, name and directory, all eight mark values, delay,
+        /// volume, pan, pitch, index, mono flag and play duration from the source, so the copy
+        /// shares the source's ID. Fields are written
         /// directly, so no notifications fire. A null source returns early without throwing,
         /// leaving the initializer defaults and a fresh clock-based ID.
         /// </summary>
@@ -137,6 +138,8 @@ namespace Models
             id = audioInfo.ID;
             sampleButtonID = audioInfo.SampleButtonID;
             sampleFileLocation = audioInfo.SampleFileLocation;
+            sampleFileName = audioInfo.SampleFileName;
+            sampleFileDirectory = audioInfo.SampleFileDirectory;
             markIn_Left = audioInfo.MarkIn_Left;
             markOut_Left = audioInfo.MarkOut_Left;
             markIn_Duration_Left = audioInfo.MarkIn_Duration_Left;
@@ -150,6 +153,8 @@ namespace Models
             pan = audioInfo.Pan;
             pitch = audioInfo.Pitch;
             index = audioInfo.Index;
+            isMono = audioInfo.IsMono;
+            playDuration = audioInfo.PlayDuration;
         }
 
         /// <summary>

@@ -38,7 +38,7 @@ namespace Models
 
         public SampleButton(long presetID)
         {
-            ID = DateTime.Now.Ticks;
+            ID = ClockID.Next();
             PresetID = presetID;
             PanelRow = -1;
             PanelColumn = -1;
@@ -68,22 +68,27 @@ namespace Models
 
             if (createNew)
             {
-                ID = DateTime.Now.Ticks;
+                // The new button and its children take one block of IDs, and the children are
+                // copies, so the source keeps its own.
+                ID = ClockID.Next(1 + AudioInfo.Length + MIDITransmitPackage.Length + SampleButtonCommandInfo.Length);
                 long increment = ID;
+                AudioInfo = Array.ConvertAll(AudioInfo, a => new AudioInfo(a) { SampleButtonID = ID });
+                MIDITransmitPackage = Array.ConvertAll(MIDITransmitPackage, p => new MIDITransmitPackage(p) { SampleButtonID = ID });
+                SampleButtonCommandInfo = Array.ConvertAll(SampleButtonCommandInfo, c => new SampleButtonCommandInfo { SampleButtonID = ID, ChildSampleButtonID = c.ChildSampleButtonID, Index = c.Index, Command = c.Command, SampleButton = c.SampleButton });
 
-                foreach(AudioInfo audioInfo in sampleButton.AudioInfo)
+                foreach(AudioInfo audioInfo in AudioInfo)
                 {
                     increment++;
                     audioInfo.ID = increment;
                 }
 
-                foreach (MIDITransmitPackage outputCommand in sampleButton.MIDITransmitPackage)
+                foreach (MIDITransmitPackage outputCommand in MIDITransmitPackage)
                 {
                     increment++;
                     outputCommand.ID = increment;
                 }
 
-                foreach (SampleButtonCommandInfo outputCommand in sampleButton.SampleButtonCommandInfo)
+                foreach (SampleButtonCommandInfo outputCommand in SampleButtonCommandInfo)
                 {
                     increment++;
                     outputCommand.ID = increment;

@@ -6,7 +6,7 @@ namespace Models
 {
     public class SampleButtonCommandInfo : ObservableObject
     {        
-        private long id  = DateTime.Now.Ticks;
+        private long id  = ClockID.Next();
         private long sampleButtonID;
         private long childSampleButtonID;
         private int index;

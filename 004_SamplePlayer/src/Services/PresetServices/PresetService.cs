@@ -105,7 +105,7 @@ namespace SamplePlayer.Services.PresetServices
             // empty source bank first gets a New preset, which is then copied.
             ObservableCollection<Preset> presets = GetPresets(bankID_Source, false);
 
-            long t = DateTime.Now.Ticks;
+            long t = ClockID.Next(presets.Count);
             int i = 0;
             foreach (Preset preset in presets)
             {

@@ -15,7 +15,9 @@ using Models;
 using SamplePlayer.Messages.SystemMessages;
 using SamplePlayer.Services.SystemServices;
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows;
 
 namespace SamplePlayer.Services.SampleButtonServices
@@ -230,12 +232,14 @@ namespace SamplePlayer.Services.SampleButtonServices
             // cap as well.
             ObservableCollection<SampleButton> sampleButtons = GetSampleButtons(presetID_Source, true, false);
 
-            // New IDs are the current tick count plus a running index, so t = 1000 with three real
-            // buttons gives 1000, 1001 and 1002. Each copy belongs to the target preset, and the
+            // New IDs are the first of a block of clock IDs plus a running index, so t = 1000 with
+            // three real buttons gives 1000, 1001 and 1002, and a command that names a source
+            // button names its copy instead. Each copy belongs to the target preset, and the
             // copy constructor gives its audio infos, commands and transmit packages new IDs, so
             // the source buttons keep theirs.
-            long t = DateTime.Now.Ticks;
+            long t = ClockID.Next(sampleButtons.Count);
             int i = 0;
+            List<long> sourceIDs = sampleButtons.Where(b => !b.IsPlaceholder).Select(b => b.ID).ToList();
 
             foreach (SampleButton sampleButton in sampleButtons)
             {
@@ -243,6 +247,11 @@ namespace SamplePlayer.Services.SampleButtonServices
                 {
                     SampleButton copy = new(sampleButton, true) { ID = t + i, PresetID = presetID_Target };
                     i++;
+                    foreach (SampleButtonCommandInfo command in copy.SampleButtonCommandInfo)
+                    {
+                        int child = sourceIDs.IndexOf(command.ChildSampleButtonID);
+                        if (child >= 0) command.ChildSampleButtonID = t + child;
+                    }
                     // A failed save marks the copy as failed, but the loop goes on with the
                     // remaining buttons.
                     if (!SaveSampleButton(copy, presetID_Target)) success = false;
