@@ -1,5 +1,9 @@
+using System;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
+using System.Text;
 using DAL;
 using Models;
 using Xunit;
@@ -7,7 +11,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// One test per DAL job, called the way the services of 004_SamplePlayer call the repositories.
+    /// One test per DAL job, called the way the services of 004_SamplePlayer call the repositories,
+    /// and one that no call leaves the database file open.
     /// All share one database, so each test keeps to its own IDs or its own table.
     /// </summary>
     [Collection("db")]
@@ -225,6 +230,48 @@ namespace Tests
             AuthenticationInfo got = repo.GetAuthenticationInfo();
             Assert.Equal(new[] { "S2", "K2" }, new[] { got.SerialNumber, got.RegistrationKey });
             Assert.Equal(1L, DbFixture.Scalar("SELECT COUNT(*) FROM authenticationInfo"));
+        }
+
+        [Fact]
+        public void Repositories_LeaveNoHandleOnTheDatabaseFileAfterACall()
+        {
+            var calls = new (string Name, Action Call)[]
+            {
+                ("app settings", () => { var r = new AppSettingsRepositorySQLite(); r.SaveAppSettings(r.GetAppSettings()); }),
+                ("soundcard", () => { var r = new SoundcardRepositorySQLite(); r.SaveSelectedSoundcard(new Soundcard { Name = "Card", DriverType = 1, MMDeviceID = "{card}" }); r.GetSelectedSoundcard(); }),
+                ("audio infos", () => { var r = new AudioInfoRepositorySQLite(); r.SaveAudioInfoPackages(new[] { new AudioInfo(811, "a.wav") }, 801); r.SaveAudioInfoPackages(new AudioInfo[0], 801); }),
+                ("bank by ID", () => new BankRepositorySQLite().GetBankByID(821)),
+                ("preset maps", () => { var r = new MIDIMapPresetRepositorySQLite(); r.SaveMIDIPresetMaps(new long[128], 830); r.SaveMIDIPresetMap(1, 831, 830); }),
+                ("sample button maps", () => { var r = new MIDIMapSampleButtonRepositorySQLite(); r.SaveMIDISampleButtonMaps(new long[128], 840); r.SaveMIDISampleButtonMap(1, 841, 840); }),
+                ("MIDI config", () => new MIDIRepositorySQLite().GetMIDIConfig_In()),
+                ("commands", () => new SampleButtonCommandInfoRepositorySQLite().GetSampleButtonCommandInfoPackages(851)),
+                ("sample buttons", () => { var r = new SampleButtonRepositorySQLite(); r.SaveSampleButton(new SampleButton(860) { ID = 861 }); r.GetSampleButtons(860); r.DeleteSampleButton(861); }),
+                ("presets", () => new PresetRepositorySQLite().DeletePresets(870)),
+            };
+
+            // Handles left by earlier tests go with the collector; each call must then add none.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            int before = OpenDatabaseHandles();
+            foreach (var (name, call) in calls)
+            {
+                call();
+                Assert.True(OpenDatabaseHandles() == before, name + " left the database file open");
+            }
+        }
+
+        [DllImport("libc")]
+        private static extern int readlink(string path, byte[] buffer, int size);
+
+        /// <summary>This process's open handles on the database file, from the links in /proc/self/fd (Linux).</summary>
+        private static int OpenDatabaseHandles()
+        {
+            var buffer = new byte[4096];
+            return Directory.GetFiles("/proc/self/fd").Count(fd =>
+            {
+                int length = readlink(fd, buffer, buffer.Length);
+                return length > 0 && Encoding.UTF8.GetString(buffer, 0, length) == DbFixture.DbPath;
+            });
         }
     }
 }

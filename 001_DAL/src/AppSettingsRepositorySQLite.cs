@@ -66,6 +66,7 @@ namespace DAL
 
                     result.RecordBufferSize = ((int)(rdr["record_buffer_size"]));
                 }
+                rdr.Close();
 
             }
             catch (SQLiteException)
@@ -75,6 +76,7 @@ namespace DAL
             finally
             {
                 cmd.Dispose();
+                _con.Dispose();
             }
 
             //--------------------------------
@@ -90,12 +92,12 @@ namespace DAL
             SQLiteCommand cmd = new SQLiteCommand();
             bool result = false;
 
-            Connect();
-
             DeleteAppSettings();
 
             try
             {
+                Connect();
+                _con.Open();
 
                 // the string columns are TEXT NOT NULL: a null location or capture device goes in as empty string
                 if (AppSettings.LastUsed_Audio_OpenLocation == null)
@@ -142,6 +144,7 @@ namespace DAL
             finally
             {
                 cmd.Dispose();
+                _con.Dispose();
             }
 
             return result;
@@ -182,6 +185,7 @@ namespace DAL
             finally
             {
                 cmd.Dispose();
+                _con.Dispose();
             }
 
         }

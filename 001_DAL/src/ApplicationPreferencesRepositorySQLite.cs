@@ -53,6 +53,7 @@ namespace DAL
                     result.PresetInc = ((int)(rdr["preset_inc"]));
                     result.PresetDec = ((int)(rdr["preset_dec"]));
                 }
+                rdr.Close();
             }
             catch (SQLiteException)
             {
@@ -140,6 +141,7 @@ namespace DAL
                 {
                     recordResult = rdr.GetInt32(0);
                 }
+                rdr.Close();
             }
             catch (SQLiteException)
             {

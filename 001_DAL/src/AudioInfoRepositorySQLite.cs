@@ -98,6 +98,7 @@ namespace DAL
                     results.Add(result);
 
                 }
+                rdr.Close();
             }
             catch (SQLiteException)
             {
@@ -106,6 +107,7 @@ namespace DAL
             finally
             {
                 cmd.Dispose();
+                _con.Dispose();
             }
             //--------------------------------
             // return the parsed result
@@ -364,6 +366,7 @@ namespace DAL
             finally
             {
                 cmd.Dispose();
+                _con.Close();
             }
 
         }
@@ -445,6 +448,7 @@ namespace DAL
                 {
                     recordResult = rdr.GetInt32(0);
                 }
+                rdr.Close();
             }
             catch (SQLiteException)
             {

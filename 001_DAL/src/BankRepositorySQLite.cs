@@ -38,6 +38,7 @@ namespace DAL
 
                     AllBanks.Add(bank);
                 }
+                rdr.Close();
             }
             catch (SQLiteException e)
             {
@@ -81,6 +82,7 @@ namespace DAL
                     };
                     newBank = bank;
                 }
+                rdr.Close();
             }
             catch (SQLiteException e)
             {
@@ -89,6 +91,7 @@ namespace DAL
             finally
             {
                 cmd.Dispose();
+                _con.Dispose();
             }
 
             return newBank;
@@ -112,6 +115,7 @@ namespace DAL
                 {
                     bankCount = rdr.GetInt32(0);
                 }
+                rdr.Close();
             }
             catch (SQLiteException e)
             {
@@ -145,6 +149,7 @@ namespace DAL
                 {
                     bankCount = rdr.GetInt32(0);
                 }
+                rdr.Close();
             }
             catch (SQLiteException e)
             {

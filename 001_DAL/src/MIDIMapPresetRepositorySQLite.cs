@@ -44,6 +44,7 @@ namespace DAL
 
                     presetMaps[midiNumber] = (long)rdr["owner_id"];
                 }
+                rdr.Close();
             }
             catch (SQLiteException e)
             {
@@ -52,6 +53,7 @@ namespace DAL
             finally
             {
                 cmd.Dispose();
+                _con.Dispose();
             }
 
             return presetMaps;
@@ -112,6 +114,7 @@ namespace DAL
             finally
             {
                 cmd.Dispose();
+                _con.Dispose();
             }
 
             return GetMIDIPresetMaps(bankID);
@@ -134,6 +137,9 @@ namespace DAL
 
             try
             {
+                Connect();
+                _con.Open();
+
                 for (int i = 0; i < 128; i++)
                 {
                     cmd = new SQLiteCommand(_con);
@@ -157,6 +163,7 @@ namespace DAL
                 {
                     cmd.Dispose();
                 }
+                _con.Dispose();
             }
 
             return success;
@@ -261,6 +268,7 @@ namespace DAL
             finally
             {
                 cmd.Dispose();
+                _con.Dispose();
             }
 
             return success;

@@ -41,6 +41,7 @@ namespace DAL
                     sampleButtonMaps[midiNumber] = (long)rdr["owner_id"];
             
                 }
+                rdr.Close();
             }
             catch (SQLiteException e)
             {
@@ -50,6 +51,7 @@ namespace DAL
             finally
             {
                 cmd.Dispose();
+                _con.Dispose();
             }
 
             return sampleButtonMaps;
@@ -90,6 +92,7 @@ namespace DAL
                     break;
                 }
                 rdr.Close();
+                _con.Dispose();
 
                 if (mapCountInDatabase > 0)
                 {
@@ -109,6 +112,7 @@ namespace DAL
             finally
             {
                 cmd.Dispose();
+                _con.Dispose();
             }
 
             return GetMIDISampleButtonMaps(presetID);
@@ -146,6 +150,7 @@ namespace DAL
             finally
             {
                 cmd.Dispose();
+                _con.Dispose();
             }
             
             return success;
@@ -183,6 +188,7 @@ namespace DAL
             finally
             {
                 cmd.Dispose();
+                _con.Dispose();
             }
 
             return success;
@@ -228,6 +234,7 @@ namespace DAL
                 {
                     cmd.Dispose();
                 }
+                _con.Dispose();
             }
 
             return success;
@@ -263,6 +270,7 @@ namespace DAL
             finally
             {
                 cmd.Dispose();
+                _con.Dispose();
             }
 
             return success;

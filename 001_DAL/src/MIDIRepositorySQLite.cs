@@ -31,6 +31,7 @@ namespace DAL
                     midiConfig.Name = rdr["name"].ToString();
                     midiConfig.Type = (int)rdr["type"];
                 }
+                rdr.Close();
             }
             catch (SQLiteException e)
             {
@@ -67,6 +68,7 @@ namespace DAL
                     midiConfig.Name = rdr["name"].ToString();
                     midiConfig.Type = (int)rdr["type"];
                 }
+                rdr.Close();
             }
             catch (SQLiteException e)
             {
@@ -198,6 +200,7 @@ namespace DAL
                 {
                     infoPackagesCount = rdr.GetInt32(0);
                 }
+                rdr.Close();
             }
             catch (SQLiteException e)
             {

@@ -43,6 +43,7 @@ namespace DAL
 
                     midiTrasmitInfoPackages.Add(midiTransmitInfoPackage);
                 }
+                rdr.Close();
             }
             catch (SQLiteException)
             {
@@ -249,6 +250,7 @@ namespace DAL
                 {
                     count = rdr.GetInt32(0);
                 }
+                rdr.Close();
             }
             catch (SQLiteException)
             {

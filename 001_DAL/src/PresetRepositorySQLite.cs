@@ -36,6 +36,7 @@ namespace DAL
 
                     presets.Add(preset);
                 }
+                rdr.Close();
             }
             catch (SQLiteException)
             {
@@ -72,6 +73,7 @@ namespace DAL
                     preset.Mode_MonoPoly = (int)rdr["mode_mono_poly"];
                     preset.PresetNumber = (int)rdr["preset_number"];
                 }
+                rdr.Close();
             }
             catch (SQLiteException)
             {
@@ -103,6 +105,7 @@ namespace DAL
                 {
                     count = rdr.GetInt32(0);
                 }
+                rdr.Close();
             }
             catch (SQLiteException)
             {
@@ -134,6 +137,7 @@ namespace DAL
                 {
                     count = rdr.GetInt32(0);
                 }
+                rdr.Close();
             }
             catch (SQLiteException)
             {
@@ -266,6 +270,7 @@ namespace DAL
                 cmd = new SQLiteCommand("DELETE FROM presets WHERE id = @id", _con);
                 cmd.Parameters.AddWithValue("@id", preset.ID);
                 cmd.ExecuteNonQuery();
+                cmd.Dispose();
 
                 //Make sure to remove the SampleButtonMaps for any preset that is deleted
                 cmd = new SQLiteCommand("DELETE FROM sampleButtonMaps WHERE preset_id = @presetID;", _con);
@@ -297,6 +302,7 @@ namespace DAL
                 cmd = new SQLiteCommand("DELETE FROM presets WHERE bank_id = @bankID", _con);
                 cmd.Parameters.AddWithValue("@bankID", bankID);
                 cmd.ExecuteNonQuery();
+                cmd.Dispose();
 
                 //Make sure to remove the PresetMaps of the bank as well
                 cmd = new SQLiteCommand("DELETE FROM presetMaps WHERE bank_id = @bankID", _con);

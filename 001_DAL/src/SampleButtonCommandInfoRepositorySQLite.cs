@@ -35,6 +35,7 @@ namespace DAL
 
                     commandInfoPackages.Add(infoPackage);
                 }
+                rdr.Close();
             }
             catch (SQLiteException e)
             {
@@ -229,6 +230,7 @@ namespace DAL
                 {
                     numberOfCommandInfoPackages = rdr.GetInt32(0);
                 }
+                rdr.Close();
 
             }
             catch (SQLiteException e)

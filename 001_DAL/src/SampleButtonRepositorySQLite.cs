@@ -51,6 +51,7 @@ namespace DAL
 
                     sampleButtons.Add(sampleButton);
                 }
+                rdr.Close();
             }
             catch (SQLiteException e)
             {
@@ -97,6 +98,7 @@ namespace DAL
                 {
                     numberOfSampleButtons = rdr.GetInt32(0);
                 }
+                rdr.Close();
             }
             catch (SQLiteException)
             {
@@ -127,6 +129,7 @@ namespace DAL
                 {
                     numberOfSampleButtons = rdr.GetInt32(0);
                 }
+                rdr.Close();
                 
             }
             catch (SQLiteException e)
@@ -299,15 +302,19 @@ namespace DAL
                 Connect();
                 cmd = new SQLiteCommand("DELETE FROM sampleButtons WHERE id = " + id, _con);
                 cmd.ExecuteNonQuery();
+                cmd.Dispose();
 
                 cmd = new SQLiteCommand("DELETE FROM audioInfoPackages WHERE sample_button_id = " + id, _con);
                 cmd.ExecuteNonQuery();
+                cmd.Dispose();
 
                 cmd = new SQLiteCommand("DELETE FROM commandInfoPackages WHERE sample_button_id = " + id, _con);
                 cmd.ExecuteNonQuery();
+                cmd.Dispose();
 
                 cmd = new SQLiteCommand("DELETE FROM midiTransmitInfoPackages WHERE sample_button_id = " + id, _con);
                 cmd.ExecuteNonQuery();
+                cmd.Dispose();
 
                 cmd = new SQLiteCommand("UPDATE sampleButtonMaps SET owner_id = 0 WHERE owner_id = " + id + ";", _con);
                 cmd.ExecuteNonQuery();
@@ -339,20 +346,25 @@ namespace DAL
                 Connect();
                 cmd = new SQLiteCommand("DELETE FROM sampleButtons WHERE preset_id = " + presetID, _con);
                 cmd.ExecuteNonQuery();
+                cmd.Dispose();
 
                 foreach (SampleButton button in sampleButtonsFromPreset)
                 {
                     cmd = new SQLiteCommand("DELETE FROM audioInfoPackages WHERE sample_button_id = " + button.ID, _con);
                     cmd.ExecuteNonQuery();
+                    cmd.Dispose();
 
                     cmd = new SQLiteCommand("DELETE FROM commandInfoPackages WHERE sample_button_id = " + button.ID, _con);
                     cmd.ExecuteNonQuery();
+                    cmd.Dispose();
 
                     cmd = new SQLiteCommand("DELETE FROM midiTransmitInfoPackages WHERE sample_button_id = " + button.ID, _con);
                     cmd.ExecuteNonQuery();
+                    cmd.Dispose();
 
                     cmd = new SQLiteCommand("DELETE FROM sampleButtonMaps WHERE preset_id = " + presetID, _con);
                     cmd.ExecuteNonQuery();
+                    cmd.Dispose();
                 }
             }
             catch (SQLiteException e)
@@ -407,6 +419,7 @@ namespace DAL
                     sampleButton.Volume = Convert.ToSingle(rdr["volume"]);
                     sampleButton.KeyPressed = (int)rdr["key_pressed"];
                 }
+                rdr.Close();
             }
             catch (SQLiteException e)
             {
@@ -425,7 +438,7 @@ namespace DAL
         {
             SQLiteService service = new SQLiteService();
             _con = new SQLiteConnection(service.GetConnectionString());
-            try { _con.Open(); } catch (Exception) { }
+            _con.Open();
         }
     }
 }

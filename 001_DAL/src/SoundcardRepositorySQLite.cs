@@ -27,6 +27,7 @@ namespace DAL
                     soundcard.MMDeviceID = rdr["mmdevice_id"].ToString();
                     soundcard.Name = rdr["name"].ToString();
                 }
+                rdr.Close();
             }
             catch (SQLiteException e)
             {
@@ -35,6 +36,7 @@ namespace DAL
             finally
             {
                 cmd.Dispose();
+                _con.Dispose();
             }
 
             return soundcard;
@@ -68,6 +70,7 @@ namespace DAL
             finally
             {
                 cmd.Dispose();
+                _con.Dispose();
             }
 
             return result;
