@@ -25,17 +25,18 @@ namespace Tests
         public void Dispose() => Directory.Delete(dir, true);
 
         /// <summary>Writes ms milliseconds; f gets the time in ms and the channel (0 left, 1 right).</summary>
-        private string Wav(int ms, Func<double, int, float> f)
+        private string Wav(int ms, Func<double, int, float> f, int rate = 48000, int channels = 2)
         {
             string path = Path.Combine(dir, Guid.NewGuid() + ".wav");
-            using (var w = new WaveFileWriter(path, WaveFormat.CreateIeeeFloatWaveFormat(48000, 2)))
-                for (int n = 0; n < ms * 48; n++) w.WriteSamples(new[] { f(n / 48.0, 0), f(n / 48.0, 1) }, 0, 2);
+            using (var w = new WaveFileWriter(path, WaveFormat.CreateIeeeFloatWaveFormat(rate, channels)))
+                for (int n = 0; n < ms * rate / 1000; n++)
+                    for (int c = 0; c < channels; c++) w.WriteSample(f(n * 1000.0 / rate, c));
             return path;
         }
 
         /// <summary>A tone of hz between from and to ms, silence elsewhere; a negative amp starts on a down swing.</summary>
-        private string Tone(int ms, double from, double to, double hz = 1000, float amp = 0.5f) =>
-            Wav(ms, (t, c) => t >= from && t < to ? amp * (float)Math.Sin(2 * Math.PI * (t - from) * hz / 1000) : 0f);
+        private string Tone(int ms, double from, double to, double hz = 1000, float amp = 0.5f, int rate = 48000, int channels = 2) =>
+            Wav(ms, (t, c) => t >= from && t < to ? amp * (float)Math.Sin(2 * Math.PI * (t - from) * hz / 1000) : 0f, rate, channels);
 
         // Trim In: DetectAudioSilence(path, true).Item1 becomes both in marks.
         [Fact]
@@ -57,6 +58,18 @@ namespace Tests
             Assert.InRange(new SilenceInspectorService().DetectAudioSilence(Wav(300, (t, c) => t >= 100 ? 0.5f : 0f), false).Item2, 299, 301);
             // 320 ms ends in a 20 ms block; the rest of the buffer from the block before is not read again.
             Assert.InRange(new SilenceInspectorService().DetectAudioSilence(Wav(320, (t, c) => t >= 100 && t < 310 ? 0.5f : 0f), false).Item2, 309, 311);
+        }
+
+        // Marks are in milliseconds whatever the file's rate and channel count.
+        [Theory]
+        [InlineData(44100, 2)]
+        [InlineData(44100, 1)]
+        [InlineData(22050, 2)]
+        public void TrimBoth_FileOfAnotherFormat(int rate, int channels)
+        {
+            var r = new SilenceInspectorService().DetectAudioSilence(Tone(400, 200, 310, rate: rate, channels: channels), false);
+            Assert.InRange(r.Item1, 199.5, 201);
+            Assert.InRange(r.Item2, 309, 311);
         }
 
         [Theory]
@@ -94,6 +107,29 @@ namespace Tests
             Assert.Equal(45, new WaveformService().RenderWaveform_lines(wav).Left[2].Y);
         }
 
+        // Each channel's peak comes from that channel's samples alone: a block held below zero
+        // peaks below zero, and a 44.1 kHz mono file draws a stroke for every block.
+        [Fact]
+        public void RenderWaveform_PeakFromTheChannelsOwnSamples()
+        {
+            string wav = Wav(200, (t, c) => t >= 50 && t < 100 ? (c == 0 ? -0.4f : -0.2f) : 0f);
+            WaveformLine lines = new WaveformService().RenderWaveform_lines(wav);
+            Assert.Equal(new[] { 15, 35 }, new[] { lines.Left[2].Y, lines.Left[3].Y });
+            Assert.Equal(new[] { 20, 30 }, new[] { lines.Right[2].Y, lines.Right[3].Y });
+            lines = new WaveformService().RenderWaveform_lines(Wav(200, (t, c) => 0.8f, 44100, 1));
+            Assert.InRange(lines.Left.Count, 8, 10);
+            Assert.All(lines.Left, p => Assert.Contains(p.Y, new[] { 45, 5 }));
+        }
+
+        // A cancelled render does not stop the renders after it.
+        [Fact]
+        public void RenderWaveform_AfterCancel()
+        {
+            var ws = new WaveformService();
+            ws.CancelDrawingWaveform();
+            Assert.Equal(8, ws.RenderWaveform_lines(Tone(200, 0, 200)).Left.Count);
+        }
+
         [Fact]
         public void BuildWaveforms_SavesBothChannelImagesBesideTheAudio()
         {
@@ -128,6 +164,22 @@ namespace Tests
             Assert.Equal(floats, data.Length);
             Assert.All(data.Take(start), x => Assert.Equal(0f, x));
             Assert.Equal((firstFrame + 1) / 48000f, data[start], 6);
+        }
+
+        // Files of other rates or channel counts are cached in the mixer's 48 kHz stereo, so a
+        // 500 ms tone of 1 kHz stays 500 ms and 1 kHz.
+        [Theory]
+        [InlineData(44100, 1)]
+        [InlineData(44100, 2)]
+        [InlineData(48000, 1)]
+        public void CachedSound_HoldsTheMixerFormat(int rate, int channels)
+        {
+            float[] data = new CachedSound(new AudioInfo(1, Tone(500, 0, 500, rate: rate, channels: channels))).AudioData;
+            Assert.InRange(data.Length, 47000, 48000);
+            float[] left = data.Where((x, i) => i % 2 == 0).ToArray();
+            int rises = Enumerable.Range(1, left.Length - 1).Count(i => left[i - 1] < 0 && left[i] >= 0);
+            Assert.InRange(rises, 498, 500);
+            Assert.Equal(left, data.Where((x, i) => i % 2 == 1));
         }
 
         // The record window empties its working folder on start, on New and on close.

@@ -1,7 +1,7 @@
 /*
  * Wraps a file reader as a sample source that disposes the reader once it runs dry, then reports
- * end of stream on every later read. With a positive delay, the first empty read is passed through
- * without disposing.
+ * end of stream on every later read. The delay is added by the offset provider around this
+ * wrapper, so even with a positive delay the first empty read is the end and disposes the reader.
  */
 using NAudio.Wave;
 using GalaSoft.MvvmLight.Messaging;
@@ -38,9 +38,9 @@ namespace SamplePlayer.NAudio
             {
                 if (isDelayedStart)
                 {
-                    // Clearing the flag means the next zero read disposes the reader.
+                    // The mixer reads no more after this empty read, so the reader is disposed
+                    // now as well.
                     isDelayedStart = false;
-                    return read;
                 }
 
                 reader.Dispose();

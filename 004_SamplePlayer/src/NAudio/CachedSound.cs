@@ -1,7 +1,8 @@
 /*
  * Decodes a whole audio file into memory once, so playback can reuse the samples without reopening
  * the file. The reader feeds an offset provider that trims to the in and out marks and pads the
- * front with the delay, and the result is frozen into AudioData.
+ * front with the delay, the result is converted to the mixer's 48 kHz stereo, and it is frozen
+ * into AudioData.
  */
 using SamplePlayer;
 using NAudio.Dsp;
@@ -25,8 +26,8 @@ namespace SamplePlayer.NAudio
             using (var audioFileReader = new AudioFileReader(audioInfo.SampleFileLocation))
             {
 
-                // The reported format is always 48 kHz stereo float, set apart from the file's own
-                // format.
+                // The reported format is always the mixer's 48 kHz stereo float; the samples are
+                // converted to it below, whatever the file's own format.
                 this.WaveFormat = WaveFormat.CreateIeeeFloatWaveFormat(48000, 2);
 
                 // Capacity estimate: Length is in bytes and each float is 4 bytes, so 400000 bytes
@@ -53,7 +54,12 @@ namespace SamplePlayer.NAudio
 
                 offsetProvder.DelayBy = TimeSpan.FromMilliseconds(audioInfo.Delay);
 
-                while ((samplesRead = offsetProvder.Read(readBuffer, 0, readBuffer.Length)) > 0)
+                // A mono file is doubled to two channels, and a rate other than 48 kHz is resampled.
+                ISampleProvider mixerFormatProvider = offsetProvder.ToStereo();
+                if (mixerFormatProvider.WaveFormat.SampleRate != WaveFormat.SampleRate)
+                    mixerFormatProvider = new WdlResamplingSampleProvider(mixerFormatProvider, WaveFormat.SampleRate);
+
+                while ((samplesRead = mixerFormatProvider.Read(readBuffer, 0, readBuffer.Length)) > 0)
                 {
                     // Only the filled part of the buffer is appended, because the final read is
                     // usually short.

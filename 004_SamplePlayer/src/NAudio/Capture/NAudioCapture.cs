@@ -66,11 +66,12 @@ namespace SamplePlayer.NAudio.Capture
         /// <summary>
         /// Returns 1 when nothing is recording or the encoder input is already closed, and 0
         /// otherwise. Any audio still queued is sent before the encoder input is closed and the
-        /// capture device is released.
+        /// capture device is released. A stop before the first buffer started the encoder only
+        /// clears the recording flag.
         /// </summary>
         public int StopCapture()
         {
-            if (IsRecording == false || captureProcess.ffmpegIn == null)
+            if (IsRecording == false || (captureProcess != null && captureProcess.ffmpegIn == null))
             {
                 return 1;
             }

@@ -28,6 +28,8 @@ namespace SamplePlayer.NAudio.Capture
 
         public void StartCapture(String asioDriverName)
         {
+            // The driver opened before (the default one from the constructor) is released first.
+            Capture?.Dispose();
             Capture = new AsioOut(asioDriverName);
             Capture.InputChannelOffset = 0;
             // WaveFormat must be set before this call; its channel count and sample rate configure
@@ -46,7 +48,8 @@ namespace SamplePlayer.NAudio.Capture
                 if (StartNewRecording == true)
                 {
                     // WaveFormat(rate, channels) describes 16-bit PCM, so the float samples are
-                    // converted to 16-bit as they are written.
+                    // converted to 16-bit as they are written. A file still open is closed first.
+                    writer?.Dispose();
                     writer = new WaveFileWriter(FilePath, new WaveFormat(WaveFormat.SampleRate, WaveFormat.Channels));
                     StartNewRecording = false;
                 }
@@ -68,7 +71,8 @@ namespace SamplePlayer.NAudio.Capture
 
         /// <summary>
         /// Errors while closing the writer or driver are logged, and IsRecording is cleared in
-        /// every case.
+        /// every case. With no take recorded yet there is no writer, and only the driver is
+        /// released.
         /// </summary>
         private void OnRecordingStopped(object sender, StoppedEventArgs e)
         {
@@ -76,8 +80,8 @@ namespace SamplePlayer.NAudio.Capture
             {
                 try
                 {
-                    writer.Flush();
-                    writer.Dispose();
+                    writer?.Flush();
+                    writer?.Dispose();
                     Capture.Dispose();
                 }
                 catch (Exception exp0)
@@ -99,7 +103,8 @@ namespace SamplePlayer.NAudio.Capture
 
         public void Close()
         {
-            Capture.Dispose();
+            // After Stop the stopped handler has already released the driver and cleared it.
+            Capture?.Dispose();
         }
 
         /// <summary>

@@ -4,8 +4,9 @@
  * NAudioCapture built in the constructor with a shared-mode WASAPI capture. StartRecordMonitor
  * must run first, since it creates the device capture, sets its wave format and starts it. Record
  * then calls StartRecorder, which copies the file path (and, for Windows Wave, the encoding
- * settings) into that wrapper and raises its recording flags. Stop and ShutdownRecorder end
- * capture, and failures come back as Errors.ERR values or are written to the console.
+ * settings) into that wrapper and raises its recording flags; a monitor that failed to start makes
+ * Record return RECORD_GENERAL_ERROR instead. Stop and ShutdownRecorder end capture, and failures
+ * come back as Errors.ERR values or are written to the console.
  */
 using SamplePlayer.Errors;
 using System;
@@ -22,9 +23,14 @@ namespace SamplePlayer.NAudio.Capture
         NAudioCapture _NAudioCapture;
         /// <summary>
         /// Null until the first ASIO monitor start, then replaced by a new instance on every later
-        /// one.
+        /// one, after the old one's driver and file are closed.
         /// </summary>
         NAudioCapture_ASIO _NAudioCapture_ASIO;
+        /// <summary>
+        /// RECORD_GENERAL_ERROR when the last StartRecordMonitor failed to build or start the
+        /// device capture; Record returns it instead of raising the recording flags.
+        /// </summary>
+        SamplePlayer.Errors.Errors.ERR monitorResult = SamplePlayer.Errors.Errors.ERR.NO_ERROR;
         /// <summary>
         /// Guards Dispose(bool) so its cleanup runs only once.
         /// </summary>
@@ -37,13 +43,14 @@ namespace SamplePlayer.NAudio.Capture
 
         #region RecordService Stuff C#
         /// <summary>
-        /// Any exception while building or starting the device is written to the console and
-        /// swallowed, so the caller gets no failure signal. An unknown DriverType, or a Windows
-        /// Wave recorder whose MMDevice is null, starts nothing.
+        /// Any exception while building or starting the device is written to the console and kept
+        /// in monitorResult, so a later Record reports the failure. An unknown DriverType, or a
+        /// Windows Wave recorder whose MMDevice is null, starts nothing.
         /// </summary>
         public void StartRecordMonitor(Recorder recorder)
         {
            
+            monitorResult = SamplePlayer.Errors.Errors.ERR.NO_ERROR;
             try
             {
                 
@@ -52,7 +59,15 @@ namespace SamplePlayer.NAudio.Capture
                 {
 
 
+                    if (_NAudioCapture_ASIO != null)
+                    {
+                        _NAudioCapture_ASIO.Close();
+                        _NAudioCapture_ASIO.Dispose();
+                    }
                     _NAudioCapture_ASIO = new NAudioCapture_ASIO();
+                    // The default driver opened by the constructor is released before it is
+                    // replaced.
+                    _NAudioCapture_ASIO.Capture.Dispose();
                     _NAudioCapture_ASIO.Capture= new global::NAudio.Wave.AsioOut();
 
                     // Sample type index 1 selects 32-bit IEEE float, which needs only rate and
@@ -111,6 +126,7 @@ namespace SamplePlayer.NAudio.Capture
             catch (Exception ex)
             {
                 Console.WriteLine(ex.ToString());
+                monitorResult = SamplePlayer.Errors.Errors.ERR.RECORD_GENERAL_ERROR;
             }
 
         }
@@ -118,13 +134,19 @@ namespace SamplePlayer.NAudio.Capture
 
         /// <summary>
         /// Depends on StartRecordMonitor having run for the same driver type, because StartRecorder
-        /// writes into the wrapper that call set up. A StartRecorder error is returned unchanged;
-        /// an unknown DriverType returns NO_ERROR and does nothing.
+        /// writes into the wrapper that call set up. A monitor that failed to start returns its
+        /// error and raises no flag. A StartRecorder error is returned unchanged; an unknown
+        /// DriverType returns NO_ERROR and does nothing.
         /// </summary>
         public SamplePlayer.Errors.Errors.ERR Record(Recorder recorder)
         {
             SamplePlayer.Errors.Errors.ERR InitResult;
             InitResult = SamplePlayer.Errors.Errors.ERR.NO_ERROR;
+
+            if (monitorResult != SamplePlayer.Errors.Errors.ERR.NO_ERROR)
+            {
+                return monitorResult;
+            }
 
 
             if (recorder.DriverType == "ASIO")
@@ -350,7 +372,8 @@ namespace SamplePlayer.NAudio.Capture
 
         /// <summary>
         /// On the first call with disposing true, this disposes the Windows Wave wrapper and nulls
-        /// its field. disposedValue makes every later call do nothing.
+        /// its field, and closes the ASIO wrapper's driver and file. disposedValue makes every
+        /// later call do nothing.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
@@ -362,6 +385,11 @@ namespace SamplePlayer.NAudio.Capture
                     {
                         _NAudioCapture.Dispose();
                         _NAudioCapture = null;
+                    }
+                    if (_NAudioCapture_ASIO != null)
+                    {
+                        _NAudioCapture_ASIO.Close();
+                        _NAudioCapture_ASIO.Dispose();
                     }
 
                 }

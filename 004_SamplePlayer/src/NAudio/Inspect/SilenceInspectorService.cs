@@ -36,15 +36,18 @@ namespace SamplePlayer.NAudio.Inspect
             double totalBytesRead = 0;
             double start = 0;
             double end = 0;
+            // Interleaved samples per millisecond, 96 at 48 kHz stereo; set from the file below.
+            double samplesPerMs = 96;
             bool silenceFlag = false;
             bool startTimeFound = false;
             try
             {
                 using (var reader = new AudioFileReader(sampleLocation))
                 {
-                    // Each chunk is a twentieth of a second of interleaved samples, e.g. 44100 Hz
-                    // stereo gives 4410 floats.
-                    int channelCount = reader.WaveFormat.SampleRate * reader.WaveFormat.Channels/20;
+                    // Each chunk is a twentieth of a second of interleaved samples, rounded down to
+                    // whole pairs, e.g. 44100 Hz stereo gives 4410 floats and 44100 Hz mono 2204.
+                    int channelCount = reader.WaveFormat.SampleRate * reader.WaveFormat.Channels/40*2;
+                    samplesPerMs = reader.WaveFormat.SampleRate * reader.WaveFormat.Channels / 1000d;
                     var buffer = new float[channelCount];
 
                     float[] channelLeft = new float[channelCount];
@@ -87,9 +90,9 @@ namespace SamplePlayer.NAudio.Inspect
                                     && !silenceFlag)
 
                                 {
-                                    // Worked example: with 9600 samples already read and i of 0,
-                                    // end is 100.
-                                    end = (totalBytesRead + i) / 96d; //in milliseconds
+                                    // Worked example: at 48 kHz stereo, with 9600 samples already
+                                    // read and i of 0, end is 100.
+                                    end = (totalBytesRead + i) / samplesPerMs; //in milliseconds
                                     silenceFlag = true;
 
 
@@ -102,7 +105,7 @@ namespace SamplePlayer.NAudio.Inspect
                                     // value after later quiet runs.
                                     if (!startTimeFound)
                                     {
-                                        start = (totalBytesRead + i - 1) / 96d;
+                                        start = (totalBytesRead + i - 1) / samplesPerMs;
                                         startTimeFound = true;
                                     }
 
@@ -121,6 +124,10 @@ namespace SamplePlayer.NAudio.Inspect
                         }
                     } while (bytesRead > 0 && !IsCancelled);
                 }
+                if (IsCancelled)
+                {
+                    return Tuple.Create(-1d, -1d);
+                }
                 // If the file ends in a quiet run, the second value is where that run began.
                 // Otherwise it is the end of the file, in milliseconds.
                 if (silenceFlag)
@@ -129,7 +136,7 @@ namespace SamplePlayer.NAudio.Inspect
                 }
                 else
                 {
-                    return Tuple.Create(start, totalBytesRead / 96d);
+                    return Tuple.Create(start, totalBytesRead / samplesPerMs);
                 }
             }
             catch (Exception)

@@ -78,13 +78,14 @@ namespace SamplePlayer.Services.AudioServices
         }
 
         /// <summary>
-        /// A true state starts a take and false stops it. Other RECORD_TYPE values do nothing, and
-        /// so does a call after Dispose has cleared _workingSource.
+        /// A true state starts a take and false stops it; the start's error code is returned.
+        /// Other RECORD_TYPE values do nothing, and so does a call after Dispose has cleared
+        /// _workingSource; both return NO_ERROR.
         /// </summary>
-        public void OnRecordStateChanged(bool state, RECORD_TYPE record_type)
+        public Errors.Errors.ERR OnRecordStateChanged(bool state, RECORD_TYPE record_type)
         {
             if (_workingSource == null)
-                return;
+                return Errors.Errors.ERR.NO_ERROR;
 
             if (record_type == RECORD_TYPE.SOURCE)
             {
@@ -94,7 +95,9 @@ namespace SamplePlayer.Services.AudioServices
                     err = StartRecording();
                 else
                     StopRecording();
+                return err;
             }
+            return Errors.Errors.ERR.NO_ERROR;
         }
 
         private Errors.Errors.ERR StartRecording()
@@ -142,6 +145,8 @@ namespace SamplePlayer.Services.AudioServices
 
         public void StartMeters()
         {
+            // The previous timer is released so only one polls the recorder.
+            meterTimer?.Dispose();
             meterTimer = new MeterTimer(_meter, _recorder);
         }
 

@@ -29,9 +29,9 @@ namespace SamplePlayer.Services.MeterServices
             return new Meter();
         }
         /// <summary>
-        /// Copies the peak values of channels 0 and 1 into Left and Right. It returns null when the
-        /// recorder, its device or the device's meter is missing, unlike the error path, which
-        /// returns the meter as given.
+        /// Copies the peak values of channels 0 and 1 into Left and Right; a device with one meter
+        /// channel shows channel 0 on both. It returns null when the recorder, its device or the
+        /// device's meter is missing, unlike the error path, which returns the meter as given.
         /// </summary>
         public Meter GetLevels(Meter meter, Recorder recorder)
         {
@@ -43,7 +43,7 @@ namespace SamplePlayer.Services.MeterServices
                 if (recorder.MMDevice.AudioMeterInformation == null) {  return null; }
 
                 capturedMeterValue_L = recorder.MMDevice.AudioMeterInformation.PeakValues[0];
-                capturedMeterValue_R = recorder.MMDevice.AudioMeterInformation.PeakValues[1];
+                capturedMeterValue_R = recorder.MMDevice.AudioMeterInformation.PeakValues.Count > 1 ? recorder.MMDevice.AudioMeterInformation.PeakValues[1] : capturedMeterValue_L;
                 meter.Left = capturedMeterValue_L;
                 meter.Right = capturedMeterValue_R;
             }

@@ -123,6 +123,8 @@ namespace SamplePlayer.Services.WaveformServices
                 return renderedWaveform;
             }
 
+            // A cancel ends only the render it reached, so each render starts uncancelled.
+            IsCanceled = false;
             int xPosition = 0;
             // The centre line of the 50-pixel-high image; a peak of 1.0 reaches from y 50 up to y
             // 0.
@@ -138,9 +140,10 @@ namespace SamplePlayer.Services.WaveformServices
 
                     try
                     {
-                        // Interleaved floats for one twentieth of a second: 44100 Hz stereo gives
-                        // 88200 / 20 = 4410 values per read, and each read becomes one x column.
-                        frameLength = (reader.WaveFormat.SampleRate * reader.WaveFormat.Channels) / 20;
+                        // Interleaved floats for one twentieth of a second, rounded down to whole
+                        // pairs: 44100 Hz stereo gives 88200 / 20 = 4410 values per read (44100 Hz
+                        // mono 2204), and each read becomes one x column.
+                        frameLength = (reader.WaveFormat.SampleRate * reader.WaveFormat.Channels) / 40 * 2;
                     }
                     catch (Exception)
                     {
@@ -156,9 +159,8 @@ namespace SamplePlayer.Services.WaveformServices
 
                     do
                     {
-                        // IsCanceled is never cleared in this class, so once CancelDrawingWaveform
-                        // has run, every later render on this instance returns an empty
-                        // WaveformLine.
+                        // A cancelled render returns an empty WaveformLine; the next render clears
+                        // the flag again.
                         if (IsCanceled)
                         {
                             return new WaveformLine();
@@ -181,12 +183,12 @@ namespace SamplePlayer.Services.WaveformServices
                             for (int i = 0; i < frameLength; i += 2)
                             {
 
-                                frameContainerLeft[i] = frameContainer[i];
-                                frameContainerRight[i] = frameContainer[i + 1];
+                                frameContainerLeft[i / 2] = frameContainer[i];
+                                frameContainerRight[i / 2] = frameContainer[i + 1];
                             }
 
-                            var maxLeft = frameContainerLeft.Take(temp).Max();
-                            var maxRight = frameContainerRight.Take(temp).Max();
+                            var maxLeft = frameContainerLeft.Take((temp + 1) / 2).Max();
+                            var maxRight = frameContainerRight.Take((temp + 1) / 2).Max();
 
                             // Each block becomes a vertical stroke at xPosition: a peak of 0.5
                             // gives (int)(0.5 * 25) = 12, so the points sit at y 37 and y 13
@@ -201,6 +203,11 @@ namespace SamplePlayer.Services.WaveformServices
 
 
                     } while (temp > 0 && !IsCanceled);
+
+                    if (IsCanceled)
+                    {
+                        return new WaveformLine();
+                    }
 
                     renderedWaveform.Left = waveformLeftPoints;
                     renderedWaveform.Right = waveformRightPoints;
