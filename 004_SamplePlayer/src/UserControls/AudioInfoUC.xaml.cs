@@ -3,7 +3,7 @@
  * hands it to another window through the default messenger, while Browse edits the bound object
  * directly from a file picker. Results come back as AudioInfoUpdateMessage broadcasts, which every
  * panel receives and filters by ID, applying only saved updates to its own AudioInfo. The
- * messenger registration made in the constructor is removed when the control unloads.
+ * messenger registration is made each time the control loads and removed when it unloads.
  */
 using System.IO;
 using System.Windows;
@@ -26,9 +26,12 @@ namespace SamplePlayer.UserControls
         {
             InitializeComponent();
 
-            Unloaded += AudioInfoUC_Unloaded;
+            // Each panel gets its own AudioInfo until a binding supplies one; SetCurrentValue
+            // leaves a binding free to replace it.
+            SetCurrentValue(AudioInfoProperty, new AudioInfo());
 
-            Messenger.Default.Register<AudioInfoUpdateMessage>(this, OnMessageReceived_Update);
+            Loaded += AudioInfoUC_Loaded;
+            Unloaded += AudioInfoUC_Unloaded;
         }
 
         /// <summary>
@@ -42,7 +45,7 @@ namespace SamplePlayer.UserControls
             set => SetValue(SampleNameProperty, value);
         }
 
-        public static readonly DependencyProperty AudioInfoProperty = DependencyProperty.Register("AudioInfo", typeof(AudioInfo), typeof(AudioInfoUC), new PropertyMetadata(new AudioInfo()));
+        public static readonly DependencyProperty AudioInfoProperty = DependencyProperty.Register("AudioInfo", typeof(AudioInfo), typeof(AudioInfoUC), new PropertyMetadata(null));
 
         public AudioInfo AudioInfo
         {
@@ -131,6 +134,13 @@ namespace SamplePlayer.UserControls
                 AudioInfo.MarkOut_Left = obj.AudioInfo.MarkOut_Left;
                 AudioInfo.MarkOut_Right = obj.AudioInfo.MarkOut_Right;
             }
+        }
+
+        private void AudioInfoUC_Loaded(object sender, RoutedEventArgs e)
+        {
+            // Registered again on every load, so a panel shown again after an unload, for example
+            // on a tab switch, still receives updates.
+            Messenger.Default.Register<AudioInfoUpdateMessage>(this, OnMessageReceived_Update);
         }
 
         private void AudioInfoUC_Unloaded(object sender, RoutedEventArgs e)

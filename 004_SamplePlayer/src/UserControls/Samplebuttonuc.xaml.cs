@@ -44,8 +44,8 @@ namespace SamplePlayer.UserControls
         private System.Threading.Timer timer;
         private System.Threading.TimerCallback callback;
         /// <summary>
-        /// Number of full play-throughs of SB.PlayDuration since playback began; OnTick raises it
-        /// and StopTimer clears it.
+        /// Number of full play-throughs of SB.PlayDuration since playback began; OnTick raises it,
+        /// and Status 1 and StopTimer clear it.
         /// </summary>
         private int loopCount;
 
@@ -133,10 +133,11 @@ namespace SamplePlayer.UserControls
         }
         protected virtual void OnStatusPropertyChanged(int status)
         {
-            // Playback start: the stopwatch restarts from zero so the countdown begins at the full
-            // duration, ticking starts, and then SB.Status is set to 2.
+            // Playback start: the stopwatch and loop count restart from zero so the countdown
+            // begins at the full duration, ticking starts, and then SB.Status is set to 2.
             if (status == 1)
             {
+                loopCount = 0;
                 stopwatch.Reset();
                 stopwatch.Start();
                 StartTimer();
@@ -338,8 +339,9 @@ namespace SamplePlayer.UserControls
 
         private void StartTimer()
         {
-            // A due time of 0 runs the first tick at once, then one tick every interval
-            // milliseconds.
+            // A retrigger can arrive without a stop, so any running timer is disposed first. A due
+            // time of 0 runs the first tick at once, then one tick every interval milliseconds.
+            this.timer?.Dispose();
             this.timer = new System.Threading.Timer(this.callback, null, 0, this.interval);
             stopwatch.Start();
         }

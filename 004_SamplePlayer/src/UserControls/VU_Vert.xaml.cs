@@ -81,9 +81,9 @@ namespace SamplePlayer.UserControls
             // segment lit by an earlier, higher level would stay on.
             TurnOffAllLEDs();
 
-            // The peak light needs exactly 1.0, while VU_10 needs only more than 0.9, so a level
-            // above 1.0 lights all ten segments but not the peak.
-            if (levelValue == 1.0F)
+            // The peak light needs 1.0 or more, so a clipping level lights it together with all
+            // ten segments, while VU_10 needs only more than 0.9.
+            if (levelValue >= 1.0F)
                 this.VU_Peak = Visibility.Visible;
 
             if (levelValue > 0.9)

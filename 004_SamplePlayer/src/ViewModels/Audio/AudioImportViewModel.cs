@@ -4,7 +4,7 @@
  * the record window in playback mode. An InitAudioImportMessage must arrive before import, since
  * it supplies the AudioInfo that import fills in and, when none is given, the preset ID to pass
  * on. The Import command stays disabled until source, name and target all hold non-blank text, and
- * the name and target setters refresh that state. Closing and cleanup are both driven by messages.
+ * the source, name and target setters refresh that state. Closing and cleanup are both driven by messages.
  */
 using SamplePlayer.Messages.AudioMessages;
 using SamplePlayer.Messages.AudioMessages.AudioRecordWindowMessages;
@@ -54,8 +54,9 @@ namespace SamplePlayer.ViewModels.Audio
         #region CONSTRUCTORS
 
         /// <summary>
-        /// LoadCommands runs first because the SaveAsFileName and TargetLocation setters call
-        /// CmdImport.RaiseCanExecuteChanged, which needs the command to exist.
+        /// LoadCommands runs first because the SourceFileLocation, SaveAsFileName and
+        /// TargetLocation setters call CmdImport.RaiseCanExecuteChanged, which needs the command
+        /// to exist.
         /// </summary>
         public AudioImportViewModel()
             {

@@ -672,6 +672,9 @@ namespace SamplePlayer.ViewModels.Audio
                 // Audition is always on when a saved file is first prepared, whatever the
                 // IsAuditionMode flag holds.
                 audioSimplePlaybackManagerService.PrepareToPlay(AudioInfo.SampleFileLocation, MarkIn_Left, MarkOut_Left, true);
+
+                // Record mode clears the flag in InitCaptureSoundcards; this mode clears it here.
+                IsLoading = false;
             }
             else if (obj.Mode == "Record New Mode")
             {
@@ -981,7 +984,8 @@ namespace SamplePlayer.ViewModels.Audio
             {
                 var result = MessageBox.Show("Do you want to save this recording before starting a new recording?", "Save Recording?", MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
                 // Cancel leaves everything untouched; Yes and No both release playback, and only
-                // Yes opens the save dialog.
+                // Yes opens the save dialog. A save that is canceled or fails also stops here, so
+                // the unsaved take stays in the working folder.
                 if (result == MessageBoxResult.Cancel)
                 {
                     return;
@@ -989,9 +993,9 @@ namespace SamplePlayer.ViewModels.Audio
                 else
                 {
                     audioSimplePlaybackManagerService.CallDispose();
-                    if (result == MessageBoxResult.Yes)
+                    if (result == MessageBoxResult.Yes && SaveAudio() != SAVE_RESULT.SUCCEED)
                     {
-                        SaveAudio();
+                        return;
                     }
                 }
             }
@@ -1135,7 +1139,7 @@ namespace SamplePlayer.ViewModels.Audio
         }
         /// <summary>
         /// Asks for a destination, copies the working files there, and marks the audio as saved
-        /// unless the copy was canceled or the folder was missing.
+        /// unless the copy was canceled or failed, or the folder was missing.
         /// </summary>
         private SAVE_RESULT SaveAudio()
         {
@@ -1165,9 +1169,9 @@ namespace SamplePlayer.ViewModels.Audio
             // Save
             saveResult = SaveTempFiles();
 
-            // These two results leave isDirty_Audio true, so playback keeps reading the working
+            // These three results leave isDirty_Audio true, so playback keeps reading the working
             // file.
-            if (saveResult == SAVE_RESULT.CANCELED || saveResult == SAVE_RESULT.DIRECTORY_NOT_EXIST)
+            if (saveResult == SAVE_RESULT.CANCELED || saveResult == SAVE_RESULT.DIRECTORY_NOT_EXIST || saveResult == SAVE_RESULT.ERROR)
             {
                 return saveResult;
             }
@@ -1227,7 +1231,8 @@ namespace SamplePlayer.ViewModels.Audio
         #region Methods
         /// <summary>
         /// Releases both services, settles the working folder (possibly by saving), then reports
-        /// AudioInfo to listeners and closes the window if cleanup allows.
+        /// AudioInfo to listeners and closes the window if cleanup allows; when the window stays
+        /// open, the services are built again.
         /// </summary>
         private void OnCommandReceived_Close(object save)
         {
@@ -1242,8 +1247,14 @@ namespace SamplePlayer.ViewModels.Audio
                 audioRecordService = null;
             }
 
-            // Cancel aborts the close after the services are already released.
+            // Cancel, or a save or delete that failed, keeps the window open after the services
+            // are already released, so they are built again, as New builds them.
             var result = WorkingFolderCleanup();
+            if (result != SAVE_RESULT.SUCCEED && result != SAVE_RESULT.DATABASE_WRITE_FAILED)
+            {
+                audioRecordService = new AudioRecordService(SelectedSoundcard, Meter);
+                audioSimplePlaybackManagerService = new AudioSimplePlaybackManagerService();
+            }
             if (result == SAVE_RESULT.CANCELED)
             {
                 return;
@@ -1262,7 +1273,8 @@ namespace SamplePlayer.ViewModels.Audio
             var audioInfoUpdateMsg = new AudioInfoUpdateMessage(AudioInfo, updateSave);
             Messenger.Default.Send(audioInfoUpdateMsg);
 
-            // A missing directory still sends the AudioInfo update but keeps the window open.
+            // A missing directory or a failed save still sends the AudioInfo update but keeps the
+            // window open.
             if (result == SAVE_RESULT.SUCCEED || result == SAVE_RESULT.DATABASE_WRITE_FAILED)
             {
                 var closeWindowMsg = new AudioRecordWindowClosedMessage(false);
@@ -1382,15 +1394,16 @@ namespace SamplePlayer.ViewModels.Audio
                 return SAVE_RESULT.SUCCEED;
             }
 
-            // A save that succeeded falls through to the folder cleanup below; canceled or
-            // database failures return as is, and a missing directory shows a warning.
+            // A save that succeeded falls through to the folder cleanup below; canceled, failed
+            // (already warned) or database failures return as is, and a missing directory shows a
+            // warning.
             if (result == MessageBoxResult.Yes)
             {
                 var saveResult = SaveAudio();
 
-                if (saveResult == SAVE_RESULT.DIRECTORY_NOT_EXIST || saveResult == SAVE_RESULT.CANCELED || saveResult == SAVE_RESULT.DATABASE_WRITE_FAILED)
+                if (saveResult == SAVE_RESULT.DIRECTORY_NOT_EXIST || saveResult == SAVE_RESULT.CANCELED || saveResult == SAVE_RESULT.DATABASE_WRITE_FAILED || saveResult == SAVE_RESULT.ERROR)
                 {
-                    if (saveResult == SAVE_RESULT.CANCELED || saveResult == SAVE_RESULT.DATABASE_WRITE_FAILED)
+                    if (saveResult == SAVE_RESULT.CANCELED || saveResult == SAVE_RESULT.DATABASE_WRITE_FAILED || saveResult == SAVE_RESULT.ERROR)
                     {
                         return saveResult;
                     }

@@ -184,7 +184,7 @@ namespace SamplePlayer.ViewModels.ButtonPanel
             {
                 midiMonitorWindowIsShowing = value;
                 RaisePropertyChanged(() => MIDIMonitorWindowIsShowing);
-                var msg = new EditModeChangedMessage(IsInEditMode);
+                var msg = new MIDIMonitorWindowStatusChangedMessage(MIDIMonitorWindowIsShowing);
                 Messenger.Default.Send(msg);
             }
         }
