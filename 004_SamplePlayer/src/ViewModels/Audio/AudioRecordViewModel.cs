@@ -763,13 +763,18 @@ namespace SamplePlayer.ViewModels.Audio
         #region Record Commands
         /// <summary>
         /// Starts capture of all audio through the record service and starts the stopwatch; the
-        /// record service must exist, which InitCaptureSoundcards or New ensures.
+        /// record service must exist, which InitCaptureSoundcards or New ensures. A take that
+        /// fails to start is reported, and nothing is marked as recording.
         /// </summary>
         private void OnCommandReceived_Record()
         {
             isDirty_Audio = true;
 
-            audioRecordService.OnRecordStateChanged(true, EW.Enums.RECORD_TYPE.ALL_AUDIO);
+            if (audioRecordService.OnRecordStateChanged(true, EW.Enums.RECORD_TYPE.ALL_AUDIO) != Errors.Errors.ERR.NO_ERROR)
+            {
+                MessageBox.Show("Recording could not be started.", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+                return;
+            }
             IsRecording = true;
             RecordStopWatch.Start();
         }
