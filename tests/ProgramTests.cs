@@ -1,9 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using DAL;
+using GalaSoft.MvvmLight.Messaging;
 using Models;
+using NAudio.Midi;
 using NAudio.Wave;
 using SamplePlayer.NAudio;
 using SamplePlayer.NAudio.Inspect;
@@ -256,6 +261,44 @@ namespace Tests
             var b = new Soundcard { Name = "Card B" };
             Assert.Same(b, service.GetSelectedSoundcard(new ObservableCollection<Soundcard> { a, b }));
             Assert.Equal("", service.GetSelectedSoundcard(new ObservableCollection<Soundcard> { a }).Name);
+        }
+    }
+
+    /// <summary>
+    /// MIDI input as the device reports it. The service is made without its constructor, which
+    /// opens the MIDI device, and is handed raw messages as the device would send them.
+    /// </summary>
+    public class ProgramMIDITests
+    {
+        // Key release: a note-off with release velocity 0, and the note-on shorthand with
+        // velocity 0, each ask the button panel to stop the mapped pad.
+        [Fact]
+        public void NoteOffWithVelocityZero_AsksToStopTheMappedPad()
+        {
+            var service = (MIDIMonitoringService)FormatterServices.GetUninitializedObject(typeof(MIDIMonitoringService));
+            var map = new SampleButton[128];
+            map[60] = new SampleButton(970) { ID = 971, Channel = 0 };
+            typeof(MIDIMonitoringService).GetField("_midiMap", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(service, map);
+            MethodInfo received = typeof(MIDIMonitoringService).GetMethod("MIDIIn_MessageReceived", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            var stops = new List<SampleButton>();
+            var recipient = new object();
+            Messenger.Default.Register<object>(recipient, true, m =>
+            {
+                if (m.GetType().Name == "MIDINoteOffRequestReceivedMessage")
+                    stops.Add((SampleButton)m.GetType().GetProperty("SampleButton").GetValue(m));
+            });
+            try
+            {
+                // Status byte, then note 60, then velocity 0; channel 1.
+                received.Invoke(service, new object[] { null, new MidiInMessageEventArgs(0x80 | 60 << 8, 0) });
+                received.Invoke(service, new object[] { null, new MidiInMessageEventArgs(0x90 | 60 << 8, 0) });
+            }
+            finally
+            {
+                Messenger.Default.Unregister(recipient);
+            }
+            Assert.Equal(new[] { map[60], map[60] }, stops);
         }
     }
 }

@@ -41,8 +41,18 @@ namespace SamplePlayer.Services.AudioPlaybackServices
         /// <summary>
         /// Holds one entry per active mixer input, tying the provider back to its button, clip
         /// index, note and loop pass. It must stay in step with the mixer's own inputs.
+        /// The audio thread changes it when an input ends, so every use holds the lock on
+        /// mixer.MixerInputs: the mixer raises MixerInputEnded while holding that same lock, so
+        /// OnPlaybackStopped already has it, and a separate lock object would deadlock against it.
+        /// The provider fields above and the pitch and tempo ratios below are shared the same way
+        /// and are written under it too.
         /// </summary>
         private readonly List<MixerInput> mixerInputs = new List<MixerInput>();
+        /// <summary>
+        /// Keyed by the provider held in each MixerInput: its varispeed stage and, for a streamed
+        /// clip, its file reader, released by ReleaseInput once that input leaves the mixer.
+        /// </summary>
+        private readonly Dictionary<ISampleProvider, IDisposable[]> inputResources = new Dictionary<ISampleProvider, IDisposable[]>();
         private readonly Dictionary<long, byte[]> sampleData = new Dictionary<long, byte[]>();
         /// <summary>
         /// Keyed by AudioInfo.ID. AddCachedSoundToMixer plays only clips found here and skips any
@@ -86,8 +96,8 @@ namespace SamplePlayer.Services.AudioPlaybackServices
         /// <summary>
         /// Stores the preset and buttons even when the collection is null. It then caches every
         /// clip of each button whose LoadInMemory is true and whose first clip has a file location.
-        /// Entries are replaced by ID, so reloading a clip overwrites it, and an exception stops
-        /// loading with whatever was cached so far.
+        /// Entries are replaced by ID, so reloading a clip overwrites it. A clip that cannot be
+        /// read is shown in a message box and skipped, and loading goes on with the rest.
         /// </summary>
         public void LoadSampleData(ObservableCollection<SampleButton> sampleButtons, Preset preset)
         {
@@ -112,11 +122,19 @@ namespace SamplePlayer.Services.AudioPlaybackServices
                     {
                         foreach (AudioInfo audioInfo in sampleButton.AudioInfo)
                         {
-                            using (var reader = new AudioFileReader(audioInfo.SampleFileLocation))
+                            try
                             {
-                                var sample = new CachedSound(audioInfo);
+                                using (var reader = new AudioFileReader(audioInfo.SampleFileLocation))
+                                {
+                                    var sample = new CachedSound(audioInfo);
 
-                                cachedSounds[audioInfo.ID] = sample;
+                                    lock (mixer.MixerInputs)
+                                        cachedSounds[audioInfo.ID] = sample;
+                                }
+                            }
+                            catch (Exception exc)
+                            {
+                                MessageBox.Show(exc.ToString(), "Sample Error", MessageBoxButton.OK, MessageBoxImage.Hand);
                             }
                         }
                     }
@@ -124,12 +142,13 @@ namespace SamplePlayer.Services.AudioPlaybackServices
             }
             catch (Exception exc)
             {
+                MessageBox.Show(exc.ToString(), "Sample Error", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
 
         public void ClearSampleData()
         {
-            sampleData.Clear();
+            cachedSounds.Clear();
         }
 
         /// <summary>
@@ -147,20 +166,27 @@ namespace SamplePlayer.Services.AudioPlaybackServices
             // A note of -100 on a TOGGLE button acts as a second press. If the button already has
             // inputs, they are removed from the mixer and the list, the status is reset on the UI
             // thread, and nothing new starts. If nothing is playing, it falls through and starts
-            // playback.
+            // playback. The status is set after the lock is released, because a MIDI thread
+            // waiting on the UI thread while holding it would stall the audio thread and the UI.
             if (midiNoteNumber == -100 && sampleButton.PlayMode == (int)PLAY_MODE.TOGGLE_PLAY_STOP)
             {
                 // Should stop the already playing sample. If any are playing
-                var mixerInputItems = mixerInputs.FindAll(x => x.SampleButtonID == sampleButton.ID);
+                List<MixerInput> mixerInputItems;
 
-                if (mixerInputItems.Count > 0)
+                lock (mixer.MixerInputs)
                 {
+                    mixerInputItems = mixerInputs.FindAll(x => x.SampleButtonID == sampleButton.ID);
+
                     foreach (var mixerInput in mixerInputItems)
                     {
                         mixer.RemoveMixerInput(mixerInput.SampleProvider);
                         mixerInputs.Remove(mixerInput);
+                        ReleaseInput(mixerInput.SampleProvider);
                     }
+                }
 
+                if (mixerInputItems.Count > 0)
+                {
                     Application.Current.Dispatcher.Invoke(() =>
                     {
                         sampleButton.Status = (int)SAMPLE_BUTTON_STATUS.COMPLETE;
@@ -175,8 +201,14 @@ namespace SamplePlayer.Services.AudioPlaybackServices
             {
                 // In mono mode every playing input of every button is cut before the new one
                 // starts; the status set here is replaced with PLAYING once the clips are added.
-                mixerInputs.Clear();
-                mixer.RemoveAllMixerInputs();
+                lock (mixer.MixerInputs)
+                {
+                    foreach (var mixerInput in mixerInputs)
+                        ReleaseInput(mixerInput.SampleProvider);
+
+                    mixerInputs.Clear();
+                    mixer.RemoveAllMixerInputs();
+                }
 
                 Application.Current.Dispatcher.Invoke(() =>
                 {
@@ -234,83 +266,90 @@ namespace SamplePlayer.Services.AudioPlaybackServices
         /// </summary>
         private void AddCachedSoundToMixer(SampleButton sampleButton, AudioInfo audioInfo, int audioInfoIndex, int midiNoteNumber, int playCount)
         {
-            CachedSound cachedSound;
-
-            if (this.cachedSounds.TryGetValue(audioInfo.ID, out cachedSound))
+            lock (mixer.MixerInputs)
             {
-                var source = new CachedSoundSampleProvider(cachedSound);
+                CachedSound cachedSound;
 
-                pitchDelta = 1;
-                tempoDelta = 1;
-
-                // A negative note or ConstantPitch plays at the base note. That note is then
-                // stored in the MixerInput, so loops repeat at the same pitch.
-                if (midiNoteNumber < 0 || sampleButton.ConstantPitch)
+                if (this.cachedSounds.TryGetValue(audioInfo.ID, out cachedSound))
                 {
-                    // Set the midiNoteNumber to the BaseMidiNote
-                    midiNoteNumber = sampleButton.MIDIBaseNoteNumber;
-                }
+                    var source = new CachedSoundSampleProvider(cachedSound);
 
-                // Cents
-                pitchDelta = cent * Math.Pow(cent, (((midiNoteNumber - sampleButton.MIDIBaseNoteNumber) * 100) + audioInfo.Pitch - 1f));
-                // The pitch line above reduces to cent raised to (note offset × 100 + Pitch): note
-                // 62 on base 60 with Pitch 0 gives 2^(200/1200) ≈ 1.122, a whole tone up. This
-                // tempo line reduces to cent raised to (−offset × 100 − Pitch + 2), so the same
-                // case gives 2^(−198/1200) ≈ 0.892.
-                tempoDelta = cent * Math.Pow(cent, (((sampleButton.MIDIBaseNoteNumber - midiNoteNumber) * 100) - audioInfo.Pitch + 1f));
+                    pitchDelta = 1;
+                    tempoDelta = 1;
 
-                // Each input gets its own varispeed stage; the field keeps only the last one
-                // created, which is the one Dispose releases.
-                varispeedSampleProvider = new VarispeedSampleProvider(source, 100, new SoundTouchProfile(false, false, true));
-                varispeedSampleProvider.PlaybackPitch = (float)pitchDelta;
-                varispeedSampleProvider.PlaybackTempo = (float)tempoDelta;
+                    // A negative note or ConstantPitch plays at the base note. That note is
+                    // then stored in the MixerInput, so loops repeat at the same pitch.
+                    if (midiNoteNumber < 0 || sampleButton.ConstantPitch)
+                    {
+                        // Set the midiNoteNumber to the BaseMidiNote
+                        midiNoteNumber = sampleButton.MIDIBaseNoteNumber;
+                    }
 
-                // Per-clip volume comes from AudioInfo.Volume and is applied before the mono or
-                // stereo step.
-                var volumeProvider = new VolumeSampleProvider(varispeedSampleProvider) { Volume = audioInfo.Volume };
+                    // Cents
+                    pitchDelta = cent * Math.Pow(cent, (((midiNoteNumber - sampleButton.MIDIBaseNoteNumber) * 100) + audioInfo.Pitch - 1f));
+                    // The pitch line above reduces to cent raised to (note offset × 100 + Pitch):
+                    // note 62 on base 60 with Pitch 0 gives 2^(200/1200) ≈ 1.122, a whole tone up.
+                    // This tempo line reduces to cent raised to (−offset × 100 − Pitch + 2), so
+                    // the same case gives 2^(−198/1200) ≈ 0.892.
+                    tempoDelta = cent * Math.Pow(cent, (((sampleButton.MIDIBaseNoteNumber - midiNoteNumber) * 100) - audioInfo.Pitch + 1f));
 
-                // Mono clips are folded to one channel, taking half of each side, then panned back
-                // to two channels to match the mixer. Other clips are made two-channel (a stereo
-                // file passes through as it is). That provider is what both the mixer and the
-                // MixerInput hold.
-                if (audioInfo.IsMono)
-                {
-                    panningSampleProvider = new PanningSampleProvider(volumeProvider.ToMono(0.5f, 0.5f)) { Pan = audioInfo.Pan };
-                    mixer.AddMixerInput(panningSampleProvider);
-                }
-                else
-                {
-                    stereoSampleProvider = volumeProvider.ToStereo(1, 1);
-                    mixer.AddMixerInput(stereoSampleProvider);
-                }
+                    // Each input gets its own varispeed stage, released with the input by
+                    // ReleaseInput; the field keeps only the last one created.
+                    varispeedSampleProvider = new VarispeedSampleProvider(source, 100, new SoundTouchProfile(false, false, true));
+                    varispeedSampleProvider.PlaybackPitch = (float)pitchDelta;
+                    varispeedSampleProvider.PlaybackTempo = (float)tempoDelta;
 
-                // The provider stored here is the same object passed to the mixer, which is how
-                // OnPlaybackStopped and the remove methods find this entry again.
-                var mixerInput = new MixerInput
-                {
-                    SampleButtonID = sampleButton.ID,
-                    AudioInfoIndex = audioInfoIndex,
-                    MIDINoteNumber = midiNoteNumber,
-                    PlayCount = playCount
-                };
+                    // Per-clip volume comes from AudioInfo.Volume and is applied before the mono
+                    // or stereo step.
+                    var volumeProvider = new VolumeSampleProvider(varispeedSampleProvider) { Volume = audioInfo.Volume };
 
-                if (audioInfo.IsMono)
-                    mixerInput.SampleProvider = panningSampleProvider;
+                    // Mono clips are folded to one channel, taking half of each side, then panned
+                    // back to two channels to match the mixer. Other clips are made two-channel (a
+                    // stereo file passes through as it is). That provider is what both the mixer
+                    // and the MixerInput hold.
+                    if (audioInfo.IsMono)
+                    {
+                        panningSampleProvider = new PanningSampleProvider(volumeProvider.ToMono(0.5f, 0.5f)) { Pan = audioInfo.Pan };
+                        mixer.AddMixerInput(panningSampleProvider);
+                    }
+                    else
+                    {
+                        stereoSampleProvider = volumeProvider.ToStereo(1, 1);
+                        mixer.AddMixerInput(stereoSampleProvider);
+                    }
+
+                    // The provider stored here is the same object passed to the mixer, which is
+                    // how OnPlaybackStopped and the remove methods find this entry again.
+                    var mixerInput = new MixerInput
+                    {
+                        SampleButtonID = sampleButton.ID,
+                        AudioInfoIndex = audioInfoIndex,
+                        MIDINoteNumber = midiNoteNumber,
+                        PlayCount = playCount
+                    };
+
+                    if (audioInfo.IsMono)
+                        mixerInput.SampleProvider = panningSampleProvider;
                 
-                else
-                    mixerInput.SampleProvider = stereoSampleProvider;
+                    else
+                        mixerInput.SampleProvider = stereoSampleProvider;
 
-                mixerInputs.Add(mixerInput);
+                    mixerInputs.Add(mixerInput);
+                    inputResources[mixerInput.SampleProvider] = new IDisposable[] { varispeedSampleProvider };
+                }
             }
         }
 
         /// <summary>
         /// Streams from disk instead of the cache; the reader is wrapped in AutoDisposeFileReader
-        /// together with the clip's Delay.
+        /// together with the clip's Delay, then resampled to the mixer's rate, so a 44.1 kHz file
+        /// plays at 48 kHz. The file is opened before the lock is taken, so a slow open does not
+        /// hold up the audio thread.
         /// </summary>
         private void AddFileToMixer(SampleButton sampleButton, AudioInfo audioInfo, int audioInfoIndex, int midiNoteNumber, int playCount)
         {
-            var Offset_SampleProvider = new OffsetSampleProvider(new AutoDisposeFileReader(new AudioFileReader(audioInfo.SampleFileLocation), audioInfo.Delay));
+            var reader = new AudioFileReader(audioInfo.SampleFileLocation);
+            var Offset_SampleProvider = new OffsetSampleProvider(new WdlResamplingSampleProvider(new AutoDisposeFileReader(reader, audioInfo.Delay), mixer.WaveFormat.SampleRate));
 
             // A mark of -1 means no mark, and marks are in milliseconds. With MarkIn 500 and
             // MarkOut 2000, playback skips the first 0.5 s and takes the next 1.5 s.
@@ -323,66 +362,76 @@ namespace SamplePlayer.Services.AudioPlaybackServices
             // DelayBy inserts that many milliseconds of silence before the clip starts.
             Offset_SampleProvider.DelayBy = TimeSpan.FromMilliseconds(audioInfo.Delay);
 
-            pitchDelta = 1;
-            tempoDelta = 1;
-
-            if (midiNoteNumber < 0 || sampleButton.ConstantPitch)
+            lock (mixer.MixerInputs)
             {
-                // Set the midiNoteNumber to the BaseMidiNote
-                midiNoteNumber = sampleButton.MIDIBaseNoteNumber;
+                pitchDelta = 1;
+                tempoDelta = 1;
+
+                if (midiNoteNumber < 0 || sampleButton.ConstantPitch)
+                {
+                    // Set the midiNoteNumber to the BaseMidiNote
+                    midiNoteNumber = sampleButton.MIDIBaseNoteNumber;
+                }
+
+                // Cents
+                pitchDelta = cent * Math.Pow(cent, (((midiNoteNumber - sampleButton.MIDIBaseNoteNumber) * 100) + audioInfo.Pitch - 1f));
+                tempoDelta = cent * Math.Pow(cent, (((sampleButton.MIDIBaseNoteNumber - midiNoteNumber) * 100) - audioInfo.Pitch + 1f));
+
+                varispeedSampleProvider = new VarispeedSampleProvider(Offset_SampleProvider, 100, new SoundTouchProfile(false, true, true));
+                varispeedSampleProvider.PlaybackPitch = (float)pitchDelta;
+                varispeedSampleProvider.PlaybackTempo = (float)tempoDelta;
+
+                // Volume Provider
+                volumeProvider = new VolumeSampleProvider(varispeedSampleProvider) { Volume = audioInfo.Volume };
+
+                // Convert the sound to mono or stereo
+                if (audioInfo.IsMono)
+                {
+                    panningSampleProvider = new PanningSampleProvider(volumeProvider.ToMono(0.5f, 0.5f)) { Pan = audioInfo.Pan };
+                    // Add the _mixer sampler FINALLY
+                    mixer.AddMixerInput(panningSampleProvider);
+                }
+                else
+                {
+                    stereoSampleProvider = volumeProvider.ToStereo(1, 1);
+                    // Add the _mixer sampler FINALLY
+                    mixer.AddMixerInput(stereoSampleProvider);
+                }
+
+                var mixerInput = new MixerInput
+                {
+                    SampleButtonID = sampleButton.ID,
+                    AudioInfoIndex = audioInfoIndex,
+                    MIDINoteNumber = midiNoteNumber,
+                    PlayCount = playCount
+                };
+
+                if (audioInfo.IsMono)
+                    mixerInput.SampleProvider = panningSampleProvider;
+
+                else
+                    mixerInput.SampleProvider = stereoSampleProvider;
+
+                mixerInputs.Add(mixerInput);
+                // A mark-out, a toggle or a stop leaves the reader short of the end of the file,
+                // where AutoDisposeFileReader would close it, so it is released with the input.
+                inputResources[mixerInput.SampleProvider] = new IDisposable[] { varispeedSampleProvider, reader };
             }
-
-            // Cents
-            pitchDelta = cent * Math.Pow(cent, (((midiNoteNumber - sampleButton.MIDIBaseNoteNumber) * 100) + audioInfo.Pitch - 1f));
-            tempoDelta = cent * Math.Pow(cent, (((sampleButton.MIDIBaseNoteNumber - midiNoteNumber) * 100) - audioInfo.Pitch + 1f));
-
-            varispeedSampleProvider = new VarispeedSampleProvider(Offset_SampleProvider, 100, new SoundTouchProfile(false, true, true));
-            varispeedSampleProvider.PlaybackPitch = (float)pitchDelta;
-            varispeedSampleProvider.PlaybackTempo = (float)tempoDelta;
-
-            // Volume Provider
-            volumeProvider = new VolumeSampleProvider(varispeedSampleProvider) { Volume = audioInfo.Volume };
-
-            // Convert the sound to mono or stereo
-            if (audioInfo.IsMono)
-            {
-                panningSampleProvider = new PanningSampleProvider(volumeProvider.ToMono(0.5f, 0.5f)) { Pan = audioInfo.Pan };
-                // Add the _mixer sampler FINALLY
-                mixer.AddMixerInput(panningSampleProvider);
-            }
-            else
-            {
-                stereoSampleProvider = volumeProvider.ToStereo(1, 1);
-                // Add the _mixer sampler FINALLY
-                mixer.AddMixerInput(stereoSampleProvider);
-            }
-
-            var mixerInput = new MixerInput
-            {
-                SampleButtonID = sampleButton.ID,
-                AudioInfoIndex = audioInfoIndex,
-                MIDINoteNumber = midiNoteNumber,
-                PlayCount = playCount
-            };
-
-            if (audioInfo.IsMono)
-                mixerInput.SampleProvider = panningSampleProvider;
-
-            else
-                mixerInput.SampleProvider = stereoSampleProvider;
-
-            mixerInputs.Add(mixerInput);
         }
 
         /// <summary>
         /// Runs when the mixer reports that an input has finished, and matches the finished
         /// provider to its MixerInput. If the button still has other inputs, the entry is simply
         /// dropped, so looping and status changes happen only when a button's last input ends.
+        /// It runs on the audio thread inside the mixer's read, which holds the lock on
+        /// mixer.MixerInputs throughout.
         /// </summary>
         private void OnPlaybackStopped(object sender, SampleProviderEventArgs e)
         {
             try
             {
+                ReleaseInput(e.SampleProvider);
+
                 var mixerInput = mixerInputs.FirstOrDefault(x => x.SampleProvider == e.SampleProvider);
 
                 // IF we have another audioinfo item with the same sampleID, do NOT update the status of the sample button
@@ -467,15 +516,19 @@ namespace SamplePlayer.Services.AudioPlaybackServices
 
             if (originator == "MIDI" && sampleButton.PlayMode_MIDI == (int)PLAY_MODE.TOGGLE_PLAY_STOP)
             {
-                // Should stop the already playing sample. If any are playing
-                var mixerInputItems = mixerInputs.FindAll(x => x.SampleButtonID == sampleButton.ID);
-
-                if (mixerInputItems.Count > 0)
+                lock (mixer.MixerInputs)
                 {
-                    foreach (var mixerInput in mixerInputItems)
+                    // Should stop the already playing sample. If any are playing
+                    var mixerInputItems = mixerInputs.FindAll(x => x.SampleButtonID == sampleButton.ID);
+
+                    if (mixerInputItems.Count > 0)
                     {
-                        mixer.RemoveMixerInput(mixerInput.SampleProvider);
-                        mixerInputs.Remove(mixerInput);
+                        foreach (var mixerInput in mixerInputItems)
+                        {
+                            mixer.RemoveMixerInput(mixerInput.SampleProvider);
+                            mixerInputs.Remove(mixerInput);
+                            ReleaseInput(mixerInput.SampleProvider);
+                        }
                     }
                 }
 
@@ -497,19 +550,23 @@ namespace SamplePlayer.Services.AudioPlaybackServices
             if (sampleButton == null)
                 return "";
 
-            var mixerInputItems = mixerInputs.FindAll(x => x.SampleButtonID != sampleButton.ID);
-
-            if (mixerInputItems.Count > 0)
+            lock (mixer.MixerInputs)
             {
-                foreach (var mixerInput in mixerInputItems)
-                {
-                    mixer.RemoveMixerInput(mixerInput.SampleProvider);
-                    mixerInputs.Remove(mixerInput);
+                var mixerInputItems = mixerInputs.FindAll(x => x.SampleButtonID != sampleButton.ID);
 
-                    foreach (var s_button in _sampleButtons)
+                if (mixerInputItems.Count > 0)
+                {
+                    foreach (var mixerInput in mixerInputItems)
                     {
-                        if (s_button.ID == mixerInput.SampleButtonID)
-                            s_button.Status = (int)SAMPLE_BUTTON_STATUS.COMPLETE;
+                        mixer.RemoveMixerInput(mixerInput.SampleProvider);
+                        mixerInputs.Remove(mixerInput);
+                        ReleaseInput(mixerInput.SampleProvider);
+
+                        foreach (var s_button in _sampleButtons)
+                        {
+                            if (s_button.ID == mixerInput.SampleButtonID)
+                                s_button.Status = (int)SAMPLE_BUTTON_STATUS.COMPLETE;
+                        }
                     }
                 }
             }
@@ -523,12 +580,33 @@ namespace SamplePlayer.Services.AudioPlaybackServices
         /// </summary>
         public void PanicStop()
         {
-            mixerInputs.Clear();
-            mixer.RemoveAllMixerInputs();
+            lock (mixer.MixerInputs)
+            {
+                foreach (var mixerInput in mixerInputs)
+                    ReleaseInput(mixerInput.SampleProvider);
+
+                mixerInputs.Clear();
+                mixer.RemoveAllMixerInputs();
+            }
 
             foreach (SampleButton sampleButton in _sampleButtons)
             {
                 sampleButton.Status = (int)SAMPLE_BUTTON_STATUS.COMPLETE;
+            }
+        }
+
+        /// <summary>
+        /// Disposes what an input that has left the mixer still holds open. Callers hold the lock
+        /// on mixer.MixerInputs, so the audio thread is not reading that input at the time.
+        /// </summary>
+        private void ReleaseInput(ISampleProvider sampleProvider)
+        {
+            if (inputResources.TryGetValue(sampleProvider, out IDisposable[] resources))
+            {
+                foreach (IDisposable resource in resources)
+                    resource.Dispose();
+
+                inputResources.Remove(sampleProvider);
             }
         }
         #endregion PLAY

@@ -1,8 +1,9 @@
 /*
- * Plays an audio file through the selected sound card, using either an ASIO output opened once by
+ * Plays an audio file through the selected sound card, using either an ASIO output reopened by
  * driver name or a WASAPI output rebuilt for each file, and publishes the total and elapsed time
  * over the default messenger. The constructor reads the selected card, which fixes the driver type
- * for the object's lifetime. Play runs CallDispose, then PrepareToPlay, then starts the output.
+ * for the object's lifetime. Play runs CallDispose, then PrepareToPlay, then starts the output if
+ * the prepare succeeded.
  * PrepareToPlay opens the reader, optionally trims it to a mark-in/mark-out segment, hooks
  * PlaybackStopped and starts a 100 ms position timer. When playback ends, OnPlaybackStopped
  * releases the reader and outputs and sends a zero elapsed time.
@@ -39,6 +40,11 @@ namespace SamplePlayer.Services.AudioPlaybackServices
         private SOUNDCARD_DRIVER_TYPE _driverType = SOUNDCARD_DRIVER_TYPE.WASAPI;
         private WasapiOut wasapiOut;
         private AsioOut asioOut;
+        /// <summary>
+        /// An AsioOut can be initialised only once, so PrepareToPlay opens a new one on this
+        /// driver for each file.
+        /// </summary>
+        private string asioDriverName;
         private AudioFileReader reader;
 
         private DispatcherTimer tmrPosition;
@@ -64,9 +70,9 @@ namespace SamplePlayer.Services.AudioPlaybackServices
 
         #region Methods
         /// <summary>
-        /// For ASIO the output object is created here once; for WASAPI only the device is resolved,
-        /// and the output is built later per file. On failure the error is shown and the field
-        /// stays unset.
+        /// For ASIO the output object is created here to open the driver, and its name is kept for
+        /// the output built per file; for WASAPI only the device is resolved, and the output is
+        /// built later per file. On failure the error is shown and the field stays unset.
         /// </summary>
         private void InitSoundcard(Soundcard soundcard)
         {
@@ -76,6 +82,7 @@ namespace SamplePlayer.Services.AudioPlaybackServices
             {
                 try
                 {
+                    asioDriverName = soundcard.Name;
                     asioOut = new AsioOut(soundcard.Name);
                 }
                 catch (Exception exp)
@@ -100,9 +107,9 @@ namespace SamplePlayer.Services.AudioPlaybackServices
         /// <summary>
         /// markIn and markOut are milliseconds, and a negative value means the start or end of the
         /// file. Nothing plays here; Play calls this method and then starts the output. Any
-        /// exception is shown to the user and leaves the player uninitialised.
+        /// exception is shown to the user, leaves the player uninitialised and returns false.
         /// </summary>
-        public void PrepareToPlay(string fileName, double markIn, double markOut, bool isAudition)
+        public bool PrepareToPlay(string fileName, double markIn, double markOut, bool isAudition)
         {
             //initialize the NAudio reader and player
             try
@@ -111,6 +118,7 @@ namespace SamplePlayer.Services.AudioPlaybackServices
 
                 if (_driverType == SOUNDCARD_DRIVER_TYPE.ASIO)
                 {
+                    asioOut = new AsioOut(asioDriverName);
                     asioOut.PlaybackStopped += new EventHandler<StoppedEventArgs>(OnPlaybackStopped);
                 }
                 else if (_driverType == SOUNDCARD_DRIVER_TYPE.WASAPI)
@@ -193,23 +201,26 @@ namespace SamplePlayer.Services.AudioPlaybackServices
                         wasapiOut.Init(reader);
                     }
                 }
+                return true;
             }
             catch (Exception e)
             {
                 MessageBox.Show("Error preparing file.\n\n" + e.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                return false;
             }
         }
 
         /// <summary>
         /// PrepareToPlay runs CallDispose again, so the previous file's reader and outputs are
-        /// released before the new ones are opened.
+        /// released before the new ones are opened. If it fails, nothing is started.
         /// </summary>
         public void Play(string fileName, double markIn, double markOut, bool isAudition)
         {
             //clear resources and start the player
             CallDispose();
 
-            PrepareToPlay(fileName, markIn, markOut, isAudition);
+            if (!PrepareToPlay(fileName, markIn, markOut, isAudition))
+                return;
             if (_driverType == SOUNDCARD_DRIVER_TYPE.ASIO)
             {
                 asioOut.Play();
@@ -360,6 +371,8 @@ namespace SamplePlayer.Services.AudioPlaybackServices
         /// <summary>
         /// Releases the per-file resources but keeps the timer and device. Handlers are unhooked
         /// before each output is disposed, so that output no longer notifies OnPlaybackStopped.
+        /// The disposed AsioOut is cleared, since its Stop and Pause fail once its driver is
+        /// released, so Stop and Pause return early until the next file is prepared.
         /// </summary>
         public void CallDispose()
         {
@@ -376,6 +389,7 @@ namespace SamplePlayer.Services.AudioPlaybackServices
             {
                 asioOut.PlaybackStopped -= OnPlaybackStopped;
                 asioOut.Dispose();
+                asioOut = null;
             }
         }
 

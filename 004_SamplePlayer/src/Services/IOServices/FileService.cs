@@ -48,8 +48,8 @@ namespace SamplePlayer.Services.IOServices
             if (Path.GetFileName(strFolderPath).StartsWith("~") == false)
                 return;
 
-            //get the file path without the tilde
-            var strNewFilePath = strFolderPath.Replace("~", "");
+            //get the file path without the tilde at the start of the file name
+            var strNewFilePath = Path.Combine(Path.GetDirectoryName(strFolderPath), Path.GetFileName(strFolderPath).Substring(1));
 
             //if this file currently exists in the sample folder,
             //then the recording was already added when the recording was initially opened

@@ -145,7 +145,9 @@ namespace SamplePlayer.Services.MIIDIServices
                 {
                     try
                     {
-                        NoteOnEvent noteOnEvent = (NoteOnEvent)e.MidiEvent;
+                        // NAudio reads a note-on with velocity 0 as a plain NoteEvent, not a
+                        // NoteOnEvent, so it is taken as a NoteEvent here.
+                        NoteEvent noteOnEvent = (NoteEvent)e.MidiEvent;
 
                         // A note-on with velocity 0 is treated as a note-off, the usual MIDI
                         // shorthand.
@@ -169,11 +171,10 @@ namespace SamplePlayer.Services.MIIDIServices
                                 Messenger.Default.Send(noteOffRequest);
                             }
                         }
-                        // Rebuilds the note name from its first letter and first digit, lowering
-                        // the octave by one, so a name of C5 is shown as C4. A name whose second
-                        // character is not a digit makes int.Parse throw, and the catch below
-                        // reports the exception text instead.
-                        midiReportMessage = "Note On - Channel: " + noteOnEvent.Channel + " Number: " + noteOnEvent.NoteNumber + " " + noteOnEvent.NoteName.Substring(0, 1) + (int.Parse(noteOnEvent.NoteName.Substring(1, 1)) - 1).ToString() + " Velocity: " + noteOnEvent.Velocity;
+                        // Rebuilds the note name from its letters and sharp sign, with the octave
+                        // taken from the note number and lowered by one, so a name of C5 is shown
+                        // as C4 and C#5 as C#4.
+                        midiReportMessage = "Note On - Channel: " + noteOnEvent.Channel + " Number: " + noteOnEvent.NoteNumber + " " + noteOnEvent.NoteName.TrimEnd("0123456789".ToCharArray()) + (noteOnEvent.NoteNumber / 12 - 1).ToString() + " Velocity: " + noteOnEvent.Velocity;
                     }
                     catch (Exception ex)
                     {
@@ -189,9 +190,9 @@ namespace SamplePlayer.Services.MIIDIServices
                     try
                     {
                         NoteEvent noteOffEvent = (NoteEvent)e.MidiEvent;
-                        // Only note-offs with a nonzero release velocity send a stop request. The
+                        // Every note-off sends a stop request, whatever its release velocity. The
                         // same zero-based channel rule as for note-on applies.
-                        if (noteOffEvent.Velocity > 0 && _midiMap[noteOffEvent.NoteNumber] != null)
+                        if (_midiMap[noteOffEvent.NoteNumber] != null)
                         {
                             if (_midiMap[noteOffEvent.NoteNumber].Channel == noteOffEvent.Channel - 1)
                             {
@@ -199,7 +200,7 @@ namespace SamplePlayer.Services.MIIDIServices
                                 Messenger.Default.Send(noteOffRequest);
                             }
                         }
-                        midiReportMessage = "Note Off - Channel: " + noteOffEvent.Channel + " Number: " + noteOffEvent.NoteNumber + " " + noteOffEvent.NoteName.Substring(0, 1) + (int.Parse(noteOffEvent.NoteName.Substring(1, 1)) - 1).ToString();
+                        midiReportMessage = "Note Off - Channel: " + noteOffEvent.Channel + " Number: " + noteOffEvent.NoteNumber + " " + noteOffEvent.NoteName.TrimEnd("0123456789".ToCharArray()) + (noteOffEvent.NoteNumber / 12 - 1).ToString();
                     }
                     catch (Exception ex)
                     {
