@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
 using DAL;
 using GalaSoft.MvvmLight.Messaging;
@@ -12,8 +15,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Tests of the issue 6 mends whose jobs run under Mono. The other mends sit in code that
-    /// needs WPF (PresentationFramework), which Mono cannot load.
+    /// Tests of the slip mends whose jobs run under Mono. The other mends sit in code that needs
+    /// WPF (PresentationFramework), which Mono cannot load.
     /// </summary>
     public class SlipTests
     {
@@ -60,6 +63,76 @@ namespace Tests
 
             Assert.NotNull(sent);
             Assert.Equal("Record New Mode", sent.Mode);
+        }
+
+        [Fact]
+        public void BankSetup_DecrementFromTheFirstBankNumber_StaysAtOne()
+        {
+            var vm = new BankSetupViewModel { BankNumber = 1 };
+            try
+            {
+                vm.CmdBankNumberDecrement.Execute(null);
+            }
+            finally { Messenger.Default.Unregister(vm); }
+
+            // The number is shown one-based, and save stores it less one, so 0 would store -1.
+            Assert.Equal(1, vm.BankNumber);
+        }
+
+        [Fact]
+        public void AudioInfoSetup_SavingAnUnchangedSampleWithADottedName_KeepsItsPath()
+        {
+            string location = Path.Combine(Path.GetTempPath(), "kick.v2.wav");
+            var pad = new SampleButton(1) { AudioInfo = new[] { new AudioInfo { SampleFileLocation = location } } };
+            var sent = new List<object>();
+            Messenger.Default.Register<object>(this, true, m => sent.Add(m));
+            var vm = new AudioInfoSetupViewModel();
+            try
+            {
+                Send("InitAudioInfoSetupMessage", pad, 1L, false);
+                vm.CmdSave.Execute(null);
+            }
+            finally { Messenger.Default.Unregister(vm); Messenger.Default.Unregister(this); }
+
+            object closed = Assert.Single(sent, m => m.GetType().Name == "AudioInfoSetupWindowClosedMessage");
+            var saved = (AudioInfo[])closed.GetType().GetProperty("AudioInfos").GetValue(closed);
+            Assert.Equal(location, Assert.Single(saved).SampleFileLocation);
+        }
+
+        [Fact]
+        public void SampleButtonSetup_PackagesFromThePackageEditor_ReachTheWorkingButton()
+        {
+            var sent = new List<object>();
+            Messenger.Default.Register<object>(this, true, m => sent.Add(m));
+            var vm = new SampleButtonSetupViewModel();
+            // OnMessageReceived_InitSetup, which builds the working button, needs WPF (MessageBox,
+            // KeyInterop), so the button it builds for a new pad is put in place here.
+            typeof(SampleButtonSetupViewModel).GetField("_sampleButton", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(vm, new SampleButton(1));
+            var edited = new[] { new MIDITransmitPackage { ID = 7 } };
+            try
+            {
+                Send("MIDITransmitPackageSetupWindowClosedMessage", (object)edited);
+                // The transmit info window is opened with the working button, the one that is saved.
+                vm.CmdEditMIDITransmitPackage.Execute(null);
+            }
+            finally { Messenger.Default.Unregister(vm); Messenger.Default.Unregister(this); }
+
+            object open = Assert.Single(sent, m => m.GetType().Name == "OpenWindowDialogMessage");
+            var working = (SampleButton)open.GetType().GetProperty("Obj").GetValue(open);
+            Assert.Same(edited, working.MIDITransmitPackage);
+        }
+
+        /// <summary>
+        /// Sends one of the program's internal setup messages, built from its constructor
+        /// arguments, under its own type as the program's senders do.
+        /// </summary>
+        private static void Send(string messageName, params object[] args)
+        {
+            Type type = typeof(SampleButtonSetupViewModel).Assembly.GetType("SamplePlayer.Messages.SetupMessages." + messageName);
+            object message = Activator.CreateInstance(type, args);
+            typeof(IMessenger).GetMethods().Single(m => m.Name == "Send" && m.GetParameters().Length == 1 && m.GetGenericArguments().Length == 1)
+                .MakeGenericMethod(type).Invoke(Messenger.Default, new[] { message });
         }
     }
 

@@ -478,8 +478,11 @@ namespace SamplePlayer.ViewModels.ButtonPanel
 			// clears SelectedPreset through OnSelectedBankChanged.
 			Bank placeholderForSelectedBank = this.SelectedBank;
 			Preset placeholderForSelectedPreset = this.SelectedPreset;
-			// The new list is in the order the bank service returns; no sort is applied here.
+			// The new list is in the order the bank service returns; no sort is applied here. The
+			// keyboard queue is rebuilt from it in BankNumber order, so added banks can be reached
+			// and deleted ones are dropped.
 			this.Banks = this.bankService.GetBanks();
+			this.banksQueue = new ObservableCollection<Bank>(this.Banks.OrderBy(x => x.BankNumber).ToList());
 			if (this.Banks != null && placeholderForSelectedBank != null)
 			{
 				// If no reloaded bank has the old ID, SelectedBank keeps the old object.
@@ -643,6 +646,14 @@ namespace SamplePlayer.ViewModels.ButtonPanel
 			{
 				OpenWindowDialogMessage message = new OpenWindowDialogMessage(obj.MenuCommand, -1, 0);
 				Messenger.Default.Send<OpenWindowDialogMessage>(message);
+				return;
+			}
+
+			// Both preset windows open on the selected bank, so without one only an error box is
+			// shown, as ShowPresetSetupView does.
+			if ((obj.MenuCommand == "PresetSetupWindow" || obj.MenuCommand == "PresetsWindow") && this.SelectedBank == null)
+			{
+				MessageBox.Show("No 'Bank' selected.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
 				return;
 			}
 

@@ -201,9 +201,13 @@ namespace SamplePlayer.ViewModels.PresetViewModels
             // bank's presets whether or not a Banks entry matched.
             Presets = presetService.GetPresets(bankID, false);
 
-            // Renumbering reads the MIDI map of SelectedBank, so it relies on the loop above
-            // having selected a bank.
-            UpdatePresetsMIDINumbers();
+            // Renumbering reads the MIDI map of SelectedBank, so it runs only when the loop above
+            // selected a bank; otherwise the presets keep the program numbers they were loaded
+            // with.
+            if (SelectedBank != null)
+            {
+                UpdatePresetsMIDINumbers();
+            }
         }
 
         private void OnMessageReceived_Edit(PresetItemDoubleClickMessage obj)

@@ -112,6 +112,8 @@ namespace SamplePlayer.ViewModels.Setup
             {
                 bankNumber = value;
                 RaisePropertyChanged(() => BankNumber);
+                CmdBankNumberIncrement.RaiseCanExecuteChanged();
+                CmdBankNumberDecrement.RaiseCanExecuteChanged();
             }
         }
 
@@ -189,12 +191,12 @@ namespace SamplePlayer.ViewModels.Setup
             CmdBankNumberIncrement = new RelayCommand(() =>
             {
                 IncrementBankNumber();
-            }, CanIncrement());
+            }, () => CanIncrement());
 
             CmdBankNumberDecrement = new RelayCommand(() =>
             {
                 DecrementBankNumber();
-            }, CanDecrement());
+            }, () => CanDecrement());
         }
 
         private void LoadServices()
@@ -239,10 +241,10 @@ namespace SamplePlayer.ViewModels.Setup
 
                 bool isTaken = false;
 
-                // Scans 1 to 16384 for the first number no existing bank uses, e.g. taken numbers
-                // {1, 2, 4} give 3; if every number is taken, BankNumber stays as the new Bank set
-                // it.
-                for (int i = 1; i <= 16384; i++)
+                // Scans the stored numbers 0 to 16383 (shown as 1 to 16384) for the first one no
+                // existing bank uses, e.g. taken numbers {0, 1, 3} give 2; if every number is
+                // taken, BankNumber stays as the new Bank set it.
+                for (int i = 0; i < 16384; i++)
                 {
                     isTaken = false;
                     foreach (Bank b in banks)
@@ -367,17 +369,17 @@ namespace SamplePlayer.ViewModels.Setup
 
         private bool CanDecrement()
         {
-            if (BankNumber <= 0)
+            if (BankNumber <= 1)
                 return false;
             return true;
         }
 
         private void DecrementBankNumber()
         {
-            // Mirrors the increment by clamping at 0.
-            if (bankNumber <= 0)
+            // Mirrors the increment by clamping at 1, the lowest displayed number (stored 0).
+            if (bankNumber <= 1)
             {
-                BankNumber = 0;
+                BankNumber = 1;
                 return;
             }
             BankNumber = BankNumber - 1;

@@ -235,10 +235,11 @@ namespace SamplePlayer.ViewModels.Setup {
 
                 IsInEditMode = false;
 
-                // Scans 1 to 128 and takes the first number that no stored preset uses; for
-                // example, stored numbers 1, 2 and 4 give 3. If every number is taken, the loop
-                // ends without assigning, and the new Preset keeps its initial number.
-                for (int i = 1; i < 129; i++) {
+                // Scans the stored numbers 0 to 127 (shown as 1 to 128) and takes the first one
+                // that no stored preset uses; for example, stored numbers 0, 1 and 3 give 2. If
+                // every number is taken, the loop ends without assigning, and the new Preset keeps
+                // its initial number.
+                for (int i = 0; i < 128; i++) {
                     isUsed = false;
 
                     foreach (var item in presets) {

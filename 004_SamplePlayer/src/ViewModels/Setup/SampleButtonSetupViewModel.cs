@@ -148,10 +148,11 @@ namespace SamplePlayer.ViewModels.Setup
             {
                 sampleLocation = value;
                 RaisePropertyChanged(() => SampleLocation);
-                // Renaming only happens once initialization is over and CustomName already holds
-                // text. It then follows the chosen file, so "C:\Samples\Kick.wav" makes the name
-                // "Kick". A path with no file part gives an empty name, which is ignored.
-                if (!string.IsNullOrEmpty(CustomName) || CustomName == "Sample")
+                // Renaming only happens once initialization is over and CustomName is empty or
+                // still the default "Sample", so a name the user typed is kept. It then follows the
+                // chosen file, so "C:\Samples\Kick.wav" makes the name "Kick". A path with no
+                // file part gives an empty name, which is ignored.
+                if (string.IsNullOrEmpty(CustomName) || CustomName == "Sample")
                 {
                     if (!OnStartup)
                     {
@@ -868,14 +869,16 @@ namespace SamplePlayer.ViewModels.Setup
             Messenger.Default.Send(closeMessage);
         }
         /// <summary>
-        /// A null package from the editor keeps the current list; any other result replaces it. The
-        /// editor window is closed in both cases.
+        /// A null package from the editor keeps the current list; any other result replaces it, on
+        /// the working button too, so SaveAndCloseWindow stores it. The editor window is closed in
+        /// both cases.
         /// </summary>
         private void OnMessageReceived_CloseMIDITransmitPackageSetupWindow(MIDITransmitPackageSetupWindowClosedMessage obj)
         {
             if (obj.MIDITransmitPackage != null)
             {
                 MIDITransmitPackage = obj.MIDITransmitPackage;
+                _sampleButton.MIDITransmitPackage = obj.MIDITransmitPackage;
             }
             var closeMessage = new CloseWindowDialogMessage("MIDITransmitPackageSetupWindow");
             Messenger.Default.Send(closeMessage);
