@@ -228,12 +228,12 @@ namespace SamplePlayer.ViewModels.Setup
                 {
                     audioInfos[i] = AudioInfos[i];
                     var ext = Path.GetExtension(audioInfos[i].SampleFileLocation);
-                    var fileName = audioInfos[i].SampleFileName;
+                    // A name left as loaded is already without its extension and is kept whole.
+                    var fileName = audioInfos[i].SampleFileName == Path.GetFileNameWithoutExtension(audioInfos[i].SampleFileLocation) ? audioInfos[i].SampleFileName : Path.GetFileNameWithoutExtension(audioInfos[i].SampleFileName);
                     // Rebuilds the path from the edited directory and name, keeping the old
-                    // extension. The name is held without its extension (init, browse and update
-                    // strip it), so it is used as it is: samples\kick.v2.wav with the name
-                    // changed to snare becomes samples\snare.wav, and kept as kick.v2 stays
-                    // samples\kick.v2.wav.
+                    // extension and dropping any the name carries: samples\kick.wav with the name
+                    // changed to snare.mp3 becomes samples\snare.wav, and samples\kick.v2.wav with
+                    // the name kept as kick.v2 stays samples\kick.v2.wav.
                     audioInfos[i].SampleFileLocation = Path.Combine(audioInfos[i].SampleFileDirectory, fileName) + ext;
                 }
             }
