@@ -4,7 +4,8 @@
  * the record window in playback mode. An InitAudioImportMessage must arrive before import, since
  * it supplies the AudioInfo that import fills in and, when none is given, the preset ID to pass
  * on. The Import command stays disabled until source, name and target all hold non-blank text, and
- * the source, name and target setters refresh that state. Closing and cleanup are both driven by messages.
+ * the source, name and target setters refresh that state. Closing and cleanup are both driven by
+ * messages.
  */
 using SamplePlayer.Messages.AudioMessages;
 using SamplePlayer.Messages.AudioMessages.AudioRecordWindowMessages;
