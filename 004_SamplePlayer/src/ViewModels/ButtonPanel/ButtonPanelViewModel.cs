@@ -267,9 +267,9 @@ namespace SamplePlayer.ViewModels.ButtonPanel
                     // stays as loaded.
                     if (sampleButton.AudioInfo.Length > 0 && sampleButton.PlayDuration > 0)
                     {
-                        if (sampleButton.Status == 3)
+                        if (sampleButton.Status == (int)SAMPLE_BUTTON_STATUS.NOT_PLAYED)
                         {
-                            sampleButton.Status = 5;
+                            sampleButton.Status = (int)SAMPLE_BUTTON_STATUS.STANDBY;
                         }
                     }
                 }
@@ -811,15 +811,15 @@ namespace SamplePlayer.ViewModels.ButtonPanel
                     // starts the linked button with the same MIDI note number, 2 removes the
                     // linked button from the mixer, and 3 removes everything except the clicked
                     // button.
-                    if (info.Command == 1)
+                    if (info.Command == (int)SAMPLE_BUTTON_COMMAND.PLAY)
                     {
                         audioPlaybackManagerService.AddAudioToMixer(info.SampleButton, obj.MIDINoteNumber);
                     }
-                    else if (info.Command == 2)
+                    else if (info.Command == (int)SAMPLE_BUTTON_COMMAND.STOP)
                     {
                         audioPlaybackManagerService.RemoveAudioFromMixer(info.SampleButton, "MIDI");
                     }
-                    else if (info.Command == 3)
+                    else if (info.Command == (int)SAMPLE_BUTTON_COMMAND.STOP_ALL)
                     {
                         audioPlaybackManagerService.RemoveAudioFromMixerExcept(obj.SampleButton);
                     }
@@ -1014,7 +1014,7 @@ namespace SamplePlayer.ViewModels.ButtonPanel
                     // load Linked Commands Sample Buttons (probably only going to be 1)
                     foreach (SampleButtonCommandInfo info in sampleButton.SampleButtonCommandInfo)
                     {
-                        if (info.Command == 1)
+                        if (info.Command == (int)SAMPLE_BUTTON_COMMAND.PLAY)
                         {
                             sampleButtonsToLoad.Add(sampleButtonService.GetSampleButtonByID(info.SampleButtonID, preset.ID));
                         }

@@ -706,11 +706,11 @@ namespace SamplePlayer.ViewModels.Setup
             SelectedLoopMode = LoopModes.FirstOrDefault(x => x.Index == _sampleButton.Loop);
             // Loop value 2 shows "∞" and value 3 shows the stored count. Any other mode shows an
             // empty entry, which SaveAndCloseWindow stores as LoopX -1.
-            if (_sampleButton.Loop == 2)
+            if (_sampleButton.Loop == (int)Enums.LOOP_MODE.ON)
             {
                 SelectedLoopX = "∞";
             }
-            else if (_sampleButton.Loop == 3)
+            else if (_sampleButton.Loop == (int)Enums.LOOP_MODE.LOOP_COUNT)
             {
                 SelectedLoopX = _sampleButton.LoopX.ToString();
             }
