@@ -156,10 +156,10 @@ namespace SamplePlayer.ViewModels.Setup
                 {
                     if (!OnStartup)
                     {
-                        var x = Path.GetFileNameWithoutExtension(sampleLocation);
-                        if (!string.IsNullOrEmpty(x))
+                        var fileName = Path.GetFileNameWithoutExtension(sampleLocation);
+                        if (!string.IsNullOrEmpty(fileName))
                         {
-                            CustomName = x;
+                            CustomName = fileName;
                         }
                     }
                 }
@@ -565,7 +565,7 @@ namespace SamplePlayer.ViewModels.Setup
             }
 
             // Twelve note names, starting at C, for the octave naming below.
-            string[] alphabet = { "C", "C#", "D", "D#", "E", "F", "F#", "G", "G#", "A", "A#", "B", };
+            string[] noteNames = { "C", "C#", "D", "D#", "E", "F", "F#", "G", "G#", "A", "A#", "B", };
 
             // One pass builds three lists of 128: button numbers 1 to 128, loop counts "1" to
             // "128", and MIDI notes 0 to 127.
@@ -573,14 +573,14 @@ namespace SamplePlayer.ViewModels.Setup
             {
                 SampleButtonNumbers.Add(x + 1);
                 LoopX.Add((x + 1).ToString());
-                var m = new MIDINoteNumber();
+                var noteNumber = new MIDINoteNumber();
                 // The name is the pitch class plus the octave, counted from -1. Note 0 gives "C
                 // -1", note 60 gives "C 4" (60 % 12 = 0, 60 / 12 - 1 = 4), and note 69 gives "A
                 // 4".
-                m.Key = alphabet[x % 12] + " " + (((x / 12) - 1));
-                m.Name = x.ToString();
-                m.Number = x;
-                MIDINoteNumbers.Add(m);
+                noteNumber.Key = noteNames[x % 12] + " " + (((x / 12) - 1));
+                noteNumber.Name = x.ToString();
+                noteNumber.Number = x;
+                MIDINoteNumbers.Add(noteNumber);
             }
         }
 
@@ -613,20 +613,20 @@ namespace SamplePlayer.ViewModels.Setup
         /// </summary>
         private void OpenAudioInfoWindow()
         {
-            var closeMessage = new OpenWindowDialogMessage("AudioInfoSetupWindow", _sampleButton, presetID);
-            Messenger.Default.Send(closeMessage);
+            var openMessage = new OpenWindowDialogMessage("AudioInfoSetupWindow", _sampleButton, presetID);
+            Messenger.Default.Send(openMessage);
         }
 
         private void OpenSampleButtonCommandInfoWindow()
         {
-            var closeMessage = new OpenWindowDialogMessage("SampleButtonCommandInfoSetupWindow", _sampleButton, presetID);
-            Messenger.Default.Send(closeMessage);
+            var openMessage = new OpenWindowDialogMessage("SampleButtonCommandInfoSetupWindow", _sampleButton, presetID);
+            Messenger.Default.Send(openMessage);
         }
 
         private void OpenMIDITransmitInfoWindow()
         {
-            var closeMessage = new OpenWindowDialogMessage("MIDITransmitInfoSetupWindow", _sampleButton, presetID);
-            Messenger.Default.Send(closeMessage);
+            var openMessage = new OpenWindowDialogMessage("MIDITransmitInfoSetupWindow", _sampleButton, presetID);
+            Messenger.Default.Send(openMessage);
         }
 
         #endregion
@@ -786,9 +786,9 @@ namespace SamplePlayer.ViewModels.Setup
             try
             {
                 var payload = new ObservableCollection<object>();
-                foreach(var x in MIDITransmitPackage)
+                foreach(var package in MIDITransmitPackage)
                 {
-                    payload.Add(x);
+                    payload.Add(package);
                 }
 
                 var openWindow = new OpenWindowDialogMessage("MIDITransmitPackageSetupWindow", payload);
@@ -946,9 +946,9 @@ namespace SamplePlayer.ViewModels.Setup
 
             // A numeric entry such as "4" becomes LoopX 4; "∞" or an empty entry fails to parse
             // and becomes -1.
-            if (int.TryParse(SelectedLoopX, out var x))
+            if (int.TryParse(SelectedLoopX, out var loopCount))
             {
-                sampleButton.LoopX = x;
+                sampleButton.LoopX = loopCount;
             }
             else
             {
@@ -963,11 +963,11 @@ namespace SamplePlayer.ViewModels.Setup
             // PlayDuration is the largest PlayDuration among the audio infos, starting from 0.
             // Durations 2.5 and 4 give 4, and no audio infos give 0.
             sampleButton.PlayDuration = 0;
-            foreach (var AI in sampleButton.AudioInfo)
+            foreach (var audioInfo in sampleButton.AudioInfo)
             {
-                if (AI.PlayDuration > sampleButton.PlayDuration)
+                if (audioInfo.PlayDuration > sampleButton.PlayDuration)
                 {
-                    sampleButton.PlayDuration = AI.PlayDuration;
+                    sampleButton.PlayDuration = audioInfo.PlayDuration;
                 }
             }
             // Saved under the preset from the init message; the closed message then uses the ID of
