@@ -134,12 +134,12 @@ namespace SamplePlayer.ViewModels.Setup
 
 		private void OnCommandReceived_AddMIDITransmitInfo()
 		{
-			MIDITransmitPackage mi = new MIDITransmitPackage();
+			MIDITransmitPackage newPackage = new MIDITransmitPackage();
 			// The new entry's Index is one above the largest in use, so on a list indexed 0, 2 it
 			// gets 3. Deleting does not renumber the rest.
-			mi.Index = MIDITransmitInfos.Count == 0 ? 0 : MIDITransmitInfos.Max(x => x.Index) + 1;
+			newPackage.Index = MIDITransmitInfos.Count == 0 ? 0 : MIDITransmitInfos.Max(x => x.Index) + 1;
 
-			MIDITransmitInfos.Add(mi);
+			MIDITransmitInfos.Add(newPackage);
 		}
 
 		private void OnCommandReceived_DeleteMIDITransmitInfo(object index)
@@ -153,11 +153,11 @@ namespace SamplePlayer.ViewModels.Setup
 
 			// Removes the first entry whose Index matches and returns at once. Continuing the
 			// foreach after Remove would throw, because the collection changed during enumeration.
-			foreach (MIDITransmitPackage mi in MIDITransmitInfos)
+			foreach (MIDITransmitPackage package in MIDITransmitInfos)
 			{
-				if (mi.Index == (int)index)
+				if (package.Index == (int)index)
 				{
-					MIDITransmitInfos.Remove(mi);
+					MIDITransmitInfos.Remove(package);
 					return;
 				}
 			}
@@ -168,21 +168,21 @@ namespace SamplePlayer.ViewModels.Setup
 
 		private void OnMessageReceived_InitSetup(InitMIDITransmitInfoSetupMessage obj)
 		{
-			SampleButton sb = obj.Obj as SampleButton;
+			SampleButton sampleButton = obj.Obj as SampleButton;
 			_presetID = obj.ParentID;
 
 			// Without command info the name and list stay empty, and saving then returns an empty
 			// array.
-			if (sb.SampleButtonCommandInfo == null) { return; }
+			if (sampleButton.SampleButtonCommandInfo == null) { return; }
 
-			SampleButtonName = sb.CustomName;
+			SampleButtonName = sampleButton.CustomName;
 
-			for (int i = 0; i < sb.MIDITransmitPackage.Length; i++)
+			for (int i = 0; i < sampleButton.MIDITransmitPackage.Length; i++)
 			{
-				MIDITransmitPackage mi = sb.MIDITransmitPackage[i];
+				MIDITransmitPackage package = sampleButton.MIDITransmitPackage[i];
 				// Numbers entries 0 to n-1 in the button's order so delete can find them by Index.
-				mi.Index = i;
-				MIDITransmitInfos.Add(mi);
+				package.Index = i;
+				MIDITransmitInfos.Add(package);
 			}
 		}
 
@@ -203,17 +203,17 @@ namespace SamplePlayer.ViewModels.Setup
 		{
 			// The array always has the list's length. On cancel it is left unfilled, so two
 			// entries give two nulls with refresh false.
-			MIDITransmitPackage[] mi = new MIDITransmitPackage[MIDITransmitInfos.Count];
+			MIDITransmitPackage[] packages = new MIDITransmitPackage[MIDITransmitInfos.Count];
 
 			if (refresh == true)
 			{
 				for (int i = 0; i < midiTransmitInfos.Count; i++)
 				{
-					mi[i] = MIDITransmitInfos[i];
+					packages[i] = MIDITransmitInfos[i];
 				}
 			}
 
-			MIDITransmitInfoSetupWindowClosedMessage msg = new MIDITransmitInfoSetupWindowClosedMessage(mi, refresh);
+			MIDITransmitInfoSetupWindowClosedMessage msg = new MIDITransmitInfoSetupWindowClosedMessage(packages, refresh);
 			Messenger.Default.Send(msg);
 		}
 
