@@ -121,8 +121,8 @@ namespace SamplePlayer.ViewModels.Setup
 				SelectedPreset = null;
 				if (SelectedBank != null)
 				{
-					PresetService ps = new PresetService();
-					Presets = ps.GetPresets(SelectedBank.ID, false);
+					PresetService presetService = new PresetService();
+					Presets = presetService.GetPresets(SelectedBank.ID, false);
 				}
 			}
 		}
@@ -291,20 +291,20 @@ namespace SamplePlayer.ViewModels.Setup
 			currentPresetID = obj.PresetID;
 			currentBankID = obj.BankID;
 
-			BankService bs = new BankService();
-			Bank r = bs.GetBankByID(currentBankID);
+			BankService bankService = new BankService();
+			Bank bank = bankService.GetBankByID(currentBankID);
 
 
-			PresetService pss = new PresetService();
-			Preset p = pss.GetPresetByID(currentPresetID, currentBankID);
+			PresetService presetService = new PresetService();
+			Preset preset = presetService.GetPresetByID(currentPresetID, currentBankID);
 
 
-			Banks = bs.GetBanks();
-			SelectedBank = r;
+			Banks = bankService.GetBanks();
+			SelectedBank = bank;
 
 
-			Presets = pss.GetPresets(currentBankID, false);
-			SelectedPreset = p;
+			Presets = presetService.GetPresets(currentBankID, false);
+			SelectedPreset = preset;
 
 			// The ignore flag lives in the app settings from the IoC container, not in the MIDI
 			// configs.
@@ -366,12 +366,12 @@ namespace SamplePlayer.ViewModels.Setup
 			midiService.SaveMIDIConfig_In(midiConfig_In);
 			midiService.SaveMIDIConfig_Out(midiConfig_Out);
 
-			MIDIConfig_In_ChangedMessage msg1 = new MIDIConfig_In_ChangedMessage(midiConfig_In);
-			Messenger.Default.Send(msg1);
+			MIDIConfig_In_ChangedMessage configInChanged = new MIDIConfig_In_ChangedMessage(midiConfig_In);
+			Messenger.Default.Send(configInChanged);
 
 
-			MIDIConfig_Out_ChangedMessage msg2 = new MIDIConfig_Out_ChangedMessage(midiConfig_Out);
-			Messenger.Default.Send(msg2);
+			MIDIConfig_Out_ChangedMessage configOutChanged = new MIDIConfig_Out_ChangedMessage(midiConfig_Out);
+			Messenger.Default.Send(configOutChanged);
 
 			IAppSettingsService appSettingsService = SimpleIoc.Default.GetInstance<IAppSettingsService>();
 
@@ -383,8 +383,8 @@ namespace SamplePlayer.ViewModels.Setup
 			appSettingsService.SetAppSettings(appSettings);
 			appSettingsService.SaveAppSettings(appSettings);
 
-			AppSettingsChangedMessage msg3 = new AppSettingsChangedMessage(appSettings);
-			Messenger.Default.Send(msg3);
+			AppSettingsChangedMessage settingsChanged = new AppSettingsChangedMessage(appSettings);
+			Messenger.Default.Send(settingsChanged);
 
 			CloseWindow(true);
 		}
