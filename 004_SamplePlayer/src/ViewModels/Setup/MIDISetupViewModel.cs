@@ -335,16 +335,16 @@ namespace SamplePlayer.ViewModels.Setup
 			Messenger.Default.Send(msg);
 		}
 
-		private void CommandReceived_Map(string WindowToOpen)
+		private void CommandReceived_Map(string windowNameSuffix)
 		{
 			// Builds the window name. "" opens "MIDIMappingSetupWindow", and "Preset" opens
 			// "MIDIMappingSetupWindow_Preset".
-			if (WindowToOpen != "") { WindowToOpen = "_" + WindowToOpen; }
+			if (windowNameSuffix != "") { windowNameSuffix = "_" + windowNameSuffix; }
 
 			long presetID = -1;
 			if (SelectedPreset != null) { presetID = SelectedPreset.ID; }
 
-			OpenWindowDialogMessage msg = new OpenWindowDialogMessage("MIDIMappingSetupWindow" + WindowToOpen, presetID, SelectedBank.ID);
+			OpenWindowDialogMessage msg = new OpenWindowDialogMessage("MIDIMappingSetupWindow" + windowNameSuffix, presetID, SelectedBank.ID);
 			Messenger.Default.Send(msg); 
 		}
 

@@ -201,7 +201,7 @@ namespace SamplePlayer.ViewModels.Setup {
             AvailableSampleButtons.Insert(0, b);
         }
 
-        private void CommandReceived_Map(string WindowToOpen) {
+        private void CommandReceived_Map(string windowNameSuffix) {
             long id = -1;
 
             if (preset != null) {

@@ -770,9 +770,9 @@ namespace SamplePlayer.ViewModels.Setup
         /// <summary>
         /// The suffix is added to the window name, and the message carries the preset ID and -1.
         /// </summary>
-        private void CommandReceived_Map(string WindowToOpen)
+        private void CommandReceived_Map(string windowNameSuffix)
         {
-            var openWindowMessage = new OpenWindowDialogMessage("MIDIMappingSetupWindow" + WindowToOpen, presetID, -1);
+            var openWindowMessage = new OpenWindowDialogMessage("MIDIMappingSetupWindow" + windowNameSuffix, presetID, -1);
             Messenger.Default.Send<OpenWindowDialogMessage>(openWindowMessage);
         }
 
