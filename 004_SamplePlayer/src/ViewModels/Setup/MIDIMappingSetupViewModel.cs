@@ -345,9 +345,9 @@ namespace SamplePlayer.ViewModels.Setup
             notes = midiService.GetMIDIMap(presetID, AvailableSampleButtons);
 
             // Key label is the pitch class plus an octave that starts at -1. For example, 60 gives
-            // note[0] and 60/12-1 = 4, so "C 4"; 0 gives "C -1"; 127 gives 127%12 = 7 and 127/12-1
+            // noteNames[0] and 60/12-1 = 4, so "C 4"; 0 gives "C -1"; 127 gives 127%12 = 7 and 127/12-1
             // = 9, so "G 9".
-            string[] note = new string[] { "C", "C#", "D", "D#", "E", "F", "F#", "G", "G#", "A", "A#", "B" };
+            string[] noteNames = new string[] { "C", "C#", "D", "D#", "E", "F", "F#", "G", "G#", "A", "A#", "B" };
             MIDINoteNumbers = new ObservableCollection<MIDINoteNumber>();
             for (int i = 0; i < 128; i++)
             {
@@ -355,7 +355,7 @@ namespace SamplePlayer.ViewModels.Setup
                 {
                     Index = i,
                     Number = i,
-                    Key = note[i % 12] + " " + ((i / 12) - 1).ToString(),
+                    Key = noteNames[i % 12] + " " + ((i / 12) - 1).ToString(),
                 };
 
                 if (notes[i] == null)
@@ -382,9 +382,9 @@ namespace SamplePlayer.ViewModels.Setup
 
             // Restores the last sort order used for the sample button list; the same setting is
             // written back when the window closes.
-            var s = SimpleIoc.Default.GetInstance<IAppSettingsService>().GetAppSettings();
-            SortByName_SampleButtons = s.LastUsed_SortByName_SampleButtons;
-            if (s.LastUsed_SortByName_SampleButtons)
+            var appSettings = SimpleIoc.Default.GetInstance<IAppSettingsService>().GetAppSettings();
+            SortByName_SampleButtons = appSettings.LastUsed_SortByName_SampleButtons;
+            if (appSettings.LastUsed_SortByName_SampleButtons)
                 AvailableSampleButtons = new ObservableCollection<SampleButton>(AvailableSampleButtons.OrderBy(x => x.CustomName).ToList());            
             else
                 AvailableSampleButtons = new ObservableCollection<SampleButton>(AvailableSampleButtons.OrderBy(x => x.SampleButtonNumber).ToList());
@@ -405,10 +405,10 @@ namespace SamplePlayer.ViewModels.Setup
                 {
                     try
                     {
-                        NoteOnEvent e = (NoteOnEvent)obj.MIDIEvent;
-                        if (e.Velocity > 0)
+                        NoteOnEvent noteOn = (NoteOnEvent)obj.MIDIEvent;
+                        if (noteOn.Velocity > 0)
                         {
-                            NoteOn(e.NoteNumber, e.NoteName, e.Channel);
+                            NoteOn(noteOn.NoteNumber, noteOn.NoteName, noteOn.Channel);
                         }
                     }
                     catch (Exception) { }
@@ -462,27 +462,27 @@ namespace SamplePlayer.ViewModels.Setup
             // the played note.
             if (KeyPlayedFirst > -1 && KeyPlayedIndex == 0 && !IsRangeMode)
             {
-                foreach (var i in MIDINoteNumbers)
+                foreach (var midiNote in MIDINoteNumbers)
                 {
-                    i.IsSelected = false;
-                    if (i.Number == KeyPlayedFirst)
+                    midiNote.IsSelected = false;
+                    if (midiNote.Number == KeyPlayedFirst)
                     {
-                        i.IsSelected = true;
-                        i.SampleButton = SelectedAvailableSampleButton;
-                        i.Name = "(" + ((SelectedAvailableSampleButton.SampleButtonNumber) + 1).ToString() + ") " + SelectedAvailableSampleButton.CustomName;
+                        midiNote.IsSelected = true;
+                        midiNote.SampleButton = SelectedAvailableSampleButton;
+                        midiNote.Name = "(" + ((SelectedAvailableSampleButton.SampleButtonNumber) + 1).ToString() + ") " + SelectedAvailableSampleButton.CustomName;
                     }
                 }
             }
             else if (KeyPlayedFirst > -1 && KeyPlayedSecond > -1 && (KeyPlayedSecond >= KeyPlayedFirst && KeyPlayedIndex == 1))
             {
-                foreach (var i in MIDINoteNumbers)
+                foreach (var midiNote in MIDINoteNumbers)
                 {
-                    i.IsSelected = false;
-                    if (i.Number >= KeyPlayedFirst && i.Number <= KeyPlayedSecond)
+                    midiNote.IsSelected = false;
+                    if (midiNote.Number >= KeyPlayedFirst && midiNote.Number <= KeyPlayedSecond)
                     {
-                        i.IsSelected = true;
-                        i.SampleButton = SelectedAvailableSampleButton;
-                        i.Name = "(" + ((SelectedAvailableSampleButton.SampleButtonNumber) + 1).ToString() + ") " + SelectedAvailableSampleButton.CustomName;
+                        midiNote.IsSelected = true;
+                        midiNote.SampleButton = SelectedAvailableSampleButton;
+                        midiNote.Name = "(" + ((SelectedAvailableSampleButton.SampleButtonNumber) + 1).ToString() + ") " + SelectedAvailableSampleButton.CustomName;
                     }
                 }
             }
@@ -545,13 +545,13 @@ namespace SamplePlayer.ViewModels.Setup
             }
 
             bool isSelected = false;
-            foreach (var i in MIDINoteNumbers)
+            foreach (var midiNote in MIDINoteNumbers)
             {
-                if (i.IsSelected)
+                if (midiNote.IsSelected)
                 {
                     isSelected = true;
-                    i.SampleButton = SelectedAvailableSampleButton;
-                    i.Name = "(" + ((SelectedAvailableSampleButton.SampleButtonNumber) + 1).ToString() + ") " + SelectedAvailableSampleButton.CustomName;
+                    midiNote.SampleButton = SelectedAvailableSampleButton;
+                    midiNote.Name = "(" + ((SelectedAvailableSampleButton.SampleButtonNumber) + 1).ToString() + ") " + SelectedAvailableSampleButton.CustomName;
                 }
             }
 
@@ -575,11 +575,11 @@ namespace SamplePlayer.ViewModels.Setup
             }
 
             bool isSelected = false;
-            foreach (var i in MIDINoteNumbers)
+            foreach (var midiNote in MIDINoteNumbers)
             {
                 isSelected = true;
-                i.SampleButton = SelectedAvailableSampleButton;
-                i.Name = "(" + ((SelectedAvailableSampleButton.SampleButtonNumber) + 1).ToString() + ") " + SelectedAvailableSampleButton.CustomName;
+                midiNote.SampleButton = SelectedAvailableSampleButton;
+                midiNote.Name = "(" + ((SelectedAvailableSampleButton.SampleButtonNumber) + 1).ToString() + ") " + SelectedAvailableSampleButton.CustomName;
             }
 
             if (!isSelected)
@@ -594,12 +594,12 @@ namespace SamplePlayer.ViewModels.Setup
         /// </summary>
         private void CommandReceived_Remove()
         {
-            foreach (var i in MIDINoteNumbers)
+            foreach (var midiNote in MIDINoteNumbers)
             {
-                if (i.IsSelected)
+                if (midiNote.IsSelected)
                 {
-                    i.SampleButton = null;
-                    i.Name = "Empty";
+                    midiNote.SampleButton = null;
+                    midiNote.Name = "Empty";
                 }
             }
         }
@@ -609,10 +609,10 @@ namespace SamplePlayer.ViewModels.Setup
         /// </summary>
         private void CommandReceived_Clear()
         {
-            foreach (var i in MIDINoteNumbers)
+            foreach (var midiNote in MIDINoteNumbers)
             {
-                i.SampleButton = null;
-                i.Name = "Empty";
+                midiNote.SampleButton = null;
+                midiNote.Name = "Empty";
             }
         }
 
@@ -640,13 +640,13 @@ namespace SamplePlayer.ViewModels.Setup
                 return;
             }
 
-            foreach (var i in MIDINoteNumbers)
+            foreach (var midiNote in MIDINoteNumbers)
             {
-                if (i.Number >= obj.KeyNumberBegin && i.Number <= obj.KeyNumberEnd)
+                if (midiNote.Number >= obj.KeyNumberBegin && midiNote.Number <= obj.KeyNumberEnd)
                 {
-                    i.SampleButton = SelectedAvailableSampleButton;
-                    i.Name = "(" + ((SelectedAvailableSampleButton.SampleButtonNumber) + 1).ToString() + ") " + SelectedAvailableSampleButton.CustomName;
-                    SelectedMIDINoteNumber = i;
+                    midiNote.SampleButton = SelectedAvailableSampleButton;
+                    midiNote.Name = "(" + ((SelectedAvailableSampleButton.SampleButtonNumber) + 1).ToString() + ") " + SelectedAvailableSampleButton.CustomName;
+                    SelectedMIDINoteNumber = midiNote;
                 }
             }
         }
@@ -660,9 +660,9 @@ namespace SamplePlayer.ViewModels.Setup
             var windowClosed = new MIDIMappingSetupWindowClosedMessage(refresh);
             Messenger.Default.Send(windowClosed);
             var settingsService = SimpleIoc.Default.GetInstance<IAppSettingsService>();
-            var s = settingsService.GetAppSettings();
-            s.LastUsed_SortByName_SampleButtons = SortByName_SampleButtons;
-            settingsService.SetAppSettings(s);
+            var appSettings = settingsService.GetAppSettings();
+            appSettings.LastUsed_SortByName_SampleButtons = SortByName_SampleButtons;
+            settingsService.SetAppSettings(appSettings);
         }
 
         /// <summary>
