@@ -185,33 +185,33 @@ namespace SamplePlayer.ViewModels.Setup
 
             for (int i = 0; i < 128; i++)
             {
-                MIDIBankPresetNumber m = new MIDIBankPresetNumber();
-                m.Index = i;
+                MIDIBankPresetNumber row = new MIDIBankPresetNumber();
+                row.Index = i;
                 // Index is the zero-based slot and Number is the program number shown to the user,
                 // so index 0 is program 1.
-                m.Number = (i + 1);
+                row.Number = (i + 1);
 
                 // An ID of 0 marks an unassigned slot.
                 if (presets[i] == 0)
                 {
-                    m.ID_BankPreset = 0;
-                    m.Name = "Empty";
+                    row.ID_BankPreset = 0;
+                    row.Name = "Empty";
                 }
                 else
                 {
-                    m.ID_BankPreset = presets[i];
+                    row.ID_BankPreset = presets[i];
                     // Looks up the name among the bank's presets, and an ID not found there leaves
                     // Name unset; a match with PresetNumber 4 named Piano shows as "(5) Piano".
-                    foreach (var p in AvailablePresets)
+                    foreach (var preset in AvailablePresets)
                     {
-                        if (p.ID == presets[i])
+                        if (preset.ID == presets[i])
                         {
-                            m.Name = $"({(p.PresetNumber + 1).ToString()}) {p.CustomName}";
+                            row.Name = $"({(preset.PresetNumber + 1).ToString()}) {preset.CustomName}";
                             break;
                         }
                     }
                 }
-                MIDIBankPresetNumbers.Add(m);
+                MIDIBankPresetNumbers.Add(row);
             }
 
             var service = SimpleIoc.Default.GetInstance<IAppSettingsService>();
@@ -246,20 +246,20 @@ namespace SamplePlayer.ViewModels.Setup
             bool hasSelectedIndex = false;
             // Every selected row gets the same preset, so one Add can fill several program numbers
             // at once.
-            foreach (MIDIBankPresetNumber m in MIDIBankPresetNumbers)
+            foreach (MIDIBankPresetNumber row in MIDIBankPresetNumbers)
             {
-                if (m.IsSelected)
+                if (row.IsSelected)
                 {
                     hasSelectedIndex = true;
-                    m.ID_BankPreset = SelectedAvailablePreset.ID;
-                    m.Name = $"({(SelectedAvailablePreset.PresetNumber + 1).ToString()}) {SelectedAvailablePreset.CustomName}";
+                    row.ID_BankPreset = SelectedAvailablePreset.ID;
+                    row.Name = $"({(SelectedAvailablePreset.PresetNumber + 1).ToString()}) {SelectedAvailablePreset.CustomName}";
 
                     //Added for sample array
-                    if (presets.Length > m.Index)
+                    if (presets.Length > row.Index)
                     {
                         // Keeps the broadcast array matching the row; the length check skips slots
                         // past the end of the array.
-                        presets[m.Index] = SelectedAvailablePreset.ID;
+                        presets[row.Index] = SelectedAvailablePreset.ID;
                     }
                 }
             }
@@ -279,17 +279,17 @@ namespace SamplePlayer.ViewModels.Setup
         private void CommandReceived_Remove()
         {
 
-            foreach (MIDIBankPresetNumber m in MIDIBankPresetNumbers)
+            foreach (MIDIBankPresetNumber row in MIDIBankPresetNumbers)
             {
-                if (m.IsSelected)
+                if (row.IsSelected)
                 {
-                    m.ID_BankPreset = 0;
-                    m.Name = "Empty";
+                    row.ID_BankPreset = 0;
+                    row.Name = "Empty";
 
                     //Added for sample array
-                    if (presets.Length > m.Index)
+                    if (presets.Length > row.Index)
                     {
-                        presets[m.Index] = 0;
+                        presets[row.Index] = 0;
                     }
                 }
             }
