@@ -254,7 +254,6 @@ namespace SamplePlayer.ViewModels.Setup
                     row.ID_BankPreset = SelectedAvailablePreset.ID;
                     row.Name = $"({(SelectedAvailablePreset.PresetNumber + 1).ToString()}) {SelectedAvailablePreset.CustomName}";
 
-                    //Added for sample array
                     if (presets.Length > row.Index)
                     {
                         // Keeps the broadcast array matching the row; the length check skips slots
@@ -286,7 +285,6 @@ namespace SamplePlayer.ViewModels.Setup
                     row.ID_BankPreset = 0;
                     row.Name = "Empty";
 
-                    //Added for sample array
                     if (presets.Length > row.Index)
                     {
                         presets[row.Index] = 0;
