@@ -192,13 +192,13 @@ namespace SamplePlayer.ViewModels.Setup {
 
             AvailableSampleButtons = service.GetSampleButtons(PresetID, false, false);
 
-            SampleButton b = new SampleButton(PresetID);
-            b.ID = -1;
-            b.CustomName = "None";
-            b.SampleButtonNumber = 0;
+            SampleButton noneButton = new SampleButton(PresetID);
+            noneButton.ID = -1;
+            noneButton.CustomName = "None";
+            noneButton.SampleButtonNumber = 0;
 
             // Placeholder at the top of the list so the user can pick no sample button.
-            AvailableSampleButtons.Insert(0, b);
+            AvailableSampleButtons.Insert(0, noneButton);
         }
 
         private void CommandReceived_Map(string windowNameSuffix) {
@@ -276,14 +276,14 @@ namespace SamplePlayer.ViewModels.Setup {
 
             AvailableSampleButtons = service.GetSampleButtons(PresetID, false, false);
 
-            SampleButton b = new SampleButton(PresetID);
-            b.ID = 0;
-            b.CustomName = "None";
-            b.SampleButtonNumber = -1;
+            SampleButton noneButton = new SampleButton(PresetID);
+            noneButton.ID = 0;
+            noneButton.CustomName = "None";
+            noneButton.SampleButtonNumber = -1;
 
             // Adds a fresh "None" entry for the new list. Its ID of 0 is what selects it when the
             // preset's SampleButtonID is 0.
-            AvailableSampleButtons.Insert(0, b);
+            AvailableSampleButtons.Insert(0, noneButton);
 
             // There is no break, so if several buttons share the ID the last one wins. If none
             // match, the previous selection stays.
