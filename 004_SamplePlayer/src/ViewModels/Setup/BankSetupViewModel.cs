@@ -247,9 +247,9 @@ namespace SamplePlayer.ViewModels.Setup
                 for (int i = 0; i < 16384; i++)
                 {
                     isTaken = false;
-                    foreach (Bank b in banks)
+                    foreach (Bank existingBank in banks)
                     {
-                        if (b.BankNumber == i)
+                        if (existingBank.BankNumber == i)
                         {
                             isTaken = true;
                             break;
@@ -297,7 +297,7 @@ namespace SamplePlayer.ViewModels.Setup
         {
             // Works on a copy so the loaded bank is left untouched; without createNew the copy
             // keeps the loaded ID.
-            Bank b = new Bank(bank);
+            Bank bankClone = new Bank(bank);
 
             // Save As New gives the copy a fresh ID from the current clock ticks, but only after
             // the bank-count check passes.
@@ -310,18 +310,18 @@ namespace SamplePlayer.ViewModels.Setup
                     return;
                 }
                 //then make a new one..
-                b.ID = DateTime.Now.Ticks;
+                bankClone.ID = DateTime.Now.Ticks;
 
             }
 
-            b.CustomName = CustomName;
-            b.MIDIValue = BankSelect;
+            bankClone.CustomName = CustomName;
+            bankClone.MIDIValue = BankSelect;
             // Removes the +1 display offset before storing.
-            b.BankNumber = BankNumber - 1;
-            b.BankNumber_LSB = SelectedBS_LSB;
-            b.BankNumber_MSB = SelectedBS_MSB;
+            bankClone.BankNumber = BankNumber - 1;
+            bankClone.BankNumber_LSB = SelectedBS_LSB;
+            bankClone.BankNumber_MSB = SelectedBS_MSB;
 
-            bankService.SaveBank(b);
+            bankService.SaveBank(bankClone);
 
             //Create New
             if (createNew && IsInEditMode)
@@ -329,7 +329,7 @@ namespace SamplePlayer.ViewModels.Setup
                 // Presets are copied to the new ID only when Save As New starts from an existing
                 // bank; a brand-new bank has no presets to copy.
                 PresetService presetService = new PresetService();
-                presetService.CopyPresets(BankID, b.ID);
+                presetService.CopyPresets(BankID, bankClone.ID);
             }
 
             CloseWindow(true);
@@ -341,9 +341,9 @@ namespace SamplePlayer.ViewModels.Setup
             // is given.
             if (MessageBox.Show($"Are you sure you want to delete the '{bank.CustomName}' bank?", "Are You Sure?", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
             {
-                Bank b = new Bank(bank);
+                Bank bankClone = new Bank(bank);
 
-                bankService.DeleteBank(b.ID);
+                bankService.DeleteBank(bankClone.ID);
             }
             CloseWindow(true);
         }
