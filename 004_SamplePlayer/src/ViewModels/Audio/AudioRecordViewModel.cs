@@ -522,7 +522,7 @@ namespace SamplePlayer.ViewModels.Audio
             });
             AuditionCommand = new RelayCommand(() =>
             {
-                OnCommandReceived_AuditonModeToggle();
+                OnCommandReceived_AuditionModeToggle();
             });
             // The can-execute check reads IsDirty, so IsDirty's setter re-raises it to enable the
             // button only after a save.
@@ -805,7 +805,7 @@ namespace SamplePlayer.ViewModels.Audio
             // the _L and _R bitmaps.
             SaveWaveforms(parameter);
         }
-        private void OnCommandReceived_AuditonModeToggle()
+        private void OnCommandReceived_AuditionModeToggle()
         {
             // The setter re-prepares playback with the new mode; the label is updated afterwards
             // to match.
