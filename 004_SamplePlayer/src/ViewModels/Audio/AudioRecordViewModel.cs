@@ -1190,29 +1190,29 @@ namespace SamplePlayer.ViewModels.Audio
         private void SaveWaveforms(object parameter)
         {
             // A parameter that is not a WaveformUC gives null, and the next line then throws.
-            var audioRecordWindow = parameter as WaveformUC;
+            var waveformControl = parameter as WaveformUC;
             // The width follows the control's current render width; 96 DPI keeps one bitmap pixel
             // per device-independent unit.
             var waveformsImageP = new RenderTargetBitmap(
-                   (int)audioRecordWindow.WaveformsContent.RenderSize.Width,
+                   (int)waveformControl.WaveformsContent.RenderSize.Width,
                    100, // Default height 100
                    96d, // WPF Default, horizontal DPI
                    96d, // WPF Default, vertical DPI
                    PixelFormats.Default);
-            waveformsImageP.Render(audioRecordWindow.WaveformsContent);
+            waveformsImageP.Render(waveformControl.WaveformsContent);
 
             // Rows 0 to 49 hold the left channel drawing.
             var waveformsImageL = new CroppedBitmap(waveformsImageP,
                 new System.Windows.Int32Rect(0,
                 0,
-                (int)audioRecordWindow.WaveformsContent.RenderSize.Width,
+                (int)waveformControl.WaveformsContent.RenderSize.Width,
                 50));
 
             // Rows 50 to 99 hold the right channel drawing.
             var waveformsImageR = new CroppedBitmap(waveformsImageP,
                 new System.Windows.Int32Rect(0,
                 50,
-                (int)audioRecordWindow.WaveformsContent.RenderSize.Width,
+                (int)waveformControl.WaveformsContent.RenderSize.Width,
                 50));
 
             BitmapEncoder encoderL = new BmpBitmapEncoder();
