@@ -665,18 +665,18 @@ namespace SamplePlayer.ViewModels.ButtonPanel
             }
 
             // Collected into a separate list before deleting, the same way PasteRow does it.
-            List<SampleButton> sampleButtonsToBeDeleated = new List<SampleButton>();
+            List<SampleButton> sampleButtonsToDelete = new List<SampleButton>();
             foreach (SampleButton sampleButton in SampleButtons)
             {
                 if (sampleButton.PanelRow == rowParsed)
                 {
                     if (sampleButton.IsPlaceholder == false)
                     {
-                        sampleButtonsToBeDeleated.Add(sampleButton);
+                        sampleButtonsToDelete.Add(sampleButton);
                     }
                 }
             }
-            foreach(SampleButton sampleButtonForDelete in sampleButtonsToBeDeleated)
+            foreach(SampleButton sampleButtonForDelete in sampleButtonsToDelete)
             {
                 sampleButtonService.DeleteSampleButton(sampleButtonForDelete.ID);
             }
