@@ -321,7 +321,7 @@ namespace SamplePlayer.ViewModels.Setup
         {
             // Only the four key codes are set on this new object before it is handed to the
             // service.
-            var obj = new ApplicationPreferences()
+            var preferences = new ApplicationPreferences()
             {
                 BankInc = this.keyPressedBankIncValue,
                 BankDec = this.keyPressedBankDecValue,
@@ -332,7 +332,7 @@ namespace SamplePlayer.ViewModels.Setup
             var service = new ApplicationPreferencesService();
             // The window closes only after a successful save; on failure it stays open with the
             // chosen keys intact, so the user can retry or cancel.
-            if (service.SaveApplicationPrferences(obj))
+            if (service.SaveApplicationPrferences(preferences))
             {
                 MessageBox.Show("Application Preferences saved.", "Saved", MessageBoxButton.OK, MessageBoxImage.Information);
                 CloseWindow(true);
