@@ -115,7 +115,7 @@ namespace SamplePlayer.UserControls
         /// Status starts at 3, and only 1 and 4 are acted on. The callback runs only when the value
         /// actually changes.
         /// </summary>
-        public static readonly DependencyProperty StatusProperty = DependencyProperty.Register("Status", typeof(int), typeof(SampleButtonUC), new PropertyMetadata(3, OnStatusPropertyChanged));
+        public static readonly DependencyProperty StatusProperty = DependencyProperty.Register("Status", typeof(int), typeof(SampleButtonUC), new PropertyMetadata((int)SAMPLE_BUTTON_STATUS.NOT_PLAYED, OnStatusPropertyChanged));
         public int Status
         {
             get { return (int)GetValue(StatusProperty); }
@@ -135,18 +135,18 @@ namespace SamplePlayer.UserControls
         {
             // Playback start: the stopwatch and loop count restart from zero so the countdown
             // begins at the full duration, ticking starts, and then SB.Status is set to 2.
-            if (status == 1)
+            if (status == (int)SAMPLE_BUTTON_STATUS.START_PLAYING)
             {
                 loopCount = 0;
                 stopwatch.Reset();
                 stopwatch.Start();
                 StartTimer();
                 //Report back to SampleButton object
-                SB.Status = 2;
+                SB.Status = (int)SAMPLE_BUTTON_STATUS.IS_PLAYING;
             }
             // Playback stop: StopTimer disposes the timer and resets the display to the full
             // duration with an empty bar, then the stopwatch is zeroed for the next start.
-            if (status == 4)
+            if (status == (int)SAMPLE_BUTTON_STATUS.COMPLETE)
             {
                 StopTimer();
                 stopwatch.Stop();
