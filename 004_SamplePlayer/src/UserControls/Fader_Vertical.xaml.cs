@@ -145,7 +145,7 @@ namespace SamplePlayer.UserControls
         {
             // Example: dragging the thumb to -12.5 raises ValueChanged with value -12.5 together
             // with this fader's tag and channel.
-            RaiseValueChangedEvent((double)e.NewValue);
+            RaiseValueChangedEvent(e.NewValue);
         }
 
 
