@@ -125,10 +125,10 @@ namespace SamplePlayer.UserControls
         {
             // The static callback is shared by all instances, so it forwards to the instance whose
             // property changed.
-            SampleButtonUC b = d as SampleButtonUC;
-            if (b != null)
+            SampleButtonUC control = d as SampleButtonUC;
+            if (control != null)
             {
-                b.OnStatusPropertyChanged((int)e.NewValue);
+                control.OnStatusPropertyChanged((int)e.NewValue);
             }
         }
         protected virtual void OnStatusPropertyChanged(int status)

@@ -47,11 +47,11 @@ namespace SamplePlayer.UserControls
         {
             // The static callback receives the sender as a DependencyObject; the cast and null
             // check route the change to this instance's virtual handler.
-            VU_Vert VU_Vert = d as VU_Vert;
+            VU_Vert control = d as VU_Vert;
 
-            if (VU_Vert != null)
+            if (control != null)
             {
-                VU_Vert.OnEWValuePropertyChanged((float)e.NewValue);
+                control.OnEWValuePropertyChanged((float)e.NewValue);
             }
         }
         protected virtual void OnEWValuePropertyChanged(float value)
