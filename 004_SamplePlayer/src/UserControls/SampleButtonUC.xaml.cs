@@ -286,8 +286,8 @@ namespace SamplePlayer.UserControls
                         long oldPreset_ID = (long)e.Data.GetData("long");
 
                         // The target pad's position, which the dragged button takes over.
-                        int oldRow = SB.PanelRow;
-                        int oldColumn = SB.PanelColumn;
+                        int targetRow = SB.PanelRow;
+                        int targetColumn = SB.PanelColumn;
 
                         // Ctrl held at the moment of the drop selects copy; otherwise the button
                         // is moved.
@@ -301,8 +301,8 @@ namespace SamplePlayer.UserControls
                             SampleButton newSB = new SampleButton(draggedItem, true)
                             {
                                 ID = DateTime.Now.Ticks,
-                                PanelRow = oldRow,
-                                PanelColumn = oldColumn,
+                                PanelRow = targetRow,
+                                PanelColumn = targetColumn,
                                 Offset = 0
                             };
 
@@ -315,8 +315,8 @@ namespace SamplePlayer.UserControls
 
                             // A move changes the dragged object itself, so the source's
                             // SampleButton now carries the target's row and column.
-                            draggedItem.PanelRow = oldRow;
-                            draggedItem.PanelColumn = oldColumn;
+                            draggedItem.PanelRow = targetRow;
+                            draggedItem.PanelColumn = targetColumn;
                             draggedItem.Offset = 0;
 
                             SampleButtonService sampleButtonService = new SampleButtonService();
