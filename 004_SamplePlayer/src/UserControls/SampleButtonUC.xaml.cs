@@ -115,7 +115,7 @@ namespace SamplePlayer.UserControls
         /// Status starts at 3, and only 1 and 4 are acted on. The callback runs only when the value
         /// actually changes.
         /// </summary>
-        public static readonly DependencyProperty StatusProperty = DependencyProperty.Register("Status", typeof(int), typeof(SampleButtonUC), new PropertyMetadata(3, OnStatusPropertyChanged));
+        public static readonly DependencyProperty StatusProperty = DependencyProperty.Register("Status", typeof(int), typeof(SampleButtonUC), new PropertyMetadata((int)SAMPLE_BUTTON_STATUS.NOT_PLAYED, OnStatusPropertyChanged));
         public int Status
         {
             get { return (int)GetValue(StatusProperty); }
@@ -125,28 +125,28 @@ namespace SamplePlayer.UserControls
         {
             // The static callback is shared by all instances, so it forwards to the instance whose
             // property changed.
-            SampleButtonUC b = d as SampleButtonUC;
-            if (b != null)
+            SampleButtonUC control = d as SampleButtonUC;
+            if (control != null)
             {
-                b.OnStatusPropertyChanged((int)e.NewValue);
+                control.OnStatusPropertyChanged((int)e.NewValue);
             }
         }
         protected virtual void OnStatusPropertyChanged(int status)
         {
             // Playback start: the stopwatch and loop count restart from zero so the countdown
             // begins at the full duration, ticking starts, and then SB.Status is set to 2.
-            if (status == 1)
+            if (status == (int)SAMPLE_BUTTON_STATUS.START_PLAYING)
             {
                 loopCount = 0;
                 stopwatch.Reset();
                 stopwatch.Start();
                 StartTimer();
                 //Report back to SampleButton object
-                SB.Status = 2;
+                SB.Status = (int)SAMPLE_BUTTON_STATUS.IS_PLAYING;
             }
             // Playback stop: StopTimer disposes the timer and resets the display to the full
             // duration with an empty bar, then the stopwatch is zeroed for the next start.
-            if (status == 4)
+            if (status == (int)SAMPLE_BUTTON_STATUS.COMPLETE)
             {
                 StopTimer();
                 stopwatch.Stop();
@@ -286,8 +286,8 @@ namespace SamplePlayer.UserControls
                         long oldPreset_ID = (long)e.Data.GetData("long");
 
                         // The target pad's position, which the dragged button takes over.
-                        int oldRow = SB.PanelRow;
-                        int oldColumn = SB.PanelColumn;
+                        int targetRow = SB.PanelRow;
+                        int targetColumn = SB.PanelColumn;
 
                         // Ctrl held at the moment of the drop selects copy; otherwise the button
                         // is moved.
@@ -301,8 +301,8 @@ namespace SamplePlayer.UserControls
                             SampleButton newSB = new SampleButton(draggedItem, true)
                             {
                                 ID = DateTime.Now.Ticks,
-                                PanelRow = oldRow,
-                                PanelColumn = oldColumn,
+                                PanelRow = targetRow,
+                                PanelColumn = targetColumn,
                                 Offset = 0
                             };
 
@@ -315,8 +315,8 @@ namespace SamplePlayer.UserControls
 
                             // A move changes the dragged object itself, so the source's
                             // SampleButton now carries the target's row and column.
-                            draggedItem.PanelRow = oldRow;
-                            draggedItem.PanelColumn = oldColumn;
+                            draggedItem.PanelRow = targetRow;
+                            draggedItem.PanelColumn = targetColumn;
                             draggedItem.Offset = 0;
 
                             SampleButtonService sampleButtonService = new SampleButtonService();
