@@ -33,7 +33,7 @@ namespace SamplePlayer.NAudio.Inspect
 
 
             int count = 0;
-            double totalBytesRead = 0;
+            double totalSamplesRead = 0;
             double start = 0;
             double end = 0;
             // Interleaved samples per millisecond, 96 at 48 kHz stereo; set from the file below.
@@ -46,14 +46,14 @@ namespace SamplePlayer.NAudio.Inspect
                 {
                     // Each chunk is a twentieth of a second of interleaved samples, rounded down to
                     // whole pairs, e.g. 44100 Hz stereo gives 4410 floats and 44100 Hz mono 2204.
-                    int channelCount = reader.WaveFormat.SampleRate * reader.WaveFormat.Channels/40*2;
+                    int chunkLength = reader.WaveFormat.SampleRate * reader.WaveFormat.Channels/40*2;
                     samplesPerMs = reader.WaveFormat.SampleRate * reader.WaveFormat.Channels / 1000d;
-                    var buffer = new float[channelCount];
+                    var buffer = new float[chunkLength];
 
-                    float[] channelLeft = new float[channelCount];
-                    float[] channelRight = new float[channelCount];
+                    float[] channelLeft = new float[chunkLength];
+                    float[] channelRight = new float[chunkLength];
 
-                    int bytesRead = 0;
+                    int samplesRead = 0;
 
                     do
                     {
@@ -63,7 +63,7 @@ namespace SamplePlayer.NAudio.Inspect
                         }
                         try
                         {
-                            bytesRead = reader.Read(buffer, 0, channelCount);
+                            samplesRead = reader.Read(buffer, 0, chunkLength);
                         }
                         catch (Exception ex)
                         {
@@ -73,11 +73,11 @@ namespace SamplePlayer.NAudio.Inspect
                         }
 
 
-                        if (bytesRead > 0)
+                        if (samplesRead > 0)
                         {
                             // Stepping by 2 takes one left/right pair per iteration from the
                             // interleaved buffer, up to the samples this Read returned.
-                            for (int i = 0; i < bytesRead; i+=2)
+                            for (int i = 0; i < samplesRead; i+=2)
                             {
                                 channelLeft[i] = buffer[i];
                                 channelRight[i] = buffer[i + 1];
@@ -92,7 +92,7 @@ namespace SamplePlayer.NAudio.Inspect
                                 {
                                     // Worked example: at 48 kHz stereo, with 9600 samples already
                                     // read and i of 0, end is 100.
-                                    end = (totalBytesRead + i) / samplesPerMs; //in milliseconds
+                                    end = (totalSamplesRead + i) / samplesPerMs; //in milliseconds
                                     silenceFlag = true;
 
 
@@ -105,7 +105,7 @@ namespace SamplePlayer.NAudio.Inspect
                                     // value after later quiet runs.
                                     if (!startTimeFound)
                                     {
-                                        start = (totalBytesRead + i - 1) / samplesPerMs;
+                                        start = (totalSamplesRead + i - 1) / samplesPerMs;
                                         startTimeFound = true;
                                     }
 
@@ -119,10 +119,10 @@ namespace SamplePlayer.NAudio.Inspect
                             }
 
                             // This counts samples returned by Read, not bytes.
-                            totalBytesRead += bytesRead;
+                            totalSamplesRead += samplesRead;
                             count++;
                         }
-                    } while (bytesRead > 0 && !IsCancelled);
+                    } while (samplesRead > 0 && !IsCancelled);
                 }
                 if (IsCancelled)
                 {
@@ -136,7 +136,7 @@ namespace SamplePlayer.NAudio.Inspect
                 }
                 else
                 {
-                    return Tuple.Create(start, totalBytesRead / samplesPerMs);
+                    return Tuple.Create(start, totalSamplesRead / samplesPerMs);
                 }
             }
             catch (Exception)
