@@ -155,7 +155,7 @@ namespace SamplePlayer.Services.WaveformServices
                     float[] frameContainerLeft = new float[frameLength];
                     float[] frameContainerRight = new float[frameLength];
 
-                    int temp = 0;
+                    int samplesRead = 0;
 
                     do
                     {
@@ -169,7 +169,7 @@ namespace SamplePlayer.Services.WaveformServices
                         {
                             // Read returns how many floats it filled; 0 at end of file ends the
                             // loop, and a read error returns an empty result.
-                            temp = reader.Read(frameContainer, 0, frameLength);
+                            samplesRead = reader.Read(frameContainer, 0, frameLength);
                         }
                         catch (Exception error)
                         {
@@ -177,7 +177,7 @@ namespace SamplePlayer.Services.WaveformServices
                             return new WaveformLine();
                         }
 
-                        if (temp > 0)
+                        if (samplesRead > 0)
                         {
 
                             for (int i = 0; i < frameLength; i += 2)
@@ -187,8 +187,8 @@ namespace SamplePlayer.Services.WaveformServices
                                 frameContainerRight[i / 2] = frameContainer[i + 1];
                             }
 
-                            var maxLeft = frameContainerLeft.Take((temp + 1) / 2).Max();
-                            var maxRight = frameContainerRight.Take((temp + 1) / 2).Max();
+                            var maxLeft = frameContainerLeft.Take((samplesRead + 1) / 2).Max();
+                            var maxRight = frameContainerRight.Take((samplesRead + 1) / 2).Max();
 
                             // Each block becomes a vertical stroke at xPosition: a peak of 0.5
                             // gives (int)(0.5 * 25) = 12, so the points sit at y 37 and y 13
@@ -202,7 +202,7 @@ namespace SamplePlayer.Services.WaveformServices
                         }
 
 
-                    } while (temp > 0 && !IsCanceled);
+                    } while (samplesRead > 0 && !IsCanceled);
 
                     if (IsCanceled)
                     {
