@@ -34,11 +34,11 @@ namespace SamplePlayer.Services.AudioServices
                 int sampleRate = 48000;
                 int channels = 2;
                 // This value is passed to WaveFormat as bits per sample.
-                int bitRate = 32;
+                int bitsPerSample = 32;
                 string savedFile = Path.Combine(targetLocation, targetName);
                 using (AudioFileReader reader = new AudioFileReader(sourceFile))
                 {
-                    WaveFormat waveFormat = new WaveFormat(sampleRate, bitRate, channels);
+                    WaveFormat waveFormat = new WaveFormat(sampleRate, bitsPerSample, channels);
                     using (MediaFoundationResampler resampler = new MediaFoundationResampler(reader, waveFormat))
                     {
                         // 60 is the top of the resampler's quality range.
