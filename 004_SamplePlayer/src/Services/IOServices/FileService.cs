@@ -42,14 +42,14 @@ namespace SamplePlayer.Services.IOServices
         /// Consequently, when the sample is complete and is OK'ed by the user, the tilda
         /// must be removed before the path is stored in the database
         /// </summary>
-        /// <param name="strFolderPath"></param>
-        public void RemoveTildeFromFileName(string strFolderPath)
+        /// <param name="strFilePath"></param>
+        public void RemoveTildeFromFileName(string strFilePath)
         {
-            if (Path.GetFileName(strFolderPath).StartsWith("~") == false)
+            if (Path.GetFileName(strFilePath).StartsWith("~") == false)
                 return;
 
             //get the file path without the tilde at the start of the file name
-            var strNewFilePath = Path.Combine(Path.GetDirectoryName(strFolderPath), Path.GetFileName(strFolderPath).Substring(1));
+            var strNewFilePath = Path.Combine(Path.GetDirectoryName(strFilePath), Path.GetFileName(strFilePath).Substring(1));
 
             //if this file currently exists in the sample folder,
             //then the recording was already added when the recording was initially opened
@@ -58,7 +58,7 @@ namespace SamplePlayer.Services.IOServices
 
             // Reached only when the name without the tilde is still free. A missing source is
             // logged to the console and otherwise ignored.
-            if (!File.Exists(strFolderPath))
+            if (!File.Exists(strFilePath))
             {
                 Console.WriteLine("File Not found");
                 return;
@@ -67,7 +67,7 @@ namespace SamplePlayer.Services.IOServices
             {
                 // If an IOException occurs, for example when the file is in use, the tilde name
                 // stays in place. Other exception types propagate to the caller.
-                File.Move(strFolderPath, strNewFilePath);
+                File.Move(strFilePath, strNewFilePath);
             }
             catch (IOException)
             {
@@ -99,13 +99,13 @@ namespace SamplePlayer.Services.IOServices
                 // take(2).wav exist, the loop tries take(3) and returns "take(3)" without the
                 // extension. If the plain name is free, it comes back unchanged.
                 int i = 2;
-                string S = fileName + "(" + i + ")";
-                while (File.Exists(fileLocation + "\\" + S + "." + extension))
+                string numberedName = fileName + "(" + i + ")";
+                while (File.Exists(fileLocation + "\\" + numberedName + "." + extension))
                 {
                     i++;
-                    S = fileName + "(" + i + ")";
+                    numberedName = fileName + "(" + i + ")";
                 }
-                fileName = S;
+                fileName = numberedName;
             }
             return fileName;
         }
