@@ -105,7 +105,7 @@ namespace SamplePlayer.Services.PresetServices
             // empty source bank first gets a New preset, which is then copied.
             ObservableCollection<Preset> presets = GetPresets(bankID_Source, false);
 
-            long t = ClockID.Next(presets.Count);
+            long firstID = ClockID.Next(presets.Count);
             int i = 0;
             foreach (Preset preset in presets)
             {
@@ -113,7 +113,7 @@ namespace SamplePlayer.Services.PresetServices
                 // the source buttons below; new IDs follow the same ticks-plus-index scheme as
                 // CopySampleButtons.
                 long oldPresetID = preset.ID;
-                preset.ID = t + i;
+                preset.ID = firstID + i;
                 i++;
                 if (!SavePreset(preset, bankID_Target)) success = false;
                 SampleButtonService sampleButtonService = new();

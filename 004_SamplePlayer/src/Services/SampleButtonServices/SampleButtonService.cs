@@ -232,12 +232,12 @@ namespace SamplePlayer.Services.SampleButtonServices
             // cap as well.
             ObservableCollection<SampleButton> sampleButtons = GetSampleButtons(presetID_Source, true, false);
 
-            // New IDs are the first of a block of clock IDs plus a running index, so t = 1000 with
-            // three real buttons gives 1000, 1001 and 1002, and a command that names a source
+            // New IDs are the first of a block of clock IDs plus a running index, so firstID = 1000
+            // with three real buttons gives 1000, 1001 and 1002, and a command that names a source
             // button names its copy instead. Each copy belongs to the target preset, and the
             // copy constructor gives its audio infos, commands and transmit packages new IDs, so
             // the source buttons keep theirs.
-            long t = ClockID.Next(sampleButtons.Count);
+            long firstID = ClockID.Next(sampleButtons.Count);
             int i = 0;
             List<long> sourceIDs = sampleButtons.Where(b => !b.IsPlaceholder).Select(b => b.ID).ToList();
 
@@ -245,12 +245,12 @@ namespace SamplePlayer.Services.SampleButtonServices
             {
                 if (!sampleButton.IsPlaceholder)
                 {
-                    SampleButton copy = new(sampleButton, true) { ID = t + i, PresetID = presetID_Target };
+                    SampleButton copy = new(sampleButton, true) { ID = firstID + i, PresetID = presetID_Target };
                     i++;
                     foreach (SampleButtonCommandInfo command in copy.SampleButtonCommandInfo)
                     {
                         int child = sourceIDs.IndexOf(command.ChildSampleButtonID);
-                        if (child >= 0) command.ChildSampleButtonID = t + child;
+                        if (child >= 0) command.ChildSampleButtonID = firstID + child;
                     }
                     // A failed save marks the copy as failed, but the loop goes on with the
                     // remaining buttons.
