@@ -156,29 +156,29 @@ namespace SamplePlayer.NAudio.Capture
                     // The default pan maps front-left and front-right unchanged. The dual-mono and
                     // channel modes below replace it with left-only, right-only or a mix of both
                     // inputs on each output channel.
-                    String data = "-af pan=\"stereo| c0=FL | c1=FR\"";
+                    String panFilter = "-af pan=\"stereo| c0=FL | c1=FR\"";
 
                     if (DualMonoMode == DUAL_MONO_MODE.FL)
                     {
-                        data = "-af pan=\"stereo| c0=FL | c1=FL\"";
+                        panFilter = "-af pan=\"stereo| c0=FL | c1=FL\"";
                     }
                     else if (DualMonoMode == DUAL_MONO_MODE.FR)
                     {
-                        data = "-af pan=\"stereo| c0=FR | c1=FR\"";
+                        panFilter = "-af pan=\"stereo| c0=FR | c1=FR\"";
                     }
                     else if (DualMonoMode == DUAL_MONO_MODE.STEREO)
                     {
                         if (ChannelMode == CHANNEL_MODE.MID)
                         {
-                            data = "-af pan=\"stereo| c0<c0+c1 | c1<c0+c1\"";
+                            panFilter = "-af pan=\"stereo| c0<c0+c1 | c1<c0+c1\"";
                         }
                         else if (ChannelMode == CHANNEL_MODE.LEFT)
                         {
-                            data = "-af pan=\"stereo| c0=FL | c1=FL\"";
+                            panFilter = "-af pan=\"stereo| c0=FL | c1=FL\"";
                         }
                         else if (ChannelMode == CHANNEL_MODE.RIGHT)
                         {
-                            data = "-af pan=\"stereo| c0=FR | c1=FR\"";
+                            panFilter = "-af pan=\"stereo| c0=FR | c1=FR\"";
                         }
                     }
 
@@ -219,7 +219,7 @@ namespace SamplePlayer.NAudio.Capture
                     outputArgs = samplerate +
                                         " -ac 2 " + " " +
                                         bitdepth + " " +
-                                        data + " " +
+                                        panFilter + " " +
                                         brate + " " + "\"" + (FilePath ?? "").Replace("\"", "\\\"") + "\"";
                     captureProcess = new CaptureProcess( inputArgs, outputArgs,  programFolder);
 
