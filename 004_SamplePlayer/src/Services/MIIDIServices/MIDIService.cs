@@ -12,6 +12,7 @@ using GalaSoft.MvvmLight.Ioc;
 using Models;
 using NAudio.Midi;
 using System.Collections.ObjectModel;
+using static EW.Enums;
 
 namespace SamplePlayer.Services.MIIDIServices
 {
@@ -99,7 +100,7 @@ namespace SamplePlayer.Services.MIIDIServices
         {
             bool ok = false;
             IMIDIRepository repo = new MIDIRepositorySQLite();
-            midiConfig.Type = 1; //1 = In
+            midiConfig.Type = (int)MIDI_DEVICE_TYPE.MIDI_IN; //1 = In
             // The name is copied from the selected device so that GetMIDIConfig_In can find it
             // again by product name. MIDIDevice must be set before this call.
             midiConfig.Name = midiConfig.MIDIDevice.ProductName;
@@ -138,7 +139,7 @@ namespace SamplePlayer.Services.MIIDIServices
         {
             bool ok = false;
             IMIDIRepository repo = new MIDIRepositorySQLite();
-            midiConfig.Type = 2; //2 = Out
+            midiConfig.Type = (int)MIDI_DEVICE_TYPE.MIDI_OUT; //2 = Out
             midiConfig.Name = midiConfig.MIDIDevice.ProductName;
             ok = repo.SaveMIDIConfig(midiConfig);
             return ok;

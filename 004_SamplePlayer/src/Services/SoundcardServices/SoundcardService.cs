@@ -11,6 +11,7 @@ using Models;
 using NAudio.CoreAudioApi;
 using NAudio.Wave;
 using System.Collections.ObjectModel;
+using static EW.Enums;
 
 namespace SamplePlayer.Services.SoundcardServices
 {
@@ -41,7 +42,7 @@ namespace SamplePlayer.Services.SoundcardServices
             ObservableCollection<Soundcard> sc = new();
 
             // ASIO
-            if (SelectedDriverType == 2)
+            if (SelectedDriverType == (int)SOUNDCARD_DRIVER_TYPE.ASIO)
             {
                 string[] names = AsioOut.GetDriverNames();
                 foreach (string name in names)
@@ -57,7 +58,7 @@ namespace SamplePlayer.Services.SoundcardServices
             }
 
             // Windows Wave
-            if (SelectedDriverType == 1)
+            if (SelectedDriverType == (int)SOUNDCARD_DRIVER_TYPE.WINDOWS_WAVE)
             {
                 MMDeviceEnumerator deviceEnumerator = new();
                 // DeviceState.All also includes disabled, unplugged and not-present endpoints, so
