@@ -32,7 +32,6 @@ namespace SamplePlayer.Messages.SetupMessages
             Obj = obj;
             ParentID = parentID;
             ShowAudioSourceButtons = showAudioSourceButtons;
-            object test = Obj;
         }
 
         public long SP_Tag { get; private set; }

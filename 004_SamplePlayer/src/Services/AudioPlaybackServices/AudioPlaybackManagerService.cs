@@ -435,8 +435,6 @@ namespace SamplePlayer.Services.AudioPlaybackServices
                 var mixerInput = mixerInputs.FirstOrDefault(x => x.SampleProvider == e.SampleProvider);
 
                 // IF we have another audioinfo item with the same sampleID, do NOT update the status of the sample button
-                var checkVal = mixerInputs.Where(y => y.SampleButtonID == mixerInput.SampleButtonID);
-
                 var countMixerInputs = mixerInputs.Count(id => id.SampleButtonID == mixerInput.SampleButtonID);
 
                 if (countMixerInputs != 1)

@@ -154,8 +154,7 @@ namespace SamplePlayer.Services.MIIDIServices
             //starts at 0, but NAudio doesn't have a Channel 0
             for (int i = 0; i < 16; i++)
             {
-                string b = (i +1).ToString();
-                channels.Add(b);
+                channels.Add((i +1).ToString());
             }
             channels.Add("Omni");
             return channels;
