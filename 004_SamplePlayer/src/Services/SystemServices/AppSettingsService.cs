@@ -26,12 +26,12 @@ namespace SamplePlayer.Services.SystemServices
         {
             // A new repository is created on each call, and the result is not stored here; for
             // GetAppSettings to return it, a caller must pass it to SetAppSettings.
-            return ((IAppSettingsRepository)new AppSettingsRepositorySQLite()).GetAppSettings();
+            return new AppSettingsRepositorySQLite().GetAppSettings();
         }
 
         public void SaveAppSettings(AppSettings appSettings)
         {
-            ((IAppSettingsRepository)new AppSettingsRepositorySQLite()).SaveAppSettings(appSettings);
+            new AppSettingsRepositorySQLite().SaveAppSettings(appSettings);
         }
 
         public AppSettings GetAppSettings()
