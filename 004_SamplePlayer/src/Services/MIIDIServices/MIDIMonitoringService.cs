@@ -46,8 +46,8 @@ namespace SamplePlayer.Services.MIIDIServices
         #region constructor
         public MIDIMonitoringService()
         {
-            MIDIService mIDIService = new MIDIService();
-            _midiConfig_In = mIDIService.GetMIDIConfig_In();
+            MIDIService midiService = new MIDIService();
+            _midiConfig_In = midiService.GetMIDIConfig_In();
             // The map starts empty, so incoming notes do nothing until UpdateMIDIMap or a
             // mapping-changed message fills it.
             _midiMap = new SampleButton[128];
