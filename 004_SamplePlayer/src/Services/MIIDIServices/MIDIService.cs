@@ -191,7 +191,6 @@ namespace SamplePlayer.Services.MIIDIServices
         {
             IMIDIMapSampleButtonRepository repo = new MIDIMapSampleButtonRepositorySQLite();
             long[] sampleButtonIDs = repo.GetMIDISampleButtonMaps(presetID);
-            var sampleButtonService = new SamplePlayer.Services.SampleButtonServices.SampleButtonService();
 
             SampleButton[] buttons = new SampleButton[128];
 

@@ -142,8 +142,6 @@ namespace SamplePlayer.Services.PresetServices
             IPresetRepository repo = new PresetRepositorySQLite();
             ISampleButtonRepository sb_repo = new SampleButtonRepositorySQLite();
 
-            new MIDIMapSampleButtonRepositorySQLite();
-
             bool success = true;
 
             // Reads the repository directly instead of GetPresets, so every stored preset of the
