@@ -172,14 +172,14 @@ namespace SamplePlayer.Services.MIIDIServices
         {
             // Slot i holds the preset for program number i, and slots past midiMap.Count stay 0. A
             // map with more than 128 entries throws IndexOutOfRangeException.
-            long[] array = new long[128];
+            long[] presetIDs = new long[128];
             for (int i = 0; i < midiMap.Count; i++)
             {
-                array[i] = midiMap[i].ID_BankPreset;
+                presetIDs[i] = midiMap[i].ID_BankPreset;
             }
 
             IMIDIMapPresetRepository repo = new MIDIMapPresetRepositorySQLite();
-            return repo.SaveMIDIPresetMaps(array, bankID);
+            return repo.SaveMIDIPresetMaps(presetIDs, bankID);
 
         }
         /// <summary>
@@ -212,19 +212,19 @@ namespace SamplePlayer.Services.MIIDIServices
 
         public bool SaveMIDIMap(ObservableCollection<MIDINoteNumber> midiMap, long presetID)
         {
-            long[] array = new long[128];
+            long[] sampleButtonIDs = new long[128];
             for (int i = 0; i < midiMap.Count; i++)
             {
                 // A note with no button leaves its slot at 0, which GetMIDIMap reads back as
                 // unmapped.
                 if (midiMap[i].SampleButton != null)
                 {
-                    array[i] = midiMap[i].SampleButton.ID;
+                    sampleButtonIDs[i] = midiMap[i].SampleButton.ID;
                 }
             }
 
             IMIDIMapSampleButtonRepository repo = new MIDIMapSampleButtonRepositorySQLite();
-            return repo.SaveMIDISampleButtonMaps(array, presetID);
+            return repo.SaveMIDISampleButtonMaps(sampleButtonIDs, presetID);
 
         }
         #endregion
