@@ -113,8 +113,8 @@ namespace SamplePlayer.Services.SampleButtonServices
             // If necessary, pad the sampleButtons collection with placeholder SampleButtons
             if (!includeEmptySampleButtons) return sampleButtons;
 
-            int exampleRow = 0;
-            int exampleCol = 0;
+            int cellRow = 0;
+            int cellCol = 0;
             bool locationIsAssigned = false;
 
             // Walks all 64 cells row by row: the column runs from 0 to 7 and then wraps to the
@@ -126,7 +126,7 @@ namespace SamplePlayer.Services.SampleButtonServices
                 {
                     // Any button in the cell, including an offset duplicate, marks the cell as
                     // taken, and the search stops at the first match.
-                    if (sb.PanelRow == exampleRow && sb.PanelColumn == exampleCol)
+                    if (sb.PanelRow == cellRow && sb.PanelColumn == cellCol)
                     {
                         locationIsAssigned = true;
                         break;
@@ -141,8 +141,8 @@ namespace SamplePlayer.Services.SampleButtonServices
                     {
                         CustomName = "",
                         IsPlaceholder = true,
-                        PanelColumn = exampleCol,
-                        PanelRow = exampleRow,
+                        PanelColumn = cellCol,
+                        PanelRow = cellRow,
                         ButtonColor = "Transparent",
                         ID = -1,
                     };
@@ -154,11 +154,11 @@ namespace SamplePlayer.Services.SampleButtonServices
                 locationIsAssigned = false;
 
                 // Increment the sample button coordinates.
-                exampleCol++;
-                if (exampleCol == 8)
+                cellCol++;
+                if (cellCol == 8)
                 {
-                    exampleCol = 0;
-                    exampleRow++;
+                    cellCol = 0;
+                    cellRow++;
                 }
             }
             return sampleButtons;
