@@ -12,6 +12,7 @@ using GalaSoft.MvvmLight.Ioc;
 using Models;
 using NAudio.Midi;
 using System.Collections.ObjectModel;
+using static EW.Enums;
 
 namespace SamplePlayer.Services.MIIDIServices
 {
@@ -99,7 +100,7 @@ namespace SamplePlayer.Services.MIIDIServices
         {
             bool ok = false;
             IMIDIRepository repo = new MIDIRepositorySQLite();
-            midiConfig.Type = 1; //1 = In
+            midiConfig.Type = (int)MIDI_DEVICE_TYPE.MIDI_IN; //1 = In
             // The name is copied from the selected device so that GetMIDIConfig_In can find it
             // again by product name. MIDIDevice must be set before this call.
             midiConfig.Name = midiConfig.MIDIDevice.ProductName;
@@ -138,7 +139,7 @@ namespace SamplePlayer.Services.MIIDIServices
         {
             bool ok = false;
             IMIDIRepository repo = new MIDIRepositorySQLite();
-            midiConfig.Type = 2; //2 = Out
+            midiConfig.Type = (int)MIDI_DEVICE_TYPE.MIDI_OUT; //2 = Out
             midiConfig.Name = midiConfig.MIDIDevice.ProductName;
             ok = repo.SaveMIDIConfig(midiConfig);
             return ok;
@@ -153,8 +154,7 @@ namespace SamplePlayer.Services.MIIDIServices
             //starts at 0, but NAudio doesn't have a Channel 0
             for (int i = 0; i < 16; i++)
             {
-                string b = (i +1).ToString();
-                channels.Add(b);
+                channels.Add((i +1).ToString());
             }
             channels.Add("Omni");
             return channels;
@@ -172,14 +172,14 @@ namespace SamplePlayer.Services.MIIDIServices
         {
             // Slot i holds the preset for program number i, and slots past midiMap.Count stay 0. A
             // map with more than 128 entries throws IndexOutOfRangeException.
-            long[] array = new long[128];
+            long[] presetIDs = new long[128];
             for (int i = 0; i < midiMap.Count; i++)
             {
-                array[i] = midiMap[i].ID_BankPreset;
+                presetIDs[i] = midiMap[i].ID_BankPreset;
             }
 
             IMIDIMapPresetRepository repo = new MIDIMapPresetRepositorySQLite();
-            return repo.SaveMIDIPresetMaps(array, bankID);
+            return repo.SaveMIDIPresetMaps(presetIDs, bankID);
 
         }
         /// <summary>
@@ -191,7 +191,6 @@ namespace SamplePlayer.Services.MIIDIServices
         {
             IMIDIMapSampleButtonRepository repo = new MIDIMapSampleButtonRepositorySQLite();
             long[] sampleButtonIDs = repo.GetMIDISampleButtonMaps(presetID);
-            var sampleButtonService = new SamplePlayer.Services.SampleButtonServices.SampleButtonService();
 
             SampleButton[] buttons = new SampleButton[128];
 
@@ -213,19 +212,19 @@ namespace SamplePlayer.Services.MIIDIServices
 
         public bool SaveMIDIMap(ObservableCollection<MIDINoteNumber> midiMap, long presetID)
         {
-            long[] array = new long[128];
+            long[] sampleButtonIDs = new long[128];
             for (int i = 0; i < midiMap.Count; i++)
             {
                 // A note with no button leaves its slot at 0, which GetMIDIMap reads back as
                 // unmapped.
                 if (midiMap[i].SampleButton != null)
                 {
-                    array[i] = midiMap[i].SampleButton.ID;
+                    sampleButtonIDs[i] = midiMap[i].SampleButton.ID;
                 }
             }
 
             IMIDIMapSampleButtonRepository repo = new MIDIMapSampleButtonRepositorySQLite();
-            return repo.SaveMIDISampleButtonMaps(array, presetID);
+            return repo.SaveMIDISampleButtonMaps(sampleButtonIDs, presetID);
 
         }
         #endregion

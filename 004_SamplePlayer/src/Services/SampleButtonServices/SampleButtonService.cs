@@ -113,8 +113,8 @@ namespace SamplePlayer.Services.SampleButtonServices
             // If necessary, pad the sampleButtons collection with placeholder SampleButtons
             if (!includeEmptySampleButtons) return sampleButtons;
 
-            int exampleRow = 0;
-            int exampleCol = 0;
+            int cellRow = 0;
+            int cellCol = 0;
             bool locationIsAssigned = false;
 
             // Walks all 64 cells row by row: the column runs from 0 to 7 and then wraps to the
@@ -126,7 +126,7 @@ namespace SamplePlayer.Services.SampleButtonServices
                 {
                     // Any button in the cell, including an offset duplicate, marks the cell as
                     // taken, and the search stops at the first match.
-                    if (sb.PanelRow == exampleRow && sb.PanelColumn == exampleCol)
+                    if (sb.PanelRow == cellRow && sb.PanelColumn == cellCol)
                     {
                         locationIsAssigned = true;
                         break;
@@ -141,8 +141,8 @@ namespace SamplePlayer.Services.SampleButtonServices
                     {
                         CustomName = "",
                         IsPlaceholder = true,
-                        PanelColumn = exampleCol,
-                        PanelRow = exampleRow,
+                        PanelColumn = cellCol,
+                        PanelRow = cellRow,
                         ButtonColor = "Transparent",
                         ID = -1,
                     };
@@ -154,11 +154,11 @@ namespace SamplePlayer.Services.SampleButtonServices
                 locationIsAssigned = false;
 
                 // Increment the sample button coordinates.
-                exampleCol++;
-                if (exampleCol == 8)
+                cellCol++;
+                if (cellCol == 8)
                 {
-                    exampleCol = 0;
-                    exampleRow++;
+                    cellCol = 0;
+                    cellRow++;
                 }
             }
             return sampleButtons;
@@ -232,12 +232,12 @@ namespace SamplePlayer.Services.SampleButtonServices
             // cap as well.
             ObservableCollection<SampleButton> sampleButtons = GetSampleButtons(presetID_Source, true, false);
 
-            // New IDs are the first of a block of clock IDs plus a running index, so t = 1000 with
-            // three real buttons gives 1000, 1001 and 1002, and a command that names a source
+            // New IDs are the first of a block of clock IDs plus a running index, so firstID = 1000
+            // with three real buttons gives 1000, 1001 and 1002, and a command that names a source
             // button names its copy instead. Each copy belongs to the target preset, and the
             // copy constructor gives its audio infos, commands and transmit packages new IDs, so
             // the source buttons keep theirs.
-            long t = ClockID.Next(sampleButtons.Count);
+            long firstID = ClockID.Next(sampleButtons.Count);
             int i = 0;
             List<long> sourceIDs = sampleButtons.Where(b => !b.IsPlaceholder).Select(b => b.ID).ToList();
 
@@ -245,12 +245,12 @@ namespace SamplePlayer.Services.SampleButtonServices
             {
                 if (!sampleButton.IsPlaceholder)
                 {
-                    SampleButton copy = new(sampleButton, true) { ID = t + i, PresetID = presetID_Target };
+                    SampleButton copy = new(sampleButton, true) { ID = firstID + i, PresetID = presetID_Target };
                     i++;
                     foreach (SampleButtonCommandInfo command in copy.SampleButtonCommandInfo)
                     {
                         int child = sourceIDs.IndexOf(command.ChildSampleButtonID);
-                        if (child >= 0) command.ChildSampleButtonID = t + child;
+                        if (child >= 0) command.ChildSampleButtonID = firstID + child;
                     }
                     // A failed save marks the copy as failed, but the loop goes on with the
                     // remaining buttons.
