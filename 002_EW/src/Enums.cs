@@ -64,19 +64,19 @@ namespace EW
 
         public static ObservableCollection<string> GetEnumDescriptions<T>()
         {
-            var str = new ObservableCollection<string>();
+            var descriptions = new ObservableCollection<string>();
 
             foreach (var value in Enum.GetValues(typeof(T)))
             {
-                var _str = GetEnumDescription((Enum)value);
+                var description = GetEnumDescription((Enum)value);
 
-                if (_str != "Unknown")
+                if (description != "Unknown")
                 {
-                    str.Add(_str);
+                    descriptions.Add(description);
                 }
             }
 
-            return str;
+            return descriptions;
         }
 
         /// <summary>
@@ -116,7 +116,7 @@ namespace EW
 
         public static ObservableCollection<EnumModel> EnumToModel<T>()
         {
-            var oc = new ObservableCollection<EnumModel>();
+            var enumModels = new ObservableCollection<EnumModel>();
 
             var enumVals = Enum.GetValues(typeof(T));
             int i = 0;
@@ -132,12 +132,12 @@ namespace EW
                 //skip unknown
                 if (i > 0)
                 {
-                    oc.Add(enumModel);
+                    enumModels.Add(enumModel);
                 }
 
                 i++;
             }
-            return oc;
+            return enumModels;
         }
 
 
