@@ -2,9 +2,9 @@ namespace DAL.Interfaces
 {
     public interface IMIDIMapSampleButtonRepository
     {
-        long[] GetMIDISampleButtonMaps(long BankIG);
-        long[] SaveMIDISampleButtonMap(int MIDINumber, long PresetID, long BankID);
+        long[] GetMIDISampleButtonMaps(long PresetID);
+        long[] SaveMIDISampleButtonMap(int MIDINumber, long SampleButtonID, long PresetID);
         bool SaveMIDISampleButtonMaps(long[] SampleButtonIDs, long PresetID);
-        bool DeleteMIDISampleButtonMaps(long BankID);
+        bool DeleteMIDISampleButtonMaps(long PresetID);
     }
 }
