@@ -2,6 +2,7 @@ using DAL.Interfaces;
 using Models;
 using System;
 using System.Data.SQLite;
+using static EW.Enums;
 
 namespace DAL
 {
@@ -19,7 +20,7 @@ namespace DAL
             {
                 Connect();
 
-                cmd = new SQLiteCommand("SELECT * FROM midiConfigInfoPackages WHERE type = " + 1, _con);
+                cmd = new SQLiteCommand("SELECT * FROM midiConfigInfoPackages WHERE type = " + (int)MIDI_DEVICE_TYPE.MIDI_IN, _con);
 
                 SQLiteDataReader rdr = cmd.ExecuteReader();
 
@@ -56,7 +57,7 @@ namespace DAL
             {
                 Connect();
 
-                cmd = new SQLiteCommand("SELECT * FROM midiConfigInfoPackages WHERE type = " + 2, _con);
+                cmd = new SQLiteCommand("SELECT * FROM midiConfigInfoPackages WHERE type = " + (int)MIDI_DEVICE_TYPE.MIDI_OUT, _con);
 
                 SQLiteDataReader rdr = cmd.ExecuteReader();
 
