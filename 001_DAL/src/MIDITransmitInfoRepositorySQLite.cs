@@ -18,7 +18,7 @@ namespace DAL
         /// <returns></returns>
         public MIDITransmitPackage[] GetMIDITransmitInfoPackages(long sampleButtonID)
         {
-            List<MIDITransmitPackage> midiTrasmitInfoPackages = new List<MIDITransmitPackage>();
+            List<MIDITransmitPackage> midiTransmitInfoPackages = new List<MIDITransmitPackage>();
             SQLiteCommand cmd = new SQLiteCommand();
 
             try
@@ -41,7 +41,7 @@ namespace DAL
                     midiTransmitInfoPackage.Velocity = (int)rdr["velocity"];
                     midiTransmitInfoPackage.Volume = (int)rdr["volume"];
 
-                    midiTrasmitInfoPackages.Add(midiTransmitInfoPackage);
+                    midiTransmitInfoPackages.Add(midiTransmitInfoPackage);
                 }
                 rdr.Close();
             }
@@ -55,7 +55,7 @@ namespace DAL
                 _con.Dispose();
             }
 
-            return midiTrasmitInfoPackages.ToArray();
+            return midiTransmitInfoPackages.ToArray();
         }
 
         //Saves a MIDITransmitInfoPackage, updating it if it already exists and inserting it otherwise
@@ -108,9 +108,9 @@ namespace DAL
                 }
             }
 
-            foreach (MIDITransmitPackage package2 in originalMidiTransmitInfoPackages)
+            foreach (MIDITransmitPackage originalMidiTransmitInfoPackage in originalMidiTransmitInfoPackages)
             {
-                DeleteMIDITransmitInfoPackage(package2.ID);
+                DeleteMIDITransmitInfoPackage(originalMidiTransmitInfoPackage.ID);
             }
 
             return success;
@@ -234,7 +234,7 @@ namespace DAL
         }
 
         //Determines if a MIDITransmitPackage exists in the database
-        private Boolean MIDITransmitInfoExists(long midiTransmitInfoInfoPackageID)
+        private Boolean MIDITransmitInfoExists(long midiTransmitInfoPackageID)
         {
             SQLiteCommand cmd = new SQLiteCommand();
             Int32 count = 0;
@@ -243,7 +243,7 @@ namespace DAL
             {
                 Connect();
                 cmd = new SQLiteCommand("SELECT COUNT(id) FROM midiTransmitInfoPackages WHERE id = @id;", _con);
-                cmd.Parameters.AddWithValue("@id", midiTransmitInfoInfoPackageID);
+                cmd.Parameters.AddWithValue("@id", midiTransmitInfoPackageID);
                 SQLiteDataReader rdr = cmd.ExecuteReader();
 
                 while (rdr.Read())
