@@ -58,7 +58,7 @@ namespace Models
             SaveExtension = "wav";
             SampleRate = -1;
             Bit_wav = -1;
-            BitsPerSample_MPEG = 128000;
+            BitRate_MPEG = 128000;
             RecordMode = Source.LogRecordMode;
             SaveTo = "";            
         }
@@ -79,7 +79,7 @@ namespace Models
             SaveExtension = source.SaveExtension;
             SampleRate = source.SampleRate;
             Bit_wav = source.Bit_wav;
-            BitsPerSample_MPEG = source.BitsPerSample_MPEG;
+            BitRate_MPEG = source.BitRate_MPEG;
             RecordMode = source.RecordMode;
             SaveTo = source.SaveTo;
 
@@ -180,7 +180,7 @@ namespace Models
         }
         public int SampleRate { get; set; }
         public int Bit_wav { get; set; }
-        public int BitsPerSample_MPEG { get; set; }
+        public int BitRate_MPEG { get; set; }
         public int RecordMode { get; set; }
         public string SaveExtension { get; set; }
         public string SaveTo { get; set; }

@@ -110,7 +110,7 @@ namespace SamplePlayer.Services.AudioServices
             _recorder.details.FileExtension = _workingSource.SaveExtension;
             _recorder.details.SampleRate = _workingSource.SampleRate;
             _recorder.details.BitsPerSample = _workingSource.Bit_wav;
-            _recorder.details.BitRate_MPEG = _workingSource.BitsPerSample_MPEG;
+            _recorder.details.BitRate_MPEG = _workingSource.BitRate_MPEG;
 
             // Build the 'full' file path for screen display
             string SaveFilePath = _workingSource.SaveToFolder + @"\" + fileName + "." + _workingSource.SaveExtension;
