@@ -41,10 +41,10 @@ namespace Models
             fileType = Source.FileType_WAV;
         } 
         
-        public Source(int intSource)
+        public Source(int sourceIndex)
         {
-            sourceID = intSource;
-            sourceName = "Source " + (intSource + 1);
+            sourceID = sourceIndex;
+            sourceName = "Source " + (sourceIndex + 1);
             saveToFolder = "";        
             dualMonoMode = DUAL_MONO_MODE.COPY_L;            
             faderLock = true;            
