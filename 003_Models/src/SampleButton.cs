@@ -71,27 +71,27 @@ namespace Models
                 // The new button and its children take one block of IDs, and the children are
                 // copies, so the source keeps its own.
                 ID = ClockID.Next(1 + AudioInfo.Length + MIDITransmitPackage.Length + SampleButtonCommandInfo.Length);
-                long increment = ID;
+                long childID = ID;
                 AudioInfo = Array.ConvertAll(AudioInfo, a => new AudioInfo(a) { SampleButtonID = ID });
                 MIDITransmitPackage = Array.ConvertAll(MIDITransmitPackage, p => new MIDITransmitPackage(p) { SampleButtonID = ID });
                 SampleButtonCommandInfo = Array.ConvertAll(SampleButtonCommandInfo, c => new SampleButtonCommandInfo { SampleButtonID = ID, ChildSampleButtonID = c.ChildSampleButtonID, Index = c.Index, Command = c.Command, SampleButton = c.SampleButton });
 
                 foreach(AudioInfo audioInfo in AudioInfo)
                 {
-                    increment++;
-                    audioInfo.ID = increment;
+                    childID++;
+                    audioInfo.ID = childID;
                 }
 
                 foreach (MIDITransmitPackage outputCommand in MIDITransmitPackage)
                 {
-                    increment++;
-                    outputCommand.ID = increment;
+                    childID++;
+                    outputCommand.ID = childID;
                 }
 
                 foreach (SampleButtonCommandInfo outputCommand in SampleButtonCommandInfo)
                 {
-                    increment++;
-                    outputCommand.ID = increment;
+                    childID++;
+                    outputCommand.ID = childID;
                 }
             }
 
