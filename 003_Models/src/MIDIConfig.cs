@@ -2,6 +2,7 @@
  * Bundles a MIDI device with a name, type, channel, and increment and decrement values, notifying
  * on each change. Type and Channel start at 1; the rest start at 0, empty or null.
  */
+using static EW.Enums;
 using GalaSoft.MvvmLight;
 
 namespace Models
@@ -10,7 +11,7 @@ namespace Models
     {
         private MIDIDevice midiDevice;
         private string name = "";
-        private int type = 1;
+        private int type = (int)MIDI_DEVICE_TYPE.MIDI_IN;
         private int channel = 1;
         private int increment;
         private int decrement;

@@ -4,6 +4,7 @@
  * PropertyChanged unconditionally. New instances take the local clock's tick count as ID and start
  * at channel 1, number 60, volume and velocity 100, and event type 1.
  */
+using static EW.Enums;
 using GalaSoft.MvvmLight;
 using System;
 
@@ -18,7 +19,7 @@ namespace Models
         private int number = 60;
         private int volume = 100;
         private int velocity = 100;
-        private int transmitEventType = 1;
+        private int transmitEventType = (int)MIDI_TRANSMIT_TYPE.NOTE_ON;
         private bool isSelected;
         /// <summary>
         /// Starts as "Empty" and is not derived from the other fields; changing Number or Channel

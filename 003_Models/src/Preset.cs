@@ -4,6 +4,7 @@
  * notification on each setter. Constructors give a clock-based ID, a copy that keeps the source's
  * ID, or the "Empty" or "New" forms chosen by string.
  */
+using static EW.Enums;
 using GalaSoft.MvvmLight;
 using System;
 
@@ -23,7 +24,7 @@ namespace Models
         /// Every new, Empty or New preset starts with Mode_MonoPoly 2 and MIDIProgramNumber -1;
         /// only a copy or a setter changes them.
         /// </summary>
-        private int mode_MonoPoly = 2;
+        private int mode_MonoPoly = (int)PRESET_MONO_POLY_MODE.POLY;
         private int midiProgramNumber = -1;
 
         /// <summary>
@@ -70,7 +71,7 @@ namespace Models
                 midiProgramNumber = -1;
                 midiChannel = -1;
                 midiBank = -1;
-                mode_MonoPoly = 2;
+                mode_MonoPoly = (int)PRESET_MONO_POLY_MODE.POLY;
                 presetNumber = 0;
                 sampleButtonID = -1L;
             }
@@ -83,7 +84,7 @@ namespace Models
                 midiProgramNumber = -1;
                 midiChannel = 0;
                 midiBank = 0;
-                mode_MonoPoly = 2;
+                mode_MonoPoly = (int)PRESET_MONO_POLY_MODE.POLY;
                 presetNumber = 0;
                 sampleButtonID = -1L;
             }

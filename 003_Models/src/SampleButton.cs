@@ -1,3 +1,4 @@
+using static EW.Enums;
 using GalaSoft.MvvmLight;
 using System;
 using System.ComponentModel.DataAnnotations;
@@ -29,7 +30,7 @@ namespace Models
         private MIDITransmitPackage[] midiTransmitPackage;
         private int midiBaseNoteNumber = 60;    
         private bool constantPitch = true;
-        private int status = 3;
+        private int status = (int)SAMPLE_BUTTON_STATUS.NOT_PLAYED;
         private int keyPressed = -1;        
 
         public SampleButton() 
@@ -51,9 +52,9 @@ namespace Models
             SampleButtonNumber = -1;
             LoadInMemory = false;
             ButtonColor = "SteelBlue";
-            PlayMode = 2;
-            PlayMode_MIDI = 2;
-            Loop = 1;
+            PlayMode = (int)PLAY_MODE.TOGGLE_PLAY_STOP;
+            PlayMode_MIDI = (int)PLAY_MODE.TOGGLE_PLAY_STOP;
+            Loop = (int)LOOP_MODE.OFF;
             Volume = 1.0F;
             IsMono = false;
             KeyPressed = -1;

@@ -1,3 +1,4 @@
+using static EW.Enums;
 using GalaSoft.MvvmLight;
 using System;
 using System.ComponentModel.DataAnnotations;
@@ -10,13 +11,13 @@ namespace Models
         private long sampleButtonID;
         private long childSampleButtonID;
         private int index;
-        private int command = 1;
+        private int command = (int)SAMPLE_BUTTON_COMMAND.PLAY;
         private SampleButton sampleButton = new SampleButton(0);
 
        
         public SampleButtonCommandInfo()
         {
-            command = 1;
+            command = (int)SAMPLE_BUTTON_COMMAND.PLAY;
         }
 
 

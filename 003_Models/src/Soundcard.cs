@@ -1,3 +1,4 @@
+using static EW.Enums;
 using GalaSoft.MvvmLight;
 
 namespace Models
@@ -12,7 +13,7 @@ namespace Models
         public Soundcard()
         {
             name = "";
-            driverType = 1;
+            driverType = (int)SOUNDCARD_DRIVER_TYPE.WINDOWS_WAVE;
             mmDeviceID = "";
             isSelected = false;
         }
