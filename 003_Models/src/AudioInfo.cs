@@ -56,7 +56,6 @@ namespace Models
         public AudioInfo()
         {
             id = System.DateTime.Now.Ticks;
-            sampleButtonID = sampleButtonID;
             sampleFileLocation = "";
             markIn_Left = -1;
             markOut_Left = -1;

@@ -25,7 +25,7 @@ namespace Models
         /// Starts as "Empty" and is not derived from the other fields; changing Number or Channel
         /// leaves it as it was.
         /// </summary>
-        private string displayText = "Empty" + "";
+        private string displayText = "Empty";
 
         public MIDITransmitPackage()
         {

@@ -19,7 +19,7 @@ namespace Models
             id_MMDevice = "";
             MMDevice = null;
             DeviceDefaultSampleTypeIndex = 1;
-            DeviceDefaultSampleRate = (int)44100;
+            DeviceDefaultSampleRate = 44100;
             DeviceDefaultBitDepth = 32;
             DeviceDefaultChannelCount = 2;
             dual_mono_mode = DUAL_MONO_MODE.LEFT_RIGHT;
