@@ -1,3 +1,4 @@
+using static EW.Enums;
 using GalaSoft.MvvmLight;
 using System;
 using System.ComponentModel.DataAnnotations;
@@ -29,7 +30,7 @@ namespace Models
         private MIDITransmitPackage[] midiTransmitPackage;
         private int midiBaseNoteNumber = 60;    
         private bool constantPitch = true;
-        private int status = 3;
+        private int status = (int)SAMPLE_BUTTON_STATUS.NOT_PLAYED;
         private int keyPressed = -1;        
 
         public SampleButton() 
@@ -51,9 +52,9 @@ namespace Models
             SampleButtonNumber = -1;
             LoadInMemory = false;
             ButtonColor = "SteelBlue";
-            PlayMode = 2;
-            PlayMode_MIDI = 2;
-            Loop = 1;
+            PlayMode = (int)PLAY_MODE.TOGGLE_PLAY_STOP;
+            PlayMode_MIDI = (int)PLAY_MODE.TOGGLE_PLAY_STOP;
+            Loop = (int)LOOP_MODE.OFF;
             Volume = 1.0F;
             IsMono = false;
             KeyPressed = -1;
@@ -71,27 +72,27 @@ namespace Models
                 // The new button and its children take one block of IDs, and the children are
                 // copies, so the source keeps its own.
                 ID = ClockID.Next(1 + AudioInfo.Length + MIDITransmitPackage.Length + SampleButtonCommandInfo.Length);
-                long increment = ID;
+                long childID = ID;
                 AudioInfo = Array.ConvertAll(AudioInfo, a => new AudioInfo(a) { SampleButtonID = ID });
                 MIDITransmitPackage = Array.ConvertAll(MIDITransmitPackage, p => new MIDITransmitPackage(p) { SampleButtonID = ID });
                 SampleButtonCommandInfo = Array.ConvertAll(SampleButtonCommandInfo, c => new SampleButtonCommandInfo { SampleButtonID = ID, ChildSampleButtonID = c.ChildSampleButtonID, Index = c.Index, Command = c.Command, SampleButton = c.SampleButton });
 
                 foreach(AudioInfo audioInfo in AudioInfo)
                 {
-                    increment++;
-                    audioInfo.ID = increment;
+                    childID++;
+                    audioInfo.ID = childID;
                 }
 
                 foreach (MIDITransmitPackage outputCommand in MIDITransmitPackage)
                 {
-                    increment++;
-                    outputCommand.ID = increment;
+                    childID++;
+                    outputCommand.ID = childID;
                 }
 
                 foreach (SampleButtonCommandInfo outputCommand in SampleButtonCommandInfo)
                 {
-                    increment++;
-                    outputCommand.ID = increment;
+                    childID++;
+                    outputCommand.ID = childID;
                 }
             }
 
