@@ -21,7 +21,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs of 004_SamplePlayer whose code runs under Mono, called as its view models call them.
+    /// Jobs of SamplePlayer whose code runs under Mono, called as its view models call them.
     /// Audio is 48 kHz stereo float, the format the program imports and records to.
     /// </summary>
     public class ProgramAudioTests : IDisposable

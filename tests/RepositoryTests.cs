@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// One test per DAL job, called the way the services of 004_SamplePlayer call the repositories,
+    /// One test per DAL job, called the way the services of SamplePlayer call the repositories,
     /// and one that no call leaves the database file open.
     /// All share one database, so each test keeps to its own IDs or its own table.
     /// </summary>
