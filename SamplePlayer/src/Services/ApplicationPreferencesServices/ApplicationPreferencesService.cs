@@ -22,7 +22,7 @@ namespace SamplePlayer.Services.ApplicationPreferencesServices
             return repo.GetApplicationPreferences();
         }
 
-        public bool SaveApplicationPrferences(ApplicationPreferences applicationPreferences)
+        public bool SaveApplicationPreferences(ApplicationPreferences applicationPreferences)
         {
             IApplicationPreferencesRepository repo = new ApplicationPreferencesRepositorySQLite();
             return repo.SaveApplicationPreferences(applicationPreferences);

@@ -332,7 +332,7 @@ namespace SamplePlayer.ViewModels.Setup
             var service = new ApplicationPreferencesService();
             // The window closes only after a successful save; on failure it stays open with the
             // chosen keys intact, so the user can retry or cancel.
-            if (service.SaveApplicationPrferences(preferences))
+            if (service.SaveApplicationPreferences(preferences))
             {
                 MessageBox.Show("Application Preferences saved.", "Saved", MessageBoxButton.OK, MessageBoxImage.Information);
                 CloseWindow(true);
